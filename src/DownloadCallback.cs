@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate void DownloadCallback(string error, string url, WWW www);

@@ -1,0 +1,9 @@
+public enum GameProcedureState
+{
+	GPS_NONE,
+	GPS_GAME,
+	GPS_AUTO_PATCH,
+	GPS_RELOGIN,
+	GPS_GAME_READY,
+	GPS_LOAD_GAME
+}

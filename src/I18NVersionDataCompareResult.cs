@@ -1,0 +1,6 @@
+public enum I18NVersionDataCompareResult
+{
+	Less = -1,
+	Equal,
+	Great
+}

@@ -1,0 +1,4 @@
+namespace ICSharpCode.SharpZipLib.Core
+{
+	public delegate void CompletedFileHandler(object sender, ScanEventArgs e);
+}

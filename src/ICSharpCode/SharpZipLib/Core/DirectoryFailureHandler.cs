@@ -1,0 +1,4 @@
+namespace ICSharpCode.SharpZipLib.Core
+{
+	public delegate void DirectoryFailureHandler(object sender, ScanFailureEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace ICSharpCode.SharpZipLib.Core
+{
+	public delegate void FileFailureHandler(object sender, ScanFailureEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace ICSharpCode.SharpZipLib.Core
+{
+	public delegate void ProgressHandler(object sender, ProgressEventArgs e);
+}

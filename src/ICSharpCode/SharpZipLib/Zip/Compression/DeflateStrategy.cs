@@ -1,0 +1,9 @@
+namespace ICSharpCode.SharpZipLib.Zip.Compression
+{
+	public enum DeflateStrategy
+	{
+		Default,
+		Filtered,
+		HuffmanOnly
+	}
+}

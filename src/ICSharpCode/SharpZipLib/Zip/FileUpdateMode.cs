@@ -1,0 +1,8 @@
+namespace ICSharpCode.SharpZipLib.Zip
+{
+	public enum FileUpdateMode
+	{
+		Safe,
+		Direct
+	}
+}

@@ -1,0 +1,9 @@
+using System.IO;
+
+namespace ICSharpCode.SharpZipLib.Zip
+{
+	public interface IStaticDataSource
+	{
+		Stream GetSource();
+	}
+}

@@ -1,0 +1,7 @@
+namespace ICSharpCode.SharpZipLib.Zip
+{
+	internal interface ITaggedDataFactory
+	{
+		ITaggedData Create(short tag, byte[] data, int offset, int count);
+	}
+}

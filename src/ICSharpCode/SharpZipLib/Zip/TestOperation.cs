@@ -1,0 +1,12 @@
+namespace ICSharpCode.SharpZipLib.Zip
+{
+	public enum TestOperation
+	{
+		Initialising,
+		EntryHeader,
+		EntryData,
+		EntryComplete,
+		MiscellaneousTests,
+		Complete
+	}
+}

@@ -1,0 +1,4 @@
+namespace ICSharpCode.SharpZipLib.Zip
+{
+	public delegate void ZipTestResultHandler(TestStatus status, string message);
+}

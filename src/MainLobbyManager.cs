@@ -1,0 +1,97 @@
+using UnityEngine;
+
+/// <summary>
+/// Lobby-wide settings for parallax layers, plus the move-to command; first instance becomes Ins.
+/// </summary>
+public class MainLobbyManager: MonoBehaviourX {
+
+    private bool isEnable = true;
+    public Camera myCamera;
+    public float damp;
+    public float springOffset;
+    public float buffSpeedFactor;
+    public float springSpeed;
+    public GameObject baseLayer;  
+
+    private static MainLobbyManager mgr = null;
+    public static MainLobbyManager Ins
+    {
+        get
+        {
+            return mgr;
+        }
+    }
+
+    public bool IsEnabled { get { return isEnable; } }
+
+
+    void Awake()
+    {
+        if (mgr == null)
+        {
+            mgr = this;
+        }
+    }
+
+    public void OnDragEnable(object[] args)
+    {
+        isEnable = (bool)args[0];
+    }
+
+	public void OnMainLobbyMoveTo(object[] args)
+    {
+        string sceneName = (string)args[0];
+        // The second argument must be boxed as double; a boxed float would fail the cast.
+        float targetX = (float)(double)args[1];
+        if(myCamera == null || sceneName == null) {
+            return;
+        }
+        GameObject gameobjectRoot = GameObject.Find("_ROOT/_MANAGER/_APPEARS/_APPEAR_OBJS");          
+		if(gameobjectRoot == null) {	
+            return;
+        }
+        GameObject mainLobbyRootObj = GameObjectHelper.FindChildByName(gameobjectRoot, "_MAIN_LOBBY_ROOT");
+        if(mainLobbyRootObj == null) {
+            return;
+        }
+        GameObject sceneObj = GameObjectHelper.FindChildByName(mainLobbyRootObj, sceneName);
+        if(sceneObj == null) {
+            return;
+        }
+        bool isSetRootDisabled = false;
+        // Root is activated temporarily so the search and transforms work, then restored to
+        // inactive.
+        if (!mainLobbyRootObj.activeSelf) { 
+            mainLobbyRootObj.SetActive(true);
+            isSetRootDisabled = true;
+        }
+
+        MainLobbyLayer l = sceneObj.GetComponentInParent<MainLobbyLayer>();        
+        if (l != null)
+        {
+            float centerFactor = l.speedFactor;            
+            Vector3 r = myCamera.transform.position;            
+            Vector3 scenePos = sceneObj.transform.position;            
+            // Offset is converted to base-layer units then rescaled per layer, so every layer
+            // shifts consistently. Example: offset 6 on a layer with factor 2 gives tx 3; a layer
+            // with factor 0.5 moves 1.5 plus targetX*0.5, clamped to its borders.
+            float orgTX = scenePos.x - r.x;
+            float tx = orgTX / centerFactor;
+            MainLobbyLayer[] parallelLayerArr = FindObjectsOfType<MainLobbyLayer>();
+            foreach(MainLobbyLayer tl in parallelLayerArr) {
+                if(null ==  tl.gameObject) {
+                    continue;
+                }
+                float layerFactor = tl.speedFactor;
+                float floatX = tx * layerFactor;
+                Vector3 originPos = tl.gameObject.transform.position;
+                float finalX = Mathf.Clamp(originPos.x - floatX - targetX * tl.speedFactor, tl.XLeftBorder, tl.XRightBorder);
+                tl.gameObject.transform.position = new Vector3(finalX, originPos.y, originPos.z);
+            }
+        }
+
+        if (isSetRootDisabled) { 
+            mainLobbyRootObj.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+public enum QaRedirectCode
+{
+	OK,
+	DispatchServerIpInvalid,
+	BinNotFound,
+	XmlQaNodeNotConfig
+}

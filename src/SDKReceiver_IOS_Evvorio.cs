@@ -1,0 +1,84 @@
+using UnityEngine;
+
+public class SDKReceiver_IOS_Evvorio : MonoBehaviourX
+{
+	private void Start()
+	{
+		Debug.Log("SDK:SDKReceiver_IOS_Evvorio Start");
+		scope.Listen("SwitchAccount", delegate
+		{
+			LogoutResult(string.Empty);
+			EvvorioHelper.StopNextAutologin();
+		});
+		scope.Listen("GuestBindAccount", delegate
+		{
+			if (base.gameObject.GetComponent<EvvorioSDK_Register>() == null)
+			{
+				EvvorioSDK_Register evvorioSDK_Register = base.gameObject.AddComponent<EvvorioSDK_Register>();
+				evvorioSDK_Register.SetRegisterMode(EvvorioSDK_Register.EvvorioRegisterType.BIND_MODE);
+			}
+		});
+		scope.Listen("ModifyPwdAccount", delegate
+		{
+			if (base.gameObject.GetComponent<EvvorioSDK_ModifyPwd>() == null)
+			{
+				base.gameObject.AddComponent<EvvorioSDK_ModifyPwd>();
+			}
+		});
+		scope.Listen("RensaVoBindSuccess", delegate
+		{
+			LuaFunSet.FireEvent("RensaVoBindSuccess", null);
+		});
+		EvvorioIapListener evvorioIapListener = GetComponent<EvvorioIapListener>();
+		if (evvorioIapListener == null)
+		{
+			base.gameObject.AddComponent<EvvorioIapListener>();
+		}
+	}
+
+	private void InitResult(string param)
+	{
+		Debug.LogWarning("[IOS_Evvorio_SDK] Init: " + param);
+		SDKReceiver.OnSDKInitialized(param);
+	}
+
+	private void LoginResultSuccess(string loginJson)
+	{
+		Debug.LogWarning("[IOS_Evvorio_SDK] Login Success: " + loginJson);
+		EvvorioHelper.SaveConfig("passportid", loginJson);
+		EvvorioHelper.SaveConfig("username", "Commander");
+		string text = EvvorioHelper.ReadConfig("Patch");
+		if (text == "1")
+		{
+			LuaFunSet.FireEvent("PatchSuccessOnce", null);
+			EvvorioHelper.SaveConfig("Patch", "0");
+		}
+		SDKSender.SendSDKCommand("EventPoint", "SDKLOGIN_SUCCESS");
+		SDKReceiver.OnLogin(loginJson);
+	}
+
+	private void LoginResultFail(string msg)
+	{
+		Debug.LogWarning("[IOS_Evvorio_SDK] Login Fail: " + msg);
+		Eventer.Fire("SwitchToRelogin");
+		SDKReceiver.OnLogin(string.Empty);
+	}
+
+	private void LogoutResult(string param)
+	{
+		Debug.LogWarning("[IOS_Evvorio_SDK] SDK Logout");
+		SDKReceiver.OnLogout(string.Empty, clearSessionData: true);
+	}
+
+	private void PaySuccess(string param)
+	{
+		Debug.LogWarning("[V2 SDK] PaySuccess");
+		SDKReceiver.OnPayPending(param);
+	}
+
+	private void PayFail(string param)
+	{
+		Debug.LogWarning("[V2 SDK] PayFail");
+		SDKReceiver.OnPayFailed(param);
+	}
+}

@@ -1,0 +1,14 @@
+public class Singleton<T> where T: new()
+{
+	private static T instance;
+	
+	public static T Ins {
+		get {
+			if (instance == null) {
+				// Created lazily on first access through the parameterless constructor.
+				instance = (default(T) == null) ? System.Activator.CreateInstance<T>() : default(T);
+			}
+			return instance;
+		}
+	}
+}

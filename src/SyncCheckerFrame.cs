@@ -1,0 +1,8 @@
+public struct SyncCheckerFrame
+{
+	public int frameId;
+
+	public int subFrameId;
+
+	public string info;
+}

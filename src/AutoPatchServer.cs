@@ -255,7 +255,7 @@ public class AutoPatchServer : MonoBehaviourX
 		if (GlobeVar.binaryVersion.Great(GlobeVar.serverVersion))
 		{
 			QaRedirectCode code = QaRedirect.SetQaDispatch(root);
-			if (code == QaRedirectCode.Succ)
+			if (code == QaRedirectCode.OK)
 			{
 				OnVersionUpdateFinish();
 			}

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Text;
-using Framework;
 
 public static class DbgLogFile
 {

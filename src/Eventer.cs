@@ -14,7 +14,7 @@ public class Eventer
 	/// Only listeners in globe's own table are called, in list order. A name with no listeners does
 	/// nothing.
 	/// </summary>
-	public static void Fire(string name, object[] args)
+	public static void Fire(string name, params object[] args)
 	{
 		DelegateObjList list;
 		if (globe.eventTable.TryGetValue(name, out list))

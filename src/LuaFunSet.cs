@@ -34,7 +34,7 @@ public static class LuaFunSet
         return (string)retVals[0];
     }
 
-    public static void FireEvent(string name, object[] arg = null)
+    public static void FireEvent(string name, params object[] arg)
     {
         if (fireEvent == null)
         {
@@ -59,7 +59,7 @@ public static class LuaFunSet
         }
     }
 
-    public static void FireUIEvent(object[] args)
+    public static void FireUIEvent(params object[] args)
     {
         if (args == null)
         {

@@ -97,7 +97,7 @@ public class OBBDownloadServer:MonoBehaviourX
 
     void OnCheckOBBFile(object[] args)
     {
-        if (checkOBBExisted())
+        if (Application.platform != RuntimePlatform.Android || checkOBBExisted())
         {
             Eventer.Fire("OBBRemoveUI");
             Eventer.Fire("OBBFileExisted");
@@ -288,7 +288,7 @@ public class OBBDownloadServer:MonoBehaviourX
         if (GlobeVar.binaryVersion.Great(GlobeVar.serverVersion))
         {
             QaRedirectCode code = QaRedirect.SetQaDispatch(xml);
-            if (QaRedirectCode.PASS == code)
+            if (QaRedirectCode.OK == code)
             {
                 qaTesting = true;
             }

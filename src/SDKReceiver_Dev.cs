@@ -14,7 +14,7 @@ public class SDKReceiver_Dev : MonoBehaviour
 
 	private void Dev_Logoff()
 	{
-		SDKReceiver.OnLogout(string.Empty, clearSessionData: true);
+		SDKReceiver.OnLogout(string.Empty, gameLogout: true);
 	}
 
 	private void Dev_PayResult(string param)

@@ -67,7 +67,7 @@ public class SDKReceiver_IOS_Evvorio : MonoBehaviourX
 	private void LogoutResult(string param)
 	{
 		Debug.LogWarning("[IOS_Evvorio_SDK] SDK Logout");
-		SDKReceiver.OnLogout(string.Empty, clearSessionData: true);
+		SDKReceiver.OnLogout(string.Empty, gameLogout: true);
 	}
 
 	private void PaySuccess(string param)

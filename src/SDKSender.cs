@@ -1,5 +1,4 @@
 using UnityEngine;
-using logic;
 
 ///*****************************SDKSender发送事件（SDK客户端必须融合接口）*****************************
 ///*****************************SDKSenderImpl实现客户端接口*****************************
@@ -146,7 +145,7 @@ public static class SDKSender {
 		return string.Empty;
 	}
 	
-	public static void SendSDKCommand(string command, string param)
+	public static void SendSDKCommand(string command, string param = "")
 	{
 		if (senderImpl != null) {
 			senderImpl.SendSDKCommand(command,param);

@@ -1,3 +1,0 @@
-using UnityEngine;
-
-public delegate void DownloadCallback(string error, string url, WWW www);

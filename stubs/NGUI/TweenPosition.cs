@@ -1,0 +1,25 @@
+// Stand-in for NGUI (the UI library): TweenPosition, moves its object from one position to another
+// (local, or world when worldSpace is set).
+using UnityEngine;
+
+public class TweenPosition : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+	public bool worldSpace = false;
+
+	public Vector3 value
+	{
+		get { return worldSpace ? transform.position : transform.localPosition; }
+		set
+		{
+			if (worldSpace) transform.position = value;
+			else transform.localPosition = value;
+		}
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		value = from * (1f - factor) + to * factor;
+	}
+}

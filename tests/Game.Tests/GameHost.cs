@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The engine, the game's statics and DirDefine's paths live once per process: every test runs on
+	/// the same data folder, which Reset empties, and drives frames with Step.
+	/// </summary>
+	public static class GameHost
+	{
+		public static readonly string Root = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+		public static readonly string Data = Path.Combine(Root, "data");
+		public static readonly string Assets = FindAssets();
+
+		static string FindAssets()
+		{
+			for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
+				if (File.Exists(Path.Combine(dir, "Assets", "StreamingAssets", "LuaScript", "Boot.lua"))) return Path.Combine(dir, "Assets");
+			throw new DirectoryNotFoundException("Assets");
+		}
+
+		/// <summary>Empties the scene and the data folder, then starts the player's scene the way the player does.</summary>
+		public static GameObject Start(bool release = false, RuntimePlatform platform = RuntimePlatform.WindowsEditor, string cdn = "http://127.0.0.1:9/version.xml", string assets = null)
+		{
+			Reset();
+			return Player.Program.Start(assets ?? Assets, Data, platform, release, cdn);
+		}
+
+		public static void Reset()
+		{
+			Engine.Reset();
+			if (Directory.Exists(Root)) Directory.Delete(Root, true);
+			Directory.CreateDirectory(Data);
+			Application.Configure(Assets, Data, RuntimePlatform.WindowsEditor);
+		}
+
+		/// <summary>Runs frames of 50 ms until the condition holds or the simulated time runs out.</summary>
+		public static bool RunUntil(Func<bool> done, float seconds = 10f)
+		{
+			for (float t = 0; t < seconds; t += 0.05f)
+			{
+				if (done()) return true;
+				Engine.Step(0.05f);
+			}
+			return done();
+		}
+
+		public static void Run(float seconds) { RunUntil(() => false, seconds); }
+	}
+}

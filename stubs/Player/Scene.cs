@@ -26,6 +26,8 @@ namespace Player
 			Camera cam = uiCamera.AddComponent<Camera>();
 			cam.orthographic = true;
 			cam.orthographicSize = 1f;
+			cam.nearClipPlane = -10f;
+			cam.farClipPlane = 10f;
 			cam.cullingMask = 1 << LayersDefine.Ngui;
 			cam.depth = 10;
 			uiCamera.AddComponent<UICamera>();

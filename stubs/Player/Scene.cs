@@ -50,8 +50,15 @@ namespace Player
 			SceneManager scene = sceneManager.AddComponent<SceneManager>();
 			scene.sceneCamera = mainCamera;
 			scene.cameraGroup = root;
+			GameObject shade = Child(sceneManager, "_SHADE", 0);
+			scene.shadeControl = shade.AddComponent<ShadeControl>();
+			scene.shadeControl.shade = Child(shade, "_SHADE_MASK", 0);
+			scene.shadeControl.shade.SetActive(false);
 			foreach (string type in Managers)
 				Child(manager, "_" + type, 0).AddComponent(type);
+			HelperSystem helper = GameObject.Find("_ROOT/_MANAGER/_HelperSystem").GetComponent<HelperSystem>();
+			helper.uiRoot = uiRoot;
+			helper.actorManager = GameObject.Find("_ROOT/_MANAGER/_ActorManager");
 
 			GameObject game = Child(manager, "_GAME_MANAGER", 0);
 			game.SetActive(false);

@@ -28,6 +28,19 @@ namespace Game.Tests
 			return Player.Program.Start(assets ?? Assets, Data, platform, release, cdn);
 		}
 
+		/// <summary>Starts the game in editor mode and runs frames until the game logic (and Lua) has started.</summary>
+		public static LuaManager Boot()
+		{
+			Start();
+			bool started = false;
+			EventScope scope = Eventer.Create();
+			scope.Listen("ClearGameStartProgressBar", args => started = true);
+			bool ok = RunUntil(() => started);
+			scope.Destroy();
+			if (!ok) throw new TimeoutException("the game logic did not start");
+			return Singleton<LuaManager>.Ins;
+		}
+
 		public static void Reset()
 		{
 			Engine.Reset();

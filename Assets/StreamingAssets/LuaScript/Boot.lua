@@ -4,6 +4,7 @@ Listeners = {}
 ActorPositions = {}
 Strings = {}
 UpdateCount = 0
+LogicFrames = 0
 
 -- Lua's own listeners for the events C# fires through LuaFunSet.FireEvent / FireUIEvent.
 function AddListener(name, fn)
@@ -24,6 +25,9 @@ end
 -- Called every frame; partial is true between two full logic steps.
 function UpdateLua(partial)
 	UpdateCount = UpdateCount + 1
+	if not partial then
+		LogicFrames = LogicFrames + 1
+	end
 	if UpdateCount == 1 then
 		print("Boot.lua: UpdateLua running")
 	end

@@ -438,6 +438,7 @@ namespace UnityEngine
 		public float length { get { return clip == null ? 0f : clip.length; } }
 		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 		public float normalizedSpeed { get { return length > 0f ? speed / length : 0f; } set { speed = value * length; } }
+		internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
 	}
 
 	/// <summary>Legacy animation: plays clips by name for their length and calls their events at the end.</summary>

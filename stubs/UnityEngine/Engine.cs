@@ -441,7 +441,7 @@ namespace UnityEngine
 				bool engine = t.Assembly == typeof(Engine).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsLiteral) continue;
+					if (f.IsLiteral || f.IsInitOnly && !engine) continue;
 					if (t == typeof(Behaviour) && f.Name != "enabledFlag") continue;
 					if (!engine && !IsSerialized(f)) continue;
 					f.SetValue(to, Remap(f.GetValue(from), map));
@@ -464,6 +464,8 @@ namespace UnityEngine
 		{
 			Object o = value as Object;
 			if (!ReferenceEquals(o, null)) { Object m; return map.TryGetValue(o, out m) ? m : o; }
+			AnimationState state = value as AnimationState;
+			if (state != null) return state.Copy();
 			Array arr = value as Array;
 			if (arr != null)
 			{

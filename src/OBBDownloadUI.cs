@@ -32,7 +32,7 @@ public class OBBDownloadUI : MonoBehaviourX
 		scope.Listen ("OBBServerVersionFileDownloadFail", OnServerVersionFileDownloadFail);
 		scope.Listen ("OBBServerVersionFileDownloadStart", OnServerVersionFileDownloadStart);
 		scope.Listen ("OBBServerVersionFileInvalid", OnServerVersionFileInvalid);
-		scope.Listen ("NeedStoreUpdate", OnNeedStoreUpdate);
+		scope.Listen ("VersionNeedInstallNewBinary", OnNeedStoreUpdate);
 		scope.Listen ("QueryUserDownloadOBBFile", OnQueryUserDownloadOBBFiles);
 
 		// Disabled until LoadUI succeeds; LoadUI and the unload paths toggle this flag.

@@ -7,6 +7,7 @@ using System;
 using System.Buffers.Binary;
 using System.IO;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 
 public static class GameServer
@@ -20,7 +21,8 @@ public static class GameServer
             while (true)
             {
                 TcpClient client = await listener.AcceptTcpClientAsync();
-                _ = Task.Run(() => Serve(client));
+                // A thread of its own: a kept-alive connection blocks while it waits.
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         });
     }

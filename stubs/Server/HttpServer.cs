@@ -10,6 +10,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 public class HttpServer
@@ -35,7 +36,8 @@ public class HttpServer
             while (true)
             {
                 TcpClient client = await listener.AcceptTcpClientAsync();
-                _ = Task.Run(() => Serve(client));
+                // A thread of its own: a kept-alive connection blocks while it waits.
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         });
     }

@@ -315,7 +315,7 @@ public class BaseSocketTask
             SocketException socketException = e as SocketException;
             if (socketException != null)
             {
-                SocketError errorCode = (SocketError)socketException.ErrorCode;
+                SocketError errorCode = socketException.SocketErrorCode;
                 // On a non-blocking socket these two errors mean the connect is still in progress,
                 // not that it failed.
                 if (errorCode == SocketError.WouldBlock || errorCode == SocketError.AlreadyInProgress)
@@ -436,7 +436,7 @@ public class BaseSocketTask
                 SocketException se = e as SocketException;
                 // WouldBlock only means the socket was not ready this frame; the step runs again
                 // next Update.
-                if (se == null || se.ErrorCode != (int)SocketError.WouldBlock)
+                if (se == null || se.SocketErrorCode != SocketError.WouldBlock)
                 {
                     Debug.LogError(string.Format("BaseSocketTask Send Exception: {0}", e.Message.ToString()));
                     return resultCallback(SL_LOCAL_NETWORK_SEND_FAIL);
@@ -548,7 +548,7 @@ public class BaseSocketTask
             catch (Exception e)
             {
                 SocketException se = e as SocketException;
-                if (se == null || se.ErrorCode != (int)SocketError.WouldBlock)
+                if (se == null || se.SocketErrorCode != SocketError.WouldBlock)
                 {
                     Debug.LogError(string.Format("BaseSocketTask Recv Exception: {0}", e.Message.ToString()));
                     return resultCallback(SL_LOCAL_NETWORK_RECV_FAIL);

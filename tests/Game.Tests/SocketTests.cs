@@ -1,0 +1,32 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class SocketTests
+	{
+		static object[] Lua(string code) { return Singleton<LuaManager>.Ins.DoString(code); }
+
+		[Fact]
+		public void LuaSendsThroughTheSocketManagerAndGetsTheAnswer()
+		{
+			GameHost.Boot();
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			GameServer.Run(listener);
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+
+			Lua("task = BaseSocketTask() task:Init('127.0.0.1', " + port + ", 'ping\\0\\255', function(code, body, rest) answer = { code, body, #body } end) BaseSocketManager.Add(task)");
+			Assert.True(GameHost.RunUntil(() => { Thread.Sleep(5); return Lua("return answer")[0] != null; }));
+			Assert.Equal(new object[] { (double)BaseSocketTask.SL_LOCAL_NETWORK_OK, "ping\0\u00ff", 6.0 }, Lua("return answer[1], answer[2], answer[3]"));
+
+			Lua("answer = nil task = BaseSocketTask() task:Init('127.0.0.1', " + port + ", 'x', function(code) answer = code end) BaseSocketManager.Add(task)");
+			BaseSocketManager.Reset();
+			GameHost.Run(0.5f);
+			Assert.Null(Lua("return answer")[0]);
+			listener.Stop();
+		}
+	}
+}

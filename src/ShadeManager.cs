@@ -41,7 +41,6 @@ public class ShadeManager
 		}
 		GameObjectHelper.ChangeLayer(actor, LayersDefine.Default);
 		frontActors.Remove(actor);
-		if (EntityEffectManager.Ins != null) EntityEffectManager.Ins.SyncEffectsLayerWithCaster(actor);
 	}
 
 	public void EndShade(ShadeControl ctrl)

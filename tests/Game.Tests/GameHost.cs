@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 
 namespace Game.Tests
@@ -61,5 +64,20 @@ namespace Game.Tests
 		}
 
 		public static void Run(float seconds) { RunUntil(() => false, seconds); }
+
+		/// <summary>Frames of 50 ms with a little real time each, for the HTTP requests on other threads.</summary>
+		public static bool RunUntilServed(Func<bool> done, float seconds = 10f)
+		{
+			return RunUntil(() => { Thread.Sleep(10); return done(); }, seconds);
+		}
+
+		/// <summary>Serves dir from the servers' stand-in on the listener's free port; returns the base URL.</summary>
+		public static string ServeCdn(string dir, TcpListener listener)
+		{
+			Directory.CreateDirectory(dir);
+			listener.Start();
+			new HttpServer(dir, new AccountService()).Run(listener);
+			return "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+		}
 	}
 }

@@ -22,12 +22,9 @@ namespace Game.Tests
 
 		public ObbTests()
 		{
-			Directory.CreateDirectory(cdn);
+			versionUrl = GameHost.ServeCdn(cdn, listener) + "version.xml";
 			new System.Random(5).NextBytes(obb);
 			File.WriteAllBytes(Path.Combine(cdn, "main.obb"), obb);
-			listener.Start();
-			new HttpServer(cdn, new AccountService()).Run(listener);
-			versionUrl = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/version.xml";
 			WriteVersion("1.0.0.0");
 			foreach (string name in new[] { "OBBFileExisted", "OBBFileInstalled", "DownloadFileWriteError", "ClearGameStartProgressBar" })
 				scope.Listen(name, args => fired.Add(name));
@@ -52,18 +49,12 @@ namespace Game.Tests
 			get { return Path.Combine(AndroidDevice.ExternalStorage, "Android/obb", AndroidDevice.PackageName, "main." + AndroidDevice.VersionCode + "." + AndroidDevice.PackageName + ".obb"); }
 		}
 
-		/// <summary>Frames of 50 ms with a little real time each, for the HTTP requests on other threads.</summary>
-		static bool Until(Func<bool> done, float seconds = 10f)
-		{
-			return GameHost.RunUntil(() => { Thread.Sleep(10); return done(); }, seconds);
-		}
-
 		static string Hint { get { return GameObject.Find(Panel + "Hint").GetComponent<UILabel>().text; } }
 
 		void StartAndConfirm()
 		{
 			GameHost.Start(platform: RuntimePlatform.Android, cdn: versionUrl);
-			Assert.True(Until(() => GameObject.Find(Panel + "MsgBox") != null));
+			Assert.True(GameHost.RunUntilServed(() => GameObject.Find(Panel + "MsgBox") != null));
 			GameObject.Find(Panel + "MsgBox/MsgBoxBtn").SendMessage("OnClick");
 		}
 
@@ -71,14 +62,14 @@ namespace Game.Tests
 		public void FirstStartInstallsTheObbAndRestartsTheNextStartBootsOn()
 		{
 			StartAndConfirm();
-			Assert.True(Until(() => Engine.QuitRequested));
+			Assert.True(GameHost.RunUntilServed(() => Engine.QuitRequested));
 			Assert.Equal(new[] { "OBBFileInstalled" }, fired);
 			Assert.Equal(obb, File.ReadAllBytes(ObbPath));
 
 			fired.Clear();
 			Engine.Reset();
 			Player.Program.Start(GameHost.Assets, GameHost.Data, RuntimePlatform.Android, false, versionUrl);
-			Assert.True(Until(() => fired.Contains("ClearGameStartProgressBar")));
+			Assert.True(GameHost.RunUntilServed(() => fired.Contains("ClearGameStartProgressBar")));
 			Assert.Equal(new[] { "OBBFileExisted", "ClearGameStartProgressBar" }, fired);
 			Assert.Null(GameObject.Find("_ROOT/_UI_ROOT/_DOWNLOAD_OBB"));
 		}
@@ -99,7 +90,7 @@ namespace Game.Tests
 			StartAndConfirm();
 			// A directory where the file goes makes the write fail once the download succeeds.
 			Directory.CreateDirectory(ObbPath);
-			Assert.True(Until(() => fired.Contains("DownloadFileWriteError")));
+			Assert.True(GameHost.RunUntilServed(() => fired.Contains("DownloadFileWriteError")));
 			Assert.Equal(new long[] { obb.Length, 0, obb.Length }, sizes);
 			Assert.Equal(LanguageRes.WRITE_PATCH_FILE_FAIL, Hint);
 			Assert.Equal(new[] { "DownloadFileWriteError" }, fired);
@@ -111,7 +102,7 @@ namespace Game.Tests
 		{
 			WriteVersion("1.1.0.0");
 			GameHost.Start(platform: RuntimePlatform.Android, cdn: versionUrl);
-			Assert.True(Until(() => GameObject.Find(Panel + "OpenInstallURL") != null));
+			Assert.True(GameHost.RunUntilServed(() => GameObject.Find(Panel + "OpenInstallURL") != null));
 			Assert.Equal(LanguageRes.VERSION_NEED_INSTALL_NEW_BINARY, Hint);
 			Assert.Null(GameObject.Find(Panel + "MsgBox"));
 		}

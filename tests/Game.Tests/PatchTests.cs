@@ -26,10 +26,7 @@ namespace Game.Tests
 
 		public PatchTests()
 		{
-			Directory.CreateDirectory(cdn);
-			listener.Start();
-			new HttpServer(cdn, new AccountService()).Run(listener);
-			url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+			url = GameHost.ServeCdn(cdn, listener);
 			cdnUrl = url + "version.xml";
 			// The bundled config names the CDN's usual port: point it at this test's server once it is read.
 			scope.Listen("EnterVersionUpdateCheck", args => GlobeVar.setCdnUrl(cdnUrl));
@@ -53,12 +50,6 @@ namespace Game.Tests
 		{
 			Write("version.xml", "<Version current=\"" + current + "\" dispatchServer=\"main-dispatch\" win32=\"{0}patches.xml\">" + inner +
 				"<install win32=\"{0}install.html\"/></Version>");
-		}
-
-		/// <summary>Frames of 50 ms with a little real time each, for the HTTP requests on other threads.</summary>
-		static bool Until(Func<bool> done, float seconds = 10f)
-		{
-			return GameHost.RunUntil(() => { Thread.Sleep(10); return done(); }, seconds);
 		}
 
 		static string Text(string path) { return GameObject.Find(Panel + path).GetComponent<UILabel>().text; }
@@ -102,11 +93,11 @@ namespace Game.Tests
 			scope.Listen("LeaveVersionCheck", args => shown = Text("Main/FileProgressName") + " " + Text("Main/FileProgressPrecent"));
 
 			GameHost.Start(release: true);
-			Assert.True(Until(() => GameObject.Find(Panel + "UpdateQuaryDialog") != null));
+			Assert.True(GameHost.RunUntilServed(() => GameObject.Find(Panel + "UpdateQuaryDialog") != null));
 			GameHost.Run(1f);
 			Assert.Equal(-1, size);
 			Click("UpdateQuaryDialog/ConfirmUpdateBtn");
-			Assert.True(Until(() => fired.Contains("ClearGameStartProgressBar")));
+			Assert.True(GameHost.RunUntilServed(() => fired.Contains("ClearGameStartProgressBar")));
 
 			Assert.Equal(new[] { "EnterVersionCheck", "VersionUpdateFinished", "ClearGameStartProgressBar" }, fired);
 			Assert.Equal(zip.Length, size);
@@ -123,7 +114,7 @@ namespace Game.Tests
 		{
 			WriteVersion(current, inner);
 			GameHost.Start(release: true);
-			Assert.True(Until(() => fired.Contains("ClearGameStartProgressBar")));
+			Assert.True(GameHost.RunUntilServed(() => fired.Contains("ClearGameStartProgressBar")));
 			Assert.Equal(new[] { "EnterVersionCheck", "VersionUpdateFinished", "ClearGameStartProgressBar" }, fired);
 			Assert.Equal(dispatch, GlobeVar.dispatchServer);
 			Assert.Equal("1.0.0.0", LocalVersion);
@@ -138,11 +129,11 @@ namespace Game.Tests
 			closed.Stop();
 
 			GameHost.Start(release: true);
-			Assert.True(Until(() => fired.Contains("ServerVersionFileDownloadFail")));
+			Assert.True(GameHost.RunUntilServed(() => fired.Contains("ServerVersionFileDownloadFail")));
 			Assert.Equal(LanguageRes.CONNECT_TO_SERVER_FAIL, Text("Hint"));
 			GameHost.Run(4.5f);
 			Assert.Equal(new[] { "EnterVersionCheck", "ServerVersionFileDownloadFail" }, fired);
-			Assert.True(Until(() => fired.Count == 3, 1f));
+			Assert.True(GameHost.RunUntilServed(() => fired.Count == 3, 1f));
 			Assert.Equal("ServerVersionFileDownloadFail", fired[2]);
 		}
 
@@ -151,7 +142,7 @@ namespace Game.Tests
 		{
 			WriteVersion("1.1.0.0");
 			GameHost.Start(release: true);
-			Assert.True(Until(() => GameObject.Find(Panel + "OpenInstallURL") != null));
+			Assert.True(GameHost.RunUntilServed(() => GameObject.Find(Panel + "OpenInstallURL") != null));
 			Assert.Equal(LanguageRes.VERSION_NEED_INSTALL_NEW_BINARY, Text("Hint"));
 			Click("OpenInstallURL");
 			Assert.Contains("Application.OpenURL: " + url + "install.html", log);
@@ -184,10 +175,10 @@ namespace Game.Tests
 			GameHost.Start(release: true);
 			if (patches != "")
 			{
-				Assert.True(Until(() => GameObject.Find(Panel + "UpdateQuaryDialog") != null));
+				Assert.True(GameHost.RunUntilServed(() => GameObject.Find(Panel + "UpdateQuaryDialog") != null));
 				Click("UpdateQuaryDialog/ConfirmUpdateBtn");
 			}
-			Assert.True(Until(() => fired.Contains(outcome)));
+			Assert.True(GameHost.RunUntilServed(() => fired.Contains(outcome)));
 			GameHost.Run(1f);
 			Assert.Equal(new[] { "EnterVersionCheck", outcome }, fired);
 			Assert.Equal(HintOf(outcome), Text("Hint"));
@@ -222,7 +213,7 @@ namespace Game.Tests
 		{
 			WriteVersion("1.0.0.0");
 			GameHost.Start(release: true);
-			Assert.True(Until(() => fired.Contains("ClearGameStartProgressBar")));
+			Assert.True(GameHost.RunUntilServed(() => fired.Contains("ClearGameStartProgressBar")));
 			GameHost.Run(1f);
 			new GameObject("LogicPanel").transform.parent = GameObject.Find("_ROOT/_UI_ROOT").transform;
 			LuaManager lua = Singleton<LuaManager>.Ins;
@@ -230,7 +221,7 @@ namespace Game.Tests
 
 			fired.Clear();
 			lua.DoString("Eventer._Fire('SwitchToRelogin')");
-			Assert.True(Until(() => fired.Contains("ClearGameStartProgressBar")));
+			Assert.True(GameHost.RunUntilServed(() => fired.Contains("ClearGameStartProgressBar")));
 			Assert.Equal(new[] { "GameShutdown", "ClearGameStartProgressBar" }, fired);
 			Assert.Null(GameObject.Find("_ROOT/_UI_ROOT/LogicPanel"));
 			Assert.NotNull(GameObject.Find("_ROOT/_UI_ROOT/@GAME_LOADING_PANEL"));
@@ -238,7 +229,7 @@ namespace Game.Tests
 
 			fired.Clear();
 			lua.DoString("Eventer._Fire('SwitchToAutoPatchProcedure')");
-			Assert.True(Until(() => fired.Contains("ClearGameStartProgressBar")));
+			Assert.True(GameHost.RunUntilServed(() => fired.Contains("ClearGameStartProgressBar")));
 			Assert.Equal(new[] { "GameShutdown", "EnterVersionCheck", "VersionUpdateFinished", "ClearGameStartProgressBar" }, fired);
 		}
 	}

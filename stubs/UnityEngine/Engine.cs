@@ -17,7 +17,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
-		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
 		static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
 
 		class InvokeEntry { public MonoBehaviour owner; public string method; public float time, repeat; }
@@ -67,7 +67,7 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour b in behaviours.ToArray())
 			{
-				if (b.started && !b.destroyed && b.isActiveAndEnabled && FindMethod(b.GetType(), method) != null)
+				if (b.started && !b.destroyed && b.isActiveAndEnabled)
 					Call(b, method, null, false);
 			}
 		}
@@ -125,7 +125,7 @@ namespace UnityEngine
 
 		internal static MethodInfo FindMethod(Type type, string name)
 		{
-			string key = type.FullName + "::" + name;
+			(Type, string) key = (type, name);
 			MethodInfo m;
 			if (methodCache.TryGetValue(key, out m)) return m;
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && m == null; t = t.BaseType)

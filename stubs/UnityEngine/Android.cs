@@ -12,9 +12,9 @@ namespace UnityEngine
 		public const string PackageName = "com.game.client";
 		public const int VersionCode = 1;
 		public const string CallbackObject = "_ROOT/_MANAGER/_SDK_MANAGER";
-		/// <summary>What login and onShowPay answer; only a test's own call may change them.</summary>
-		public static string LoginAnswer = "LoginResultFail", PayAnswer = "PayFail";
-		public static string StorageState = "mounted";
+		/// <summary>What login and onShowPay answer: the device never signs in and never sells.</summary>
+		public const string LoginAnswer = "LoginResultFail", PayAnswer = "PayFail";
+		public const string StorageState = "mounted";
 		public static string ExternalStorage { get { return System.IO.Path.Combine(Application.persistentDataPath, "sdcard"); } }
 
 		internal static object Call(string className, string method, object[] args)

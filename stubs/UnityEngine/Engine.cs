@@ -20,7 +20,7 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
 		static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
 
-		class InvokeEntry { public MonoBehaviour owner; public string method; public float time, repeat; }
+		class InvokeEntry { public MonoBehaviour owner; public string method; public float time; }
 
 		/// <summary>Set by Application.Quit; the player stops running frames.</summary>
 		public static bool QuitRequested { get; internal set; }
@@ -350,9 +350,9 @@ namespace UnityEngine
 		}
 
 		// ---- Invoke ----
-		internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+		internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
 		{
-			invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay, repeat = repeat });
+			invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay });
 		}
 		internal static void CancelInvoke(MonoBehaviour owner, string method)
 		{
@@ -368,13 +368,13 @@ namespace UnityEngine
 			{
 				if (e.owner.destroyed) { invokes.Remove(e); continue; }
 				if (e.time > Time.time) continue;
-				if (e.repeat > 0f) e.time += e.repeat; else invokes.Remove(e);
+				invokes.Remove(e);
 				Call(e.owner, e.method, null, false);
 			}
 		}
 
 		// ---- Instantiate ----
-		internal static Object Clone(Object original, Transform parent)
+		internal static Object Clone(Object original)
 		{
 			GameObject go = original as GameObject;
 			Component comp = original as Component;
@@ -389,10 +389,12 @@ namespace UnityEngine
 			foreach (KeyValuePair<Object, Object> kv in map)
 				if (kv.Key is Component && !(kv.Key is Transform)) CopyFields((Component)kv.Key, (Component)kv.Value, map);
 			copy.name = src.name + "(Clone)";
+			copy.transform.localPosition = src.transform.position;
+			copy.transform.localRotation = src.transform.rotation;
 			ChangeActivation(copy, () =>
 			{
 				MarkScene(copy);
-				if (parent != null) { copy.transform.parent_Set(parent); } else roots.Add(copy);
+				roots.Add(copy);
 			});
 			return go != null ? (Object)copy : map[comp];
 		}

@@ -7,11 +7,6 @@ public class ShadeControl : MonoBehaviour
 {
 	public GameObject shade;
 
-	public bool IsShowing
-	{
-		get { return shade != null && shade.activeSelf; }
-	}
-
 	public void Show()
 	{
 		if (shade != null)

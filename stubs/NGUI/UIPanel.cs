@@ -28,11 +28,6 @@ public class UIPanel : MonoBehaviour
 		set { mClipping = value; }
 	}
 
-	public Vector4 baseClipRegion
-	{
-		get { return mClipRange; }
-		set { mClipRange = value; }
-	}
 
 	/// <summary>The clipped area's size, or for an unclipped panel the screen in UI units.</summary>
 	public Vector2 GetViewSize()

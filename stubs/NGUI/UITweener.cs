@@ -42,11 +42,6 @@ public abstract class UITweener : MonoBehaviour
 	bool mFinishing = false;
 
 	/// <summary>Progress from 0 (start) to 1 (end).</summary>
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
-	}
 
 	/// <summary>Factor change per second: 1/duration, negative when playing in reverse.</summary>
 	public float amountPerDelta

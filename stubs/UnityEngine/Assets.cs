@@ -17,7 +17,6 @@ namespace UnityEngine
 		public bool isDone { get { return true; } }
 		public float progress { get { return 1f; } }
 		public int priority;
-		public bool allowSceneActivation = true;
 	}
 	public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
 	public class AssetBundleRequest : AsyncOperation { public Object asset { get; internal set; } }
@@ -33,10 +32,8 @@ namespace UnityEngine
 	public class Texture : Object
 	{
 		public int width, height;
-		public FilterMode filterMode;
 		public TextureWrapMode wrapMode;
 	}
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
@@ -66,10 +63,6 @@ namespace UnityEngine
 			}
 			return false;
 		}
-		public void Apply() { }
-		public void SetPixel(int x, int y, Color c) { }
-		public Color GetPixel(int x, int y) { return Color.clear; }
-		public byte[] EncodeToPNG() { return new byte[0]; }
 	}
 
 	public class Font : Object
@@ -85,7 +78,6 @@ namespace UnityEngine
 	public class Shader : Object
 	{
 		public static Shader Find(string name) { return new Shader { name = name }; }
-		public int maximumLOD;
 	}
 
 	public class Material : Object
@@ -93,7 +85,6 @@ namespace UnityEngine
 		readonly Dictionary<string, object> props = new Dictionary<string, object>();
 		public Shader shader;
 		public int renderQueue = 2000;
-		public string[] shaderKeywords = new string[0];
 		public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
 		public Material(Material source)
 		{
@@ -102,7 +93,7 @@ namespace UnityEngine
 		}
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
+		public Vector2 mainTextureOffset;
 		public bool HasProperty(string name) { return props.ContainsKey(name) || name == "_Color" || name == "_MainTex"; }
 		public void SetColor(string name, Color value) { props[name] = value; }
 		public Color GetColor(string name) { object v; return props.TryGetValue(name, out v) && v is Color ? (Color)v : Color.white; }
@@ -111,10 +102,7 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { props[name] = value; }
 		public float GetFloat(string name) { object v; return props.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
 		public void SetVector(string name, Vector4 value) { props[name] = value; }
-		public Vector4 GetVector(string name) { object v; return props.TryGetValue(name, out v) && v is Vector4 ? (Vector4)v : Vector4.zero; }
 		public void EnableKeyword(string keyword) { props["#" + keyword] = true; }
-		public void DisableKeyword(string keyword) { props.Remove("#" + keyword); }
-		public bool IsKeywordEnabled(string keyword) { return props.ContainsKey("#" + keyword); }
 	}
 
 	public class Mesh : Object
@@ -124,8 +112,6 @@ namespace UnityEngine
 		public Vector2[] uv = new Vector2[0];
 		public Bounds bounds;
 		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; }
-		public void RecalculateBounds() { }
-		public void RecalculateNormals() { }
 	}
 
 	public static class Resources
@@ -159,7 +145,6 @@ namespace UnityEngine
 	{
 		ZipArchive zip;
 		readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
-		public Object mainAsset { get { return null; } }
 
 		public static AssetBundle CreateFromFile(string path)
 		{

@@ -19,9 +19,7 @@ namespace UnityEngine
 		public bool orthographic;
 		public int cullingMask = -1, eventMask = -1;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Color backgroundColor = Color.black;
-		public bool useOcclusionCulling = true;
 
 		public static Camera main
 		{
@@ -45,10 +43,8 @@ namespace UnityEngine
 				return l.ToArray();
 			}
 		}
-		public static int allCamerasCount { get { return allCameras.Length; } }
 		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
 		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 		public float aspect { get { return pixelRect.height == 0 ? 1f : pixelRect.width / pixelRect.height; } }
 
 		float HalfHeight(float depthFromCamera)
@@ -76,13 +72,11 @@ namespace UnityEngine
 			Vector3 near = ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane));
 			return new Ray(near, orthographic ? transform.forward : near - transform.position);
 		}
-		public Ray ViewportPointToRay(Vector3 v) { return ScreenPointToRay(ViewportToScreenPoint(v)); }
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 		internal virtual bool Intersect(Ray ray, out float distance, out Vector3 normal) { distance = 0f; normal = Vector3.zero; return false; }
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
@@ -146,10 +140,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class CapsuleCollider : Collider { public Vector3 center; public float radius = 0.5f, height = 2f; }
-	public class MeshCollider : Collider { public Mesh sharedMesh; }
 	public class Collider2D : Behaviour { }
-	public class Rigidbody : Component { public bool isKinematic, useGravity = true; public Vector3 velocity; }
 
 	public struct RaycastHit
 	{
@@ -157,14 +148,12 @@ namespace UnityEngine
 		public float distance;
 		public Collider collider;
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.GetComponent<Rigidbody>(); } }
 	}
 
 	public static class Physics
 	{
 		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers); }
 		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, DefaultRaycastLayers); }
@@ -220,30 +209,21 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ObstacleAvoidanceType { NoObstacleAvoidance = 0, LowQualityObstacleAvoidance = 1, MedQualityObstacleAvoidance = 2, GoodQualityObstacleAvoidance = 3, HighQualityObstacleAvoidance = 4 }
-
 	/// <summary>Walks in a straight line toward its destination at its speed each frame.</summary>
 	public class NavMeshAgent : Behaviour, ITicker
 	{
 		public float speed = 3.5f, acceleration = 8f, angularSpeed = 120f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
 		public int avoidancePriority = 50, walkableMask = -1, areaMask = -1;
 		public bool updateRotation = true, updatePosition = true, autoBraking = true, autoRepath = true;
-		public ObstacleAvoidanceType obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
 		Vector3 dest;
 		bool hasDest, stopped;
 		public Vector3 velocity { get; set; }
 		public Vector3 destination { get { return hasDest ? dest : transform.position; } set { SetDestination(value); } }
 		public bool SetDestination(Vector3 target) { dest = target; hasDest = true; return true; }
-		public bool hasPath { get { return hasDest; } }
-		public bool pathPending { get { return false; } }
-		public bool isOnNavMesh { get { return true; } }
 		public bool isStopped { get { return stopped; } set { stopped = value; } }
-		public float remainingDistance { get { return hasDest ? Vector3.Distance(transform.position, dest) : 0f; } }
 		public void Stop() { stopped = true; velocity = Vector3.zero; }
 		public void Stop(bool stopUpdates) { Stop(); }
 		public void Resume() { stopped = false; }
-		public void ResetPath() { hasDest = false; velocity = Vector3.zero; }
-		public bool Warp(Vector3 newPosition) { transform.position = newPosition; hasDest = false; return true; }
 		public void Move(Vector3 offset) { transform.position += offset; }
 		void ITicker.Tick(float dt)
 		{
@@ -262,10 +242,7 @@ namespace UnityEngine
 		Material[] mats = new Material[0];
 		public bool enabled = true, castShadows = true, receiveShadows = true, useLightProbes;
 		public int lightmapIndex = -1, sortingOrder;
-		public string sortingLayerName = "Default";
-		public Vector4 lightmapScaleOffset = new Vector4(1, 1, 0, 0);
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public Material sharedMaterial { get { return mats.Length > 0 ? mats[0] : null; } set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; } }
 		public Material material
 		{
@@ -276,7 +253,7 @@ namespace UnityEngine
 		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
 	}
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; public Transform[] bones = new Transform[0]; public bool updateWhenOffscreen; }
+	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
@@ -285,30 +262,21 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		Vector3[] positions = new Vector3[0];
-		public bool useWorldSpace = true;
 		public float startWidth = 1f, endWidth = 1f;
 		public Color startColor = Color.white, endColor = Color.white;
 		public int positionCount { get { return positions.Length; } set { Array.Resize(ref positions, value); } }
-		public void SetVertexCount(int count) { positionCount = count; }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 		public Vector3 GetPosition(int index) { return positions[index]; }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 	}
-	public class TrailRenderer : Renderer { public float time = 5f; }
 
-	public enum ParticleSystemSimulationSpace { Local = 0, World = 1 }
 	public class ParticleSystem : Component
 	{
 		bool playing;
 		public float playbackSpeed = 1f, startSize = 1f, startSpeed = 5f, startLifetime = 5f, duration = 5f, startDelay, emissionRate = 10f, time, startRotation, gravityModifier;
 		public bool loop = true, playOnAwake = true, enableEmission = true;
 		public Color startColor = Color.white;
-		public ParticleSystemSimulationSpace simulationSpace;
-		public int particleCount { get { return 0; } }
 		public bool isPlaying { get { return playing; } }
 		public bool isStopped { get { return !playing; } }
-		public bool isPaused { get { return false; } }
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { playing = true; if (withChildren) foreach (ParticleSystem p in Children()) p.playing = true; }
 		public void Stop() { Stop(true); }
@@ -316,7 +284,6 @@ namespace UnityEngine
 		public void Pause() { playing = false; }
 		public void Clear() { }
 		public void Clear(bool withChildren) { }
-		public void Simulate(float t) { time = t; }
 		public bool IsAlive() { return playing; }
 		public bool IsAlive(bool withChildren) { return playing; }
 		ParticleSystem[] Children() { return gameObject.GetComponentsInChildren<ParticleSystem>(true); }
@@ -346,8 +313,6 @@ namespace UnityEngine
 		public static float volume = 1f;
 		public static bool pause;
 	}
-	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1f, range = 10f; public int cullingMask = -1; }
-	public class Projector : Behaviour { public Material material; public int ignoreLayers; }
 
 	public struct AnimatorStateInfo
 	{
@@ -355,11 +320,7 @@ namespace UnityEngine
 		public float normalizedTime, length, speed;
 		public int nameHash, shortNameHash, fullPathHash, tagHash;
 		public bool loop;
-		public bool IsName(string n) { return name == n || (name != null && name.EndsWith("." + n)); }
-		public bool IsTag(string tag) { return false; }
 	}
-	public struct AnimatorClipInfo { public AnimationClip clip; public float weight; }
-	public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips = new AnimationClip[0]; }
 
 	/// <summary>Stores its parameters and the state last played.</summary>
 	public class Animator : Behaviour
@@ -369,8 +330,7 @@ namespace UnityEngine
 		string state = "";
 		float playedAt;
 		public float speed = 1f;
-		public bool applyRootMotion, logWarnings = true;
-		public RuntimeAnimatorController runtimeAnimatorController;
+		public bool applyRootMotion;
 		public int layerCount { get { return 1; } }
 		public static int StringToHash(string name) { unchecked { int h = 0; foreach (char c in name) h = h * 31 + c; return h; } }
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
@@ -380,7 +340,6 @@ namespace UnityEngine
 		public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName); }
 		public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) { Play(stateName); }
 		public void Stop() { state = ""; }
-		public string CurrentState { get { return state; } }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
 			return new AnimatorStateInfo { name = state, nameHash = StringToHash(state), shortNameHash = StringToHash(state), fullPathHash = StringToHash(state), normalizedTime = (Time.time - playedAt) * speed, length = 1f, speed = speed };
@@ -388,41 +347,22 @@ namespace UnityEngine
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return new AnimatorStateInfo { name = "" }; }
 		public bool IsInTransition(int layer) { return false; }
 		public void SetLayerWeight(int layer, float weight) { layerWeights[layer] = weight; }
-		public float GetLayerWeight(int layer) { float w; return layerWeights.TryGetValue(layer, out w) ? w : (layer == 0 ? 1f : 0f); }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
-		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
 		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
-		public void SetTrigger(string name) { parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters.Remove(name); }
 	}
 
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
-
-	public sealed class AnimationEvent
-	{
-		public float time;
-		public string functionName, stringParameter;
-		public float floatParameter;
-		public int intParameter;
-		public Object objectReferenceParameter;
-	}
 
 	public class AnimationClip : Object
 	{
-		public float length, frameRate = 30f;
+		public float length;
 		public WrapMode wrapMode;
 		public bool legacy = true;
 		/// <summary>Stand-in: the function its event calls at the clip's end (the prefab's Clip event).</summary>
 		public string eventFunction;
-		internal readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
-		public AnimationEvent[] events { get { return eventList.ToArray(); } set { eventList.Clear(); eventList.AddRange(value); } }
-		public void AddEvent(AnimationEvent evt) { eventList.Add(evt); }
 		public void SampleAnimation(GameObject go, float time) { }
 	}
 
@@ -434,10 +374,8 @@ namespace UnityEngine
 		public bool enabled;
 		public int layer;
 		public WrapMode wrapMode;
-		public AnimationBlendMode blendMode;
 		public float length { get { return clip == null ? 0f : clip.length; } }
 		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
-		public float normalizedSpeed { get { return length > 0f ? speed / length : 0f; } set { speed = value * length; } }
 		internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
 	}
 
@@ -446,19 +384,17 @@ namespace UnityEngine
 	{
 		readonly List<AnimationState> states = new List<AnimationState>();
 		public AnimationClip clip;
-		public bool playAutomatically = true, animatePhysics;
+		public bool animatePhysics;
 		public WrapMode wrapMode;
 		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
 		public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
 		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
-		public int GetClipCount() { return states.Count; }
 		public void AddClip(AnimationClip c, string newName)
 		{
 			states.RemoveAll(s => s.name == newName);
 			states.Add(new AnimationState { clip = c, name = newName, wrapMode = c.wrapMode });
 			if (clip == null) clip = c;
 		}
-		public void RemoveClip(string name) { states.RemoveAll(s => s.name == name); }
 		public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
 		public bool Play() { return clip != null && Play(clip.name); }
 		public bool Play(PlayMode mode) { return Play(); }
@@ -474,12 +410,8 @@ namespace UnityEngine
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation); }
-		public AnimationState PlayQueued(string animation) { Play(animation); return this[animation]; }
-		public void Blend(string animation) { }
-		public void Blend(string animation, float targetWeight) { }
 		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0f; } }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
-		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 		public void Rewind() { foreach (AnimationState s in states) s.time = 0f; }
 		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
 		public void Sample() { }
@@ -496,7 +428,6 @@ namespace UnityEngine
 				else if (mode == WrapMode.ClampForever) s.time = s.length;
 				else { s.enabled = false; s.time = 0f; }
 				if (s.clip.eventFunction != null) gameObject.SendMessage(s.clip.eventFunction, SendMessageOptions.DontRequireReceiver);
-				foreach (AnimationEvent e in s.clip.eventList) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}
@@ -508,14 +439,13 @@ namespace UnityEngine
 		public TextAnchor alignment;
 		public int fontSize;
 		public FontStyle fontStyle;
-		public bool wordWrap, richText = true;
+		public bool wordWrap;
 		public Font font;
 		public GUIStyleState normal = new GUIStyleState();
 		public GUIStyle() { }
 		public GUIStyle(GUIStyle other) { alignment = other.alignment; fontSize = other.fontSize; fontStyle = other.fontStyle; wordWrap = other.wordWrap; font = other.font; normal = new GUIStyleState { textColor = other.normal.textColor }; }
 	}
 	public class GUISkin : Object { public Font font; public GUIStyle label = new GUIStyle(), button = new GUIStyle(), box = new GUIStyle(); }
-	public class GUIContent { public string text; public GUIContent(string text) { this.text = text; } }
 
 	/// <summary>Draws nothing; a label writes its text to the log when the text at its place changes.</summary>
 	public static class GUI
@@ -533,9 +463,6 @@ namespace UnityEngine
 			shown[position] = text;
 			Debug.Log("GUI.Label: " + text);
 		}
-		public static void Label(Rect position, GUIContent content) { Label(position, content.text); }
-		public static bool Button(Rect position, string text) { return false; }
 		public static void Box(Rect position, string text) { }
-		public static void DrawTexture(Rect position, Texture image) { }
 	}
 }

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// 资源缓存管理
 /// </summary>
@@ -10,7 +8,6 @@ public static class ResCacheMgr
 	/// </summary>
 	public static void Clear()
 	{
-		Resources.UnloadUnusedAssets();
-		System.GC.Collect();
+		ResourceMgr.CleanMemory(3);
 	}
 }

@@ -103,7 +103,7 @@ namespace Game.Tests
 			WriteVersion("1.1.0.0");
 			GameHost.Start(platform: RuntimePlatform.Android, cdn: versionUrl);
 			Assert.True(GameHost.RunUntilServed(() => GameObject.Find(Panel + "OpenInstallURL") != null));
-			Assert.Equal(LanguageRes.VERSION_NEED_INSTALL_NEW_BINARY, Hint);
+			Assert.Equal("A new version is available (1.0.0.0 installed, 1.1.0.0 available): please install it.", Hint);
 			Assert.Null(GameObject.Find(Panel + "MsgBox"));
 		}
 	}

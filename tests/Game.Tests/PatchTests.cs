@@ -143,7 +143,7 @@ namespace Game.Tests
 			WriteVersion("1.1.0.0");
 			GameHost.Start(release: true);
 			Assert.True(GameHost.RunUntilServed(() => GameObject.Find(Panel + "OpenInstallURL") != null));
-			Assert.Equal(LanguageRes.VERSION_NEED_INSTALL_NEW_BINARY, Text("Hint"));
+			Assert.Equal("A new version is available (1.0.0.0 installed, 1.1.0.0 available): please install it.", Text("Hint"));
 			Click("OpenInstallURL");
 			Assert.Contains("Application.OpenURL: " + url + "install.html", log);
 			Assert.Equal(new[] { "EnterVersionCheck", "VersionNeedInstallNewBinary" }, fired);
@@ -154,7 +154,7 @@ namespace Game.Tests
 			switch (outcome)
 			{
 				case "ServerVersionFileInvalid": return LanguageRes.INVALID_SERVER_VERSION_FILE;
-				case "CdnPatchFileInvalid": return LanguageRes.CDN_PATCH_FILE_INVALID;
+				case "CdnPatchFileInvalid": return "The patch list on the server is invalid (local 1.0.0.0, server 1.0.1.0).";
 				default: return LanguageRes.WRITE_PATCH_FILE_FAIL;
 			}
 		}

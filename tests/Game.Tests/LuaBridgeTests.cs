@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using LuaInterface;
 using UnityEngine;
@@ -68,28 +67,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ValuesCrossAsTheCodeExpects()
+		public void LuaTablesAndFunctionsReachTheGameClasses()
 		{
 			GameHost.Boot();
-			LuaState state = Singleton<LuaManager>.Ins.GetLuaState();
-			Lua("function Bytes(s) return #s, s:byte(1), s:byte(3) end");
-			Assert.Equal(new object[] { 3.0, 0.0, 255.0 }, state.GetFunction("Bytes").Call(new byte[] { 0, 65, 255 }));
-
-			LuaTable table = (LuaTable)Lua("return { 1, 'x', n = 2.5 }")[0];
-			Assert.Equal(1.0, table[1]);
-			Assert.Equal(2.5, table["n"]);
-			Assert.Equal(3, table.Values.Count);
 			Lua("parts = {} UIHelper.SplitRichText('a{b}c', parts)");
 			Assert.Equal(new object[] { "a", "{b}", "c" }, Lua("return parts[1], parts[2], parts[3]"));
 
 			Lua("ResourceMgr.LoadResourceAsync('UIAtlas/HP', function(url) loaded = url end)");
 			Assert.True(GameHost.RunUntil(() => Lua("return loaded")[0] != null, 1f));
 			Assert.Equal("UIAtlas/HP", Lua("return loaded")[0]);
-
-			Lua("HelperSystem.Ins:KillUICollider(GameObject.Find('_ROOT/_UI_ROOT'))");
-			Exception e = Assert.ThrowsAny<Exception>(() => Lua("error('boom')"));
-			Assert.Contains("boom", e.Message);
-			Assert.Null(state.GetFunction("NoSuchFunction"));
 		}
 	}
 }

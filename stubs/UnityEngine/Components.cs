@@ -11,13 +11,11 @@ namespace UnityEngine
 	/// <summary>Built-in components the engine advances each frame after Update.</summary>
 	internal interface ITicker { void Tick(float dt); }
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
 		public bool orthographic;
-		public int cullingMask = -1, eventMask = -1;
+		public int cullingMask = -1;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public Color backgroundColor = Color.black;
 
@@ -212,9 +210,9 @@ namespace UnityEngine
 	/// <summary>Walks in a straight line toward its destination at its speed each frame.</summary>
 	public class NavMeshAgent : Behaviour, ITicker
 	{
-		public float speed = 3.5f, acceleration = 8f, angularSpeed = 120f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
+		public float speed = 3.5f, acceleration = 8f, angularSpeed = 120f, stoppingDistance, radius = 0.5f, height = 2f;
 		public int avoidancePriority = 50, walkableMask = -1, areaMask = -1;
-		public bool updateRotation = true, updatePosition = true, autoBraking = true, autoRepath = true;
+		public bool updateRotation = true, updatePosition = true;
 		Vector3 dest;
 		bool hasDest, stopped;
 		public Vector3 velocity { get; set; }
@@ -240,8 +238,8 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material[] mats = new Material[0];
-		public bool enabled = true, castShadows = true, receiveShadows = true, useLightProbes;
-		public int lightmapIndex = -1, sortingOrder;
+		public bool enabled = true;
+		public int lightmapIndex = -1;
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 		public Material sharedMaterial { get { return mats.Length > 0 ? mats[0] : null; } set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; } }
 		public Material material
@@ -261,19 +259,16 @@ namespace UnityEngine
 	}
 	public class LineRenderer : Renderer
 	{
-		Vector3[] positions = new Vector3[0];
-		public float startWidth = 1f, endWidth = 1f;
-		public Color startColor = Color.white, endColor = Color.white;
-		public int positionCount { get { return positions.Length; } set { Array.Resize(ref positions, value); } }
+		Vector3[] positions = new Vector3[2];
+		public Color startColor = Color.white;
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-		public Vector3 GetPosition(int index) { return positions[index]; }
 	}
 
 	public class ParticleSystem : Component
 	{
 		bool playing;
-		public float playbackSpeed = 1f, startSize = 1f, startSpeed = 5f, startLifetime = 5f, duration = 5f, startDelay, emissionRate = 10f, time, startRotation, gravityModifier;
-		public bool loop = true, playOnAwake = true, enableEmission = true;
+		public float playbackSpeed = 1f, startSize = 1f, startSpeed = 5f, duration = 5f, time;
+		public bool loop = true, playOnAwake = true;
 		public Color startColor = Color.white;
 		public bool isPlaying { get { return playing; } }
 		public bool isStopped { get { return !playing; } }
@@ -293,8 +288,8 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f, time, spatialBlend, panLevel = 1f, dopplerLevel = 1f;
-		public bool loop, mute, playOnAwake = true, ignoreListenerVolume, ignoreListenerPause, bypassEffects;
+		public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f, time;
+		public bool loop, playOnAwake = true;
 		public int priority = 128;
 		public AudioRolloffMode rolloffMode;
 		bool playing;
@@ -330,7 +325,6 @@ namespace UnityEngine
 		string state = "";
 		float playedAt;
 		public float speed = 1f;
-		public bool applyRootMotion;
 		public int layerCount { get { return 1; } }
 		public static int StringToHash(string name) { unchecked { int h = 0; foreach (char c in name) h = h * 31 + c; return h; } }
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
@@ -384,7 +378,6 @@ namespace UnityEngine
 	{
 		readonly List<AnimationState> states = new List<AnimationState>();
 		public AnimationClip clip;
-		public bool animatePhysics;
 		public WrapMode wrapMode;
 		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
 		public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
@@ -452,7 +445,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<Rect, string> shown = new Dictionary<Rect, string>();
 		public static GUISkin skin = new GUISkin();
-		public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+		public static Color color = Color.white, backgroundColor = Color.white;
 		public static int depth;
 		public static bool enabled = true;
 		public static void Label(Rect position, string text) { Label(position, text, skin.label); }

@@ -48,6 +48,7 @@ namespace UnityEngine
 			foreach (GameObject go in roots.ToArray()) DestroyNow(go);
 			roots.Clear(); behaviours.Clear(); tickers.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			QuitRequested = false;
+			Screen.SetResolution(1280, 720, true);
 			Resources.ClearCache();
 		}
 

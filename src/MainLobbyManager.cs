@@ -31,6 +31,8 @@ public class MainLobbyManager: MonoBehaviourX {
         {
             mgr = this;
         }
+        scope.Listen("DragEnable", OnDragEnable);
+        scope.Listen("MainLobbyMoveTo", OnMainLobbyMoveTo);
     }
 
     public void OnDragEnable(object[] args)

@@ -40,7 +40,7 @@ public class MyOpenURLOnClick : MonoBehaviour
         UILabel label = GetComponent<UILabel>();
         if (label != null)
         {
-            Regex urlRegex = new Regex(@"\[url=.+\].+\[\/url\]");
+            Regex urlRegex = new Regex(@"\[url=.+?\].+?\[\/url\]");
             var matchList = urlRegex.Matches(label.text);
             labelUrlList = new ArrayList();
             foreach (Match match in matchList)

@@ -14,10 +14,12 @@ namespace Player
 		{
 			GameObject root = new GameObject("_ROOT");
 			Object.DontDestroyOnLoad(root);
+			root.AddComponent<SystemInput>();
 
 			GameObject mainCamera = Child(root, "_MAIN_CAMERA", 0);
 			mainCamera.tag = "MainCamera";
 			mainCamera.AddComponent<Camera>();
+			mainCamera.AddComponent<TouchListener>();
 			mainCamera.AddComponent<AudioListener>();
 
 			GameObject uiRoot = Child(root, "_UI_ROOT", LayersDefine.Ngui);
@@ -31,9 +33,14 @@ namespace Player
 			cam.cullingMask = 1 << LayersDefine.Ngui;
 			cam.depth = 10;
 			uiCamera.AddComponent<UICamera>();
+			uiCamera.AddComponent<AudioSource>();
+			uiCamera.AddComponent<AudioListener>();
 			uiCamera.AddComponent<UIAudioCenter>();
 			Child(uiRoot, "_HANDLE_MASK_PANEL", LayersDefine.Ngui).SetActive(false);
 			Child(uiRoot, "_FIGHTER_UI_MANAGER", LayersDefine.Ngui);
+			GameObject stats = Child(uiRoot, "_RT_STATISTICS", LayersDefine.Ngui);
+			stats.AddComponent<UILabel>();
+			stats.AddComponent<RTStatistics>();
 			GameObject obbPanel = Resources.Load("UILayout/Internal/OBB/_DOWNLOAD_OBB") as GameObject;
 			if (obbPanel != null)
 			{
@@ -59,6 +66,7 @@ namespace Player
 			HelperSystem helper = GameObject.Find("_ROOT/_MANAGER/_HelperSystem").GetComponent<HelperSystem>();
 			helper.uiRoot = uiRoot;
 			helper.actorManager = GameObject.Find("_ROOT/_MANAGER/_ActorManager");
+			GameObject.Find("_ROOT/_MANAGER/_MusicCenter").AddComponent<AudioSource>();
 
 			GameObject game = Child(manager, "_GAME_MANAGER", 0);
 			game.SetActive(false);

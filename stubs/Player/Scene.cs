@@ -19,6 +19,12 @@ namespace Player
 			mainCamera.tag = "MainCamera";
 			mainCamera.AddComponent<Camera>();
 			mainCamera.AddComponent<AudioListener>();
+			// The tracker's Awake reads its inspector fields and puts the camera away until SceneManager.Enter.
+			mainCamera.SetActive(false);
+			CameraTracker tracker = mainCamera.AddComponent<CameraTracker>();
+			tracker.cameraDistance = 40f;
+			tracker.trackerBoxSize = 10f;
+			mainCamera.SetActive(true);
 
 			GameObject uiRoot = Child(root, "_UI_ROOT", LayersDefine.Ngui);
 			uiRoot.AddComponent<UIRoot>();
@@ -50,6 +56,7 @@ namespace Player
 			SceneManager scene = sceneManager.AddComponent<SceneManager>();
 			scene.sceneCamera = mainCamera;
 			scene.cameraGroup = root;
+			root.AddComponent<Animation>();
 			GameObject shade = Child(sceneManager, "_SHADE", 0);
 			scene.shadeControl = shade.AddComponent<ShadeControl>();
 			scene.shadeControl.shade = Child(shade, "_SHADE_MASK", 0);
@@ -59,6 +66,8 @@ namespace Player
 			HelperSystem helper = GameObject.Find("_ROOT/_MANAGER/_HelperSystem").GetComponent<HelperSystem>();
 			helper.uiRoot = uiRoot;
 			helper.actorManager = GameObject.Find("_ROOT/_MANAGER/_ActorManager");
+			ActorManager.Ins.logicRoot = Resources.Load("Internal/Battle/ActorLogic") as GameObject;
+			LootDropMgr.Ins.logicRoot = Resources.Load("Internal/Battle/LootLogic") as GameObject;
 
 			GameObject game = Child(manager, "_GAME_MANAGER", 0);
 			game.SetActive(false);

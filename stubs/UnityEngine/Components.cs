@@ -284,7 +284,7 @@ namespace UnityEngine
 	}
 	public class LineRenderer : Renderer
 	{
-		Vector3[] positions = new Vector3[0];
+		Vector3[] positions = { Vector3.zero, Vector3.forward };
 		public bool useWorldSpace = true;
 		public float startWidth = 1f, endWidth = 1f;
 		public Color startColor = Color.white, endColor = Color.white;

@@ -32,9 +32,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>Starts the game in editor mode and runs frames until the game logic (and Lua) has started.</summary>
-		public static LuaManager Boot()
+		public static LuaManager Boot(string assets = null)
 		{
-			Start();
+			Start(assets: assets);
 			bool started = false;
 			EventScope scope = Eventer.Create();
 			scope.Listen("ClearGameStartProgressBar", args => started = true);

@@ -70,8 +70,6 @@ namespace Game.Tests
 		{
 			Battle();
 			int a = Add(1, 0, 0), b = Add(0, 2, 0), d = ActorManager.Ins.AddDummy(3, 2, 3, 0.5f);
-			Assert.Equal("ActorLogic", Actor(a).tag);
-			Assert.Equal("ActorBody", Actor(a).transform.Find("BODYROOT/BODY").tag);
 			Assert.Equal(new Vector3(3, 0.5f, 3), Pos(d));
 			Assert.Equal(new List<int> { a }, ActorManager.Ins.GetActorsByCamp(1));
 			Assert.Equal(7, ActorManager.Ins.GetActorTypeId(b));

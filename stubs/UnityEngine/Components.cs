@@ -262,6 +262,7 @@ namespace UnityEngine
 		Vector3[] positions = new Vector3[2];
 		public Color startColor = Color.white;
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+		public Vector3 GetPosition(int index) { return positions[index]; }
 	}
 
 	public class ParticleSystem : Component
@@ -315,6 +316,7 @@ namespace UnityEngine
 		public float normalizedTime, length, speed;
 		public int nameHash, shortNameHash, fullPathHash, tagHash;
 		public bool loop;
+		public bool IsName(string n) { return name == n || (name != null && name.EndsWith("." + n)); }
 	}
 
 	/// <summary>Stores its parameters and the state last played.</summary>
@@ -405,6 +407,7 @@ namespace UnityEngine
 		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation); }
 		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0f; } }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
+		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 		public void Rewind() { foreach (AnimationState s in states) s.time = 0f; }
 		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
 		public void Sample() { }

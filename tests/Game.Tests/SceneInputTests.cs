@@ -36,6 +36,7 @@ namespace Game.Tests
 			cube.transform.position = new Vector3(0, 0, 5);
 			cube.AddComponent<BoxCollider>();
 			UiChild("BUTTON", new Vector3(360, 0, 0), new Vector3(100, 100, 1));
+			SceneManager.Ins.Enter();
 
 			Tap(640, 360);
 			Tap(1000, 360);
@@ -88,7 +89,8 @@ namespace Game.Tests
 		public void SetResolutionLetterboxesTheCamera()
 		{
 			GameHost.Start();
-			Camera cam = GameObject.Find("_ROOT/_MAIN_CAMERA").GetComponent<Camera>();
+			SceneManager.Ins.Enter();
+			Camera cam = Camera.main;
 			cam.gameObject.AddComponent<CameraAspectKeeper>();
 			Engine.Step(0.05f);
 			Assert.Equal(1f, cam.rect.height);

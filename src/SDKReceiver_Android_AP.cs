@@ -52,7 +52,6 @@ public class SDKReceiver_Android_AP : MonoBehaviourX
 	{
 		Debug.LogWarning( "[ANDROID_Evvorio_SDK] Login Success: " + loginJson );
 		EvvorioHelper.SaveConfig("passportid", loginJson);
-    	EvvorioHelper.SaveConfig("username", "Commander");
 		
 		var noAuth = EvvorioHelper.ReadConfig("Patch");
 		if ( noAuth == "1" )

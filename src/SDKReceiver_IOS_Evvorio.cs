@@ -25,7 +25,7 @@ public class SDKReceiver_IOS_Evvorio : MonoBehaviourX
 				base.gameObject.AddComponent<EvvorioSDK_ModifyPwd>();
 			}
 		});
-		scope.Listen("RensaVoBindSuccess", delegate
+		scope.Listen("EvvorioGameBindSuccess", delegate
 		{
 			LuaFunSet.FireEvent("RensaVoBindSuccess", null);
 		});
@@ -46,7 +46,6 @@ public class SDKReceiver_IOS_Evvorio : MonoBehaviourX
 	{
 		Debug.LogWarning("[IOS_Evvorio_SDK] Login Success: " + loginJson);
 		EvvorioHelper.SaveConfig("passportid", loginJson);
-		EvvorioHelper.SaveConfig("username", "Commander");
 		string text = EvvorioHelper.ReadConfig("Patch");
 		if (text == "1")
 		{

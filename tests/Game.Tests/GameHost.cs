@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
@@ -17,6 +18,11 @@ namespace Game.Tests
 		public static readonly string Data = Path.Combine(Root, "data");
 		public static readonly string Assets = FindAssets();
 
+		/// <summary>Every request takes this proxy, as a run's take http_proxy: ServeCdn points it at the servers' stand-in, so the hosts the code names reach it; local addresses go direct.</summary>
+		static readonly WebProxy Proxy = new WebProxy { BypassProxyOnLocal = true };
+
+		static GameHost() { HttpClient.DefaultProxy = Proxy; }
+
 		static string FindAssets()
 		{
 			for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
@@ -31,10 +37,10 @@ namespace Game.Tests
 			return Player.Program.Start(assets ?? Assets, Data, platform, release, cdn);
 		}
 
-		/// <summary>Starts the game in editor mode and runs frames until the game logic (and Lua) has started.</summary>
-		public static LuaManager Boot()
+		/// <summary>Starts the game (in editor mode by default) and runs frames until the game logic (and Lua) has started.</summary>
+		public static LuaManager Boot(RuntimePlatform platform = RuntimePlatform.WindowsEditor)
 		{
-			Start();
+			Start(platform: platform);
 			bool started = false;
 			EventScope scope = Eventer.Create();
 			scope.Listen("ClearGameStartProgressBar", args => started = true);
@@ -71,13 +77,14 @@ namespace Game.Tests
 			return RunUntil(() => { Thread.Sleep(10); return done(); }, seconds);
 		}
 
-		/// <summary>Serves dir from the servers' stand-in on the listener's free port; returns the base URL.</summary>
+		/// <summary>Serves dir from the servers' stand-in on the listener's free port, and points the proxy at it; returns the base URL.</summary>
 		public static string ServeCdn(string dir, TcpListener listener)
 		{
 			Directory.CreateDirectory(dir);
 			listener.Start();
 			new HttpServer(dir, new AccountService()).Run(listener);
-			return "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+			Proxy.Address = new Uri("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/");
+			return Proxy.Address.ToString();
 		}
 	}
 }

@@ -375,9 +375,7 @@ public class ObjectTweenManager : MonoBehaviourX
 			}
 		}
 		
-		// Scale requests that merge nothing start as a move task using the scale vectors as
-		// positions.
-		FlyTask sTask = new FlyTask();
+		ScaleTask sTask = new ScaleTask();
 		sTask.go = go;
 		sTask.from = from;
 		sTask.to = to;

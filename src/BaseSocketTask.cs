@@ -219,9 +219,10 @@ public class BaseSocketTask
     static void getHostEntryCallback(IAsyncResult ar)
     {
         BaseSocketTask socketTask = ar.AsyncState as BaseSocketTask;
-        // If the lookup failed, this throws and ipEndPoint stays null, so Update reports DNS_FAIL
-        // once timeOutConnect passes.
-        IPHostEntry hostEntry = Dns.EndGetHostEntry(ar);
+        // A failed lookup throws here; it is caught so that ipEndPoint stays null and Update reports
+        // DNS_FAIL once timeOutConnect passes.
+        IPHostEntry hostEntry;
+        try { hostEntry = Dns.EndGetHostEntry(ar); } catch (SocketException) { return; }
         if (socketTask != null)
         {
             socketTask.ipEndPoint = new IPEndPoint(hostEntry.AddressList[0], socketTask.port);

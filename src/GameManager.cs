@@ -140,6 +140,9 @@ public class GameManager : MonoBehaviourX
             }
             else
             {
+                // The config is read: bug reports go to its address from here on.
+                gameObject.AddComponent<BugReport>();
+
                 /// 释放文件
                 GameStartProgressBar.Show();
                 

@@ -33,7 +33,6 @@ namespace Game.Tests
 			foreach (string name in new[] { "GameShutdown", "EnterVersionCheck", "ServerVersionFileDownloadFail", "ServerVersionFileInvalid", "CdnPatchFileInvalid",
 				"DownloadFileWriteError", "VersionNeedInstallNewBinary", "VersionUpdateFinished", "ClearGameStartProgressBar" })
 				scope.Listen(name, args => fired.Add(name));
-			Application.RegisterLogCallback((text, trace, type) => log.Add(text));
 		}
 
 		public void Dispose()
@@ -144,6 +143,8 @@ namespace Game.Tests
 			GameHost.Start(release: true);
 			Assert.True(GameHost.RunUntilServed(() => GameObject.Find(Panel + "OpenInstallURL") != null));
 			Assert.Equal(LanguageRes.VERSION_NEED_INSTALL_NEW_BINARY, Text("Hint"));
+			// BugReport holds the log callback once the game has started.
+			Application.RegisterLogCallback((text, trace, type) => log.Add(text));
 			Click("OpenInstallURL");
 			Assert.Contains("Application.OpenURL: " + url + "install.html", log);
 			Assert.Equal(new[] { "EnterVersionCheck", "VersionNeedInstallNewBinary" }, fired);

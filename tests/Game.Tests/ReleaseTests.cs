@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -88,7 +91,8 @@ namespace Game.Tests
 		{
 			List<string> log = new List<string>();
 			GameHost.Start(release: true);
-			Application.RegisterLogCallback((text, trace, type) => log.Add(text));
+			// BugReport holds the log callback once the game has started: take it back at the failure.
+			scope.Listen("GameVersionInitFailed", args => Application.RegisterLogCallback((text, trace, type) => log.Add(text)));
 			// A folder where the package goes makes its write fail.
 			Directory.CreateDirectory(Path.Combine(DirDefine.DOCUMENT_BINARY_DIR, "Stream", "LuaScript.bytes"));
 			Assert.True(GameHost.RunUntil(() => fired.Contains("GameVersionInitFailed")));
@@ -97,6 +101,31 @@ namespace Game.Tests
 			Assert.Equal(new object[] { "GameVersionInitFailed" }, fired);
 			Assert.Contains("GUI.Label: " + LanguageRes.BAD_DATA, log);
 			Assert.False(File.Exists(ConfigFile("Version.bytes")));
+		}
+
+		[Fact]
+		public void AnErrorLoggedInOneRunIsPostedToTheConfigsAddressOnTheNextStart()
+		{
+			string server = GameHost.Root + "-bugreports";
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			string url = GameHost.ServeCdn(server, listener) + "bugreport";
+			// The bundled config names the servers' usual port: point it at this test's server once it is read.
+			scope.Listen("GameStartProgressValue", args => GlobeVar.bugReportUrl = url);
+			// A new process has no report file open yet.
+			typeof(BugReport).GetField("writer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			GameHost.Start(release: true);
+			string report = Path.Combine(DirDefine.DOCUMENT_DIR, "_sl_log.log"), stored = Path.Combine(server, HttpServer.BUG_REPORT_FILE);
+			Assert.True(GameHost.RunUntil(() => fired.Contains("ClearGameStartProgressBar")));
+			Debug.LogError("the battle failed to load");
+			GameHost.Run(0.1f);
+			Assert.Contains("the battle failed to load", File.ReadAllText(report));
+
+			Assert.True(StartAgain());
+			Assert.True(GameHost.RunUntilServed(() => File.Exists(stored)));
+			Assert.Matches("platform=4\nversion=Time=.*,Bin=1.0.0.0,Local=1.0.0.0\n.*\ncontent=.*the battle failed to load", File.ReadAllText(stored));
+			Assert.False(File.Exists(report));
+			listener.Stop();
+			Directory.Delete(server, true);
 		}
 
 		[Fact]

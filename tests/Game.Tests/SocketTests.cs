@@ -28,5 +28,17 @@ namespace Game.Tests
 			Assert.Null(Lua("return answer")[0]);
 			listener.Stop();
 		}
+
+		[Fact]
+		public void AHostNameThatDoesNotResolveReportsDnsFailAndTheGameRunsOn()
+		{
+			GameHost.Boot();
+			Lua("task = BaseSocketTask() task.RetryMax = 1 task:Init('no-such-host.invalid', 1, 'x', function(code) answer = code end) BaseSocketManager.Add(task)");
+			Assert.True(GameHost.RunUntil(() => { Thread.Sleep(5); return Lua("return answer")[0] != null; }));
+			Assert.Equal((double)BaseSocketTask.SL_LOCAL_NETWORK_DNS_FAIL, Lua("return answer")[0]);
+			double frames = (double)Lua("return UpdateCount")[0];
+			GameHost.Run(0.5f);
+			Assert.True((double)Lua("return UpdateCount")[0] > frames);
+		}
 	}
 }

@@ -33,7 +33,6 @@ namespace Game.Tests
 			foreach (string name in new[] { "GameShutdown", "EnterVersionCheck", "ServerVersionFileDownloadFail", "ServerVersionFileInvalid", "CdnPatchFileInvalid",
 				"DownloadFileWriteError", "VersionNeedInstallNewBinary", "VersionUpdateFinished", "ClearGameStartProgressBar" })
 				scope.Listen(name, args => fired.Add(name));
-			Application.RegisterLogCallback((text, trace, type) => log.Add(text));
 		}
 
 		public void Dispose()
@@ -144,6 +143,8 @@ namespace Game.Tests
 			GameHost.Start(release: true);
 			Assert.True(GameHost.RunUntilServed(() => GameObject.Find(Panel + "OpenInstallURL") != null));
 			Assert.Equal("A new version is available (1.0.0.0 installed, 1.1.0.0 available): please install it.", Text("Hint"));
+			// BugReport holds the log callback once the game has started.
+			Application.RegisterLogCallback((text, trace, type) => log.Add(text));
 			Click("OpenInstallURL");
 			Assert.Contains("Application.OpenURL: " + url + "install.html", log);
 			Assert.Equal(new[] { "EnterVersionCheck", "VersionNeedInstallNewBinary" }, fired);

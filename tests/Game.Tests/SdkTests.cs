@@ -32,6 +32,22 @@ namespace Game.Tests
 		static void Type(string path, string value) { GameObject.Find(path).GetComponent<UIInput>().value = value; }
 		static void Click(string path) { GameObject.Find(path).SendMessage("OnClick"); }
 
+		static void Register(string name, string password1, string password2)
+		{
+			Type(NewAccount + "Username", name);
+			Type(NewAccount + "Password1", password1);
+			Type(NewAccount + "Password2", password2);
+			Click(NewAccount + "ButtonRegister");
+		}
+
+		static void ModifyPassword(string old, string new1, string new2)
+		{
+			Type(ModifyPwd + "OldPassword", old);
+			Type(ModifyPwd + "NewPassword1", new1);
+			Type(ModifyPwd + "NewPassword2", new2);
+			Click(ModifyPwd + "ButtonTrue");
+		}
+
 		/// <summary>Boots with SDKReceiver as a new process has it (its statics outlive Engine.Reset); Lua notes the SDK's events.</summary>
 		static void Boot(RuntimePlatform platform)
 		{
@@ -150,10 +166,7 @@ namespace Game.Tests
 			ShowAccountEntry();
 			Click(Entry + "ButtonRegister");
 			GameHost.Run(0.1f);
-			Type(NewAccount + "Username", "carol");
-			Type(NewAccount + "Password1", "pw1");
-			Type(NewAccount + "Password2", "pw1");
-			Click(NewAccount + "ButtonRegister");
+			Register("carol", "pw1", "pw1");
 			Assert.Equal(new[] { "ShowAlertOSD register success", "SDKUserLogin 100001", "ShowConfigAlertOSD MOBYGAME_HIT_LOGIN_SUCCESS" }, Fired(3));
 			Assert.Null(GameObject.Find("_ROOT/_UI_ROOT/PanelAccountEntry(Clone)"));
 
@@ -183,20 +196,14 @@ namespace Game.Tests
 
 			Eventer.Fire("GuestBindAccount");
 			GameHost.Run(0.1f);
-			Type(NewAccount + "Username", "dave");
-			Type(NewAccount + "Password1", "pw2");
-			Type(NewAccount + "Password2", "pw2");
-			Click(NewAccount + "ButtonRegister");
+			Register("dave", "pw2", "pw2");
 			Assert.Equal(new[] { "RensaVoBindSuccess 100001" }, Fired(1));
 			Assert.False(SDKReceiver.IsGuestMode());
 			Assert.Equal("dave", SDKReceiver.GetSdkAccountName());
 
 			Eventer.Fire("ModifyPwdAccount");
 			GameHost.Run(0.1f);
-			Type(ModifyPwd + "OldPassword", "pw2");
-			Type(ModifyPwd + "NewPassword1", "pw3");
-			Type(ModifyPwd + "NewPassword2", "pw3");
-			Click(ModifyPwd + "ButtonTrue");
+			ModifyPassword("pw2", "pw3", "pw3");
 			Assert.Equal(new[] { "ShowAlertOSD password changed" }, Fired(1));
 
 			Eventer.Fire("SwitchAccount");
@@ -215,30 +222,21 @@ namespace Game.Tests
 			Click(Entry + "ButtonRegister");
 			GameHost.Run(0.1f);
 			Click(NewAccount + "ButtonRegister");
-			Type(NewAccount + "Username", "ab");
-			Type(NewAccount + "Password1", "pw1");
-			Type(NewAccount + "Password2", "pw9");
-			Click(NewAccount + "ButtonRegister");
+			Register("ab", "pw1", "pw9");
 			Type(NewAccount + "Password2", "pw1");
 			Click(NewAccount + "ButtonRegister");
 			Click(NewAccount + "ButtonCancel");
 			GameHost.Run(0.1f);
 			Eventer.Fire("GuestBindAccount");
 			GameHost.Run(0.1f);
-			Type(NewAccount + "Username", "dave");
-			Type(NewAccount + "Password1", "pw2");
-			Type(NewAccount + "Password2", "pw2");
-			Click(NewAccount + "ButtonRegister");
+			Register("dave", "pw2", "pw2");
 
 			Eventer.Fire("ModifyPwdAccount");
 			GameHost.Run(0.1f);
 			Click(ModifyPwd + "ButtonTrue");
 			EvvorioHelper.SaveConfig("passportid", "100001");
 			Click(ModifyPwd + "ButtonTrue");
-			Type(ModifyPwd + "OldPassword", "pw2");
-			Type(ModifyPwd + "NewPassword1", "pw3");
-			Type(ModifyPwd + "NewPassword2", "pw4");
-			Click(ModifyPwd + "ButtonTrue");
+			ModifyPassword("pw2", "pw3", "pw4");
 			Type(ModifyPwd + "NewPassword2", "pw3");
 			Type(ModifyPwd + "OldPassword", "p");
 			Click(ModifyPwd + "ButtonTrue");

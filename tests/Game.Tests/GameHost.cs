@@ -71,6 +71,16 @@ namespace Game.Tests
 
 		public static void Run(float seconds) { RunUntil(() => false, seconds); }
 
+		/// <summary>A mouse click at the screen point, pressed for one frame, as a player's tap.</summary>
+		public static void Tap(float x, float y)
+		{
+			Input.FeedMousePosition(x, y);
+			Input.FeedMouseButton(0, true);
+			Engine.Step(0.05f);
+			Input.FeedMouseButton(0, false);
+			Engine.Step(0.05f);
+		}
+
 		/// <summary>Frames of 50 ms with a little real time each, for the HTTP requests on other threads.</summary>
 		public static bool RunUntilServed(Func<bool> done, float seconds = 10f)
 		{

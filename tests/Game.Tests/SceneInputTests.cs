@@ -7,15 +7,6 @@ namespace Game.Tests
 	/// <summary>The scene's input, lobby, screen, link, audio and stats components as the player's scene joins them.</summary>
 	public class SceneInputTests
 	{
-		static void Tap(float x, float y)
-		{
-			Input.FeedMousePosition(x, y);
-			Input.FeedMouseButton(0, true);
-			Engine.Step(0.05f);
-			Input.FeedMouseButton(0, false);
-			Engine.Step(0.05f);
-		}
-
 		static GameObject UiChild(string name, Vector3 localPosition, Vector3 colliderSize)
 		{
 			GameObject go = new GameObject(name);
@@ -38,8 +29,8 @@ namespace Game.Tests
 			UiChild("BUTTON", new Vector3(360, 0, 0), new Vector3(100, 100, 1));
 			SceneManager.Ins.Enter();
 
-			Tap(640, 360);
-			Tap(1000, 360);
+			GameHost.Tap(640, 360);
+			GameHost.Tap(1000, 360);
 			Input.FeedKey(KeyCode.Escape, true);
 			Engine.Step(0.05f);
 			Input.FeedKey(KeyCode.Escape, false);
@@ -112,9 +103,9 @@ namespace Game.Tests
 			List<string> log = new List<string>();
 			Application.RegisterLogCallback((text, trace, type) => { if (text.StartsWith("Application.OpenURL")) log.Add(text); });
 
-			Tap(672, 360);
-			Tap(640, 360);
-			Tap(608, 360);
+			GameHost.Tap(672, 360);
+			GameHost.Tap(640, 360);
+			GameHost.Tap(608, 360);
 			Application.RegisterLogCallback(null);
 			Assert.Equal(new[] { "Application.OpenURL: http://b.example/two", "Application.OpenURL: http://a.example/one" }, log);
 		}

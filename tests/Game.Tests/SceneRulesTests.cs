@@ -56,15 +56,6 @@ namespace Game.Tests
 			ActorManager.Ins.EnterBattle();
 		}
 
-		static void Tap(Vector3 screen)
-		{
-			Input.FeedMousePosition(screen.x, screen.y);
-			Input.FeedMouseButton(0, true);
-			Engine.Step(0.05f);
-			Input.FeedMouseButton(0, false);
-			Engine.Step(0.05f);
-		}
-
 		[Fact]
 		public void ActorsComeFromTheSceneTemplateAndGoOnShutdown()
 		{
@@ -151,7 +142,7 @@ namespace Game.Tests
 			Eventer.Fire("HerosPrepareBattle");
 			GameHost.Run(0.1f);
 			Vector3 screen = Camera.main.WorldToScreenPoint(Pos(foe) + Vector3.up);
-			Tap(screen);
+			GameHost.Tap(screen.x, screen.y);
 			Assert.Equal(new object[] { (double)foe, 0.0, 0.0 }, Lua("return touched[1], touched[2], touched[5]"));
 			Assert.Equal(0.0, Lua("return ground[2]")[0]);
 			Assert.InRange((double)Lua("return ground[3]")[0], 6.0, 8.0);
@@ -162,7 +153,7 @@ namespace Game.Tests
 			blocker.transform.position = GameObject.Find("_ROOT/_UI_ROOT/_NGUI_CAMERA").GetComponent<Camera>().ScreenToWorldPoint(new Vector3(screen.x, screen.y, 0));
 			blocker.AddComponent<BoxCollider>();
 			Lua("touched = nil ground = nil");
-			Tap(screen);
+			GameHost.Tap(screen.x, screen.y);
 			Assert.Equal(new object[] { null, null }, Lua("return touched, ground"));
 		}
 

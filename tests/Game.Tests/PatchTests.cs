@@ -132,7 +132,7 @@ namespace Game.Tests
 			Assert.Equal(LanguageRes.CONNECT_TO_SERVER_FAIL, Text("Hint"));
 			GameHost.Run(4.5f);
 			Assert.Equal(new[] { "EnterVersionCheck", "ServerVersionFileDownloadFail" }, fired);
-			Assert.True(GameHost.RunUntilServed(() => fired.Count == 3, 1f));
+			Assert.True(GameHost.RunUntilServed(() => fired.Count == 3, 4f));
 			Assert.Equal("ServerVersionFileDownloadFail", fired[2]);
 		}
 

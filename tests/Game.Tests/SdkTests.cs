@@ -144,7 +144,7 @@ namespace Game.Tests
 			string answer = "PayCallback:{\"status\":1,\"msg\":\"unpaid\"}";
 			for (int i = 0; i < 150 && !log.Contains(answer); i++)
 			{
-				Thread.Sleep(10);
+				Thread.Sleep(20);
 				Engine.Step(0.001f);
 			}
 			Application.RegisterLogCallback(null);

@@ -71,6 +71,9 @@ namespace Game.Tests
 
 		public static void Run(float seconds) { RunUntil(() => false, seconds); }
 
+		/// <summary>Runs a Lua chunk in the game's state, as a line typed into the player.</summary>
+		public static object[] Lua(string code) { return Singleton<LuaManager>.Ins.DoString(code); }
+
 		/// <summary>A mouse click at the screen point, pressed for one frame, as a player's tap.</summary>
 		public static void Tap(float x, float y)
 		{

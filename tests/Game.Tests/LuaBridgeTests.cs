@@ -2,13 +2,12 @@ using System.Collections.Generic;
 using LuaInterface;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameHost;
 
 namespace Game.Tests
 {
 	public class LuaBridgeTests
 	{
-		static object[] Lua(string code) { return Singleton<LuaManager>.Ins.DoString(code); }
-
 		[Fact]
 		public void LuaCallsTheGameClassesAndListenersGetDoubles()
 		{

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using LuaInterface;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameHost;
 
 namespace Game.Tests
 {
@@ -37,7 +38,6 @@ namespace Game.Tests
 			return dir;
 		}
 
-		static object[] Lua(string code) { return Singleton<LuaManager>.Ins.DoString(code); }
 		static GameObject Actor(int id) { return ActorManager.Ins.GetActor(id); }
 		static Vector3 Pos(int id) { return Actor(id).transform.position; }
 		static void Near(Vector3 expected, Vector3 actual) { Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual); }

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameHost;
 
 namespace Game.Tests
 {
@@ -28,7 +29,6 @@ namespace Game.Tests
 			Directory.Delete(root, true);
 		}
 
-		static object[] Lua(string code) { return Singleton<LuaManager>.Ins.DoString(code); }
 		static void Type(string path, string value) { GameObject.Find(path).GetComponent<UIInput>().value = value; }
 		static void Click(string path) { GameObject.Find(path).SendMessage("OnClick"); }
 

@@ -2,13 +2,12 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Xunit;
+using static Game.Tests.GameHost;
 
 namespace Game.Tests
 {
 	public class SocketTests
 	{
-		static object[] Lua(string code) { return Singleton<LuaManager>.Ins.DoString(code); }
-
 		[Fact]
 		public void LuaSendsThroughTheSocketManagerAndGetsTheAnswer()
 		{

@@ -106,7 +106,10 @@ public class DevSDK_LoginUI : MonoBehaviour
 		{
 			UIEventListener.Get( bg ).onClick = delegate(GameObject go) {
 				// “等待时点击整个界面”等同于 “等待过程中点击按钮”，能够降低用户认知成本
-				doAutoLoginCallback();
+				if (groupAutoLogin.activeSelf)
+				{
+					doAutoLoginCallback();
+				}
 			};
 		}
 

@@ -21,12 +21,14 @@ public class EvvorioHelper
 	public static string GetEvvorioUrl(string url, string fmt, params object[] args)
 	{
 		StringBuilder stringBuilder = new StringBuilder();
+		object[] array = new object[args.Length];
 		for (int i = 0; i < args.Length; i++)
 		{
 			stringBuilder.Append(args[i].ToString());
+			array[i] = Uri.EscapeDataString(args[i].ToString());
 		}
 		string text = BaseHelper.StringToMd5("<SIGN_SALT_PREFIX>" + stringBuilder.ToString() + "<SIGN_SALT_SUFFIX>");
-		string text2 = string.Format(fmt, args);
+		string text2 = string.Format(fmt, array);
 		return $"{url}?{text2}&sign={text}";
 	}
 

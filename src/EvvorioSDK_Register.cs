@@ -103,8 +103,8 @@ public class EvvorioSDK_Register : MonoBehaviour
 			{
 				string text2 = obj["data"]["passportid"].ToString();
 				string text3 = obj["data"]["user_type"].ToString();
-				string evvorioPassword = EvvorioHelper.GetEvvorioPassword(ctlPassword.GetComponent<UIInput>().value);
-				string value = ctlUserName.GetComponent<UIInput>().value;
+				string evvorioPassword = lastBindPassword;
+				string value = lastBindUserName;
 				ClosePanel();
 				EvvorioHelper.SaveUserName(value);
 				EvvorioHelper.SaveConfig(value, evvorioPassword);
@@ -186,6 +186,8 @@ public class EvvorioSDK_Register : MonoBehaviour
 		string deviceUniqueIdentifier = SystemInfo.deviceUniqueIdentifier;
 		object[] args = new object[] { 4u, value, evvorioPassword, deviceUniqueIdentifier, macAddress, IOS_Evvorio_SDK_Define.platform };
 		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("http://passport.example/user/reg", "gameid={0}&username={1}&pwd={2}&uuid={3}&mac={4}&platform={5}", args);
+		lastBindUserName = value;
+		lastBindPassword = evvorioPassword;
 		DownloadManager download = DownloadManager.Ins;
 		download.PostUrl(evvorioUrl, OnRegisterAccountCallback);
 		return;

@@ -310,7 +310,7 @@ public class HttpServer
     }
 
     /// <summary>
-    /// The game writes its query values unescaped, so only %XX sequences are decoded ('+' stays).
+    /// The game escapes its query values as %XX sequences, so only those are decoded ('+' stays).
     /// </summary>
     static Dictionary<string, string> ParseQuery(string query)
     {

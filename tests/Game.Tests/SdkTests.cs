@@ -125,7 +125,9 @@ namespace Game.Tests
 			ShowDevLogin();
 			Assert.Null(GameObject.Find(DevLogin + "AutoLoginGroup"));
 			Assert.Equal("alice", GameObject.Find(DevLogin + "LoginGroup/InputUserName").GetComponent<UIInput>().value);
+			Click(DevLogin + "Background");
 			GameHost.Run(3f);
+			Assert.NotNull(GameObject.Find(DevLogin + "LoginGroup"));
 			Assert.Equal(new[] { "SDKUserLogin alice", "SDKUserLogout OFFLINE" }, Fired());
 		}
 
@@ -166,17 +168,18 @@ namespace Game.Tests
 			ShowAccountEntry();
 			Click(Entry + "ButtonRegister");
 			GameHost.Run(0.1f);
-			Register("carol", "pw1", "pw1");
+			Register("carol", "pw1&a", "pw1&a");
+			Click(NewAccount + "ButtonCancel");
 			Assert.Equal(new[] { "ShowAlertOSD register success", "SDKUserLogin 100001", "ShowConfigAlertOSD MOBYGAME_HIT_LOGIN_SUCCESS" }, Fired(3));
 			Assert.Null(GameObject.Find("_ROOT/_UI_ROOT/PanelAccountEntry(Clone)"));
 
 			Eventer.Fire("SwitchAccount");
 			ShowAccountEntry();
 			Assert.Equal("carol", GameObject.Find(Entry + "UsernameBox").GetComponent<UIInput>().value);
-			Type(Entry + "PasswordBox", "wrong");
+			Type(Entry + "PasswordBox", "pw1&b");
 			Click(Entry + "ButtonLogin");
 			Assert.Equal(new[] { "SDKUserLogout OFFLINE", "ShowAlertOSD wrong password" }, Fired(2));
-			Type(Entry + "PasswordBox", "pw1");
+			Type(Entry + "PasswordBox", "pw1&a");
 			Click(Entry + "ButtonLogin");
 			Assert.Equal(new[] { "SDKUserLogin 100001", "ShowConfigAlertOSD MOBYGAME_HIT_LOGIN_SUCCESS" }, Fired(2));
 

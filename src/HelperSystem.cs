@@ -79,7 +79,7 @@ public class HelperSystem : MonoBehaviour
 			// Only colliders on go itself are spared, not its children; use CollectCollider to
 			// spare a subtree. Only active colliders are taken here, while the actor and lobby
 			// variants take inactive ones too.
-			if (col.gameObject != go && col.gameObject.activeInHierarchy && ! nokillList.Contains(col)) {
+			if (col.gameObject != go && col.gameObject.activeInHierarchy && ! nokillList.Contains(col) && !CheckColliderInDiedList(col)) {
 					ColliderRecord record = new ColliderRecord ();
 					record.collider = col;
 					record.colCenter = col.center;
@@ -96,7 +96,7 @@ public class HelperSystem : MonoBehaviour
 		colsList.AddRange(cols);
 		foreach (BoxCollider col in colsList)
 		{
-			if (col.gameObject != go && !nokillList.Contains(col))
+			if (col.gameObject != go && !nokillList.Contains(col) && !CheckColliderInDiedList(col))
 			{
 				ColliderRecord record = new ColliderRecord();
 				record.collider = col;
@@ -120,7 +120,7 @@ public class HelperSystem : MonoBehaviour
 		}
 		foreach (BoxCollider col in colsList)
 		{
-			if (col.gameObject != go && !nokillList.Contains(col))
+			if (col.gameObject != go && !nokillList.Contains(col) && !CheckColliderInDiedList(col))
 			{
 				ColliderRecord record = new ColliderRecord();
 				record.collider = col;

@@ -70,15 +70,13 @@ public class MainLobbyLayer: MonoBehaviourX {
     {
         while (Input.GetMouseButton(0))
         {
-            // Vector3.zero means "no previous position". While it stays zero this loop does not
-            // yield, so the pointer must not rest at screen origin.
+            // Vector3.zero means "no previous position".
             if (preInputPos == Vector3.zero) {
                 preInputPos = Input.mousePosition;
             } else {
                 _inputMove(Input.mousePosition);
-                yield return new WaitForSeconds(0.01f);
             }
-            
+            yield return new WaitForSeconds(0.01f);
         }
     }
 

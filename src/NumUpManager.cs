@@ -102,8 +102,16 @@ public class NumUpManager :  MonoBehaviour
 				lab.fontSize = fontSize;
 			}
 
-			// Finishing is driven by the position tween, so the popup stays until that tween ends.
-			EventDelegate.Add(tween.onFinished, OnFinishedDestroyTheTween);
+			// Finishing is driven by the position tween, so the popup stays until that tween ends;
+			// without one it goes at once.
+			if(tween != null)
+			{
+				EventDelegate.Add(tween.onFinished, OnFinishedDestroyTheTween);
+			}
+			else
+			{
+				running = false;
+			}
 		}
 
 		public override void Leave ()

@@ -174,7 +174,7 @@ public class UITabSelectButton : UIWidgetContainer
 	}
 
 	/// <summary>
-	/// Returns a object with the specified group id.
+	/// Returns the selected button with the specified group id.
 	/// </summary>
 	/// <param name="group"> The group ID.</param>
 
@@ -183,7 +183,7 @@ public class UITabSelectButton : UIWidgetContainer
 		for (int i = 0; i < list.size; ++i)
 		{
 			UITabSelectButton rb = list[i];
-			if (rb != null && rb.group == group && rb.isEnabled) return rb;
+			if (rb != null && rb.group == group && rb.isSelected) return rb;
 		}
 		return null;
 	}
@@ -249,8 +249,8 @@ public class UITabSelectButton : UIWidgetContainer
 
 	public void SetState(State state, bool immediate)
 	{
-		// Without a UISprite target, nothing changes, including the label colour. mState is never
-		// written here.
+		// Without a UISprite target, nothing changes, including the label colour.
+		mState = state;
 		if (mSprite != null)
 		{
 			switch (state)

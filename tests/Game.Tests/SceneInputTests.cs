@@ -74,6 +74,11 @@ namespace Game.Tests
 			Eventer._Fire("MainLobbyMoveTo", "SHOP", 0.0);
 			Assert.Equal(-6f, back.transform.position.x, 3);
 			Assert.Equal(-12f, front.transform.position.x, 3);
+
+			// Held at the screen's origin, the drag still lets the frame end.
+			Input.FeedMousePosition(0, 0);
+			Input.FeedMouseButton(0, true);
+			Assert.True(System.Threading.Tasks.Task.Run(() => Engine.Step(0.05f)).Wait(5000));
 		}
 
 		[Fact]

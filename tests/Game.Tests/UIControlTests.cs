@@ -64,5 +64,38 @@ namespace Game.Tests
 			Assert.Equal(42.0, lua.DoString("return scaled")[0]);
 			Assert.Equal(0, ObjectTweenManager.Ins.transform.childCount);
 		}
+
+		[Fact]
+		public void TheGuideRestoresAColliderBlockedTwice()
+		{
+			GameHost.Start();
+			GameHost.Run(0.1f);
+			BoxCollider col = NGUITools.AddChild(GameObject.Find("_ROOT/_UI_ROOT")).AddComponent<BoxCollider>();
+			col.center = new Vector3(1, 2, 0);
+			HelperSystem.Ins.KillUICollider(null);
+			HelperSystem.Ins.KillUICollider(null);
+			HelperSystem.Ins.ReviveAllDiedCollider();
+			Assert.Equal(new Vector3(1, 2, 0), col.center);
+		}
+
+		[Fact]
+		public void TheSelectedTabIsTheGroupsActiveOneAndKeepsItsPressedSprite()
+		{
+			GameHost.Start();
+			UITabSelectButton[] tabs = new UITabSelectButton[2];
+			for (int i = 0; i < 2; i++)
+			{
+				GameObject go = NGUITools.AddChild(GameObject.Find("_ROOT/_UI_ROOT"));
+				go.AddComponent<BoxCollider>();
+				go.AddComponent<UISprite>().spriteName = "tab";
+				tabs[i] = go.AddComponent<UITabSelectButton>();
+				tabs[i].group = 7;
+				tabs[i].pressedSprite = "tab_on";
+			}
+			UIHelper.SetTabButtonSelect(tabs[1].gameObject, true);
+			Assert.Same(tabs[1], UITabSelectButton.GetActiveTabSelectButton(7));
+			tabs[1].normalSprite = "tab_off";
+			Assert.Equal("tab_on", tabs[1].GetComponent<UISprite>().spriteName);
+		}
 	}
 }

@@ -69,7 +69,7 @@ public class EvvorioSDK_LoginUI : MonoBehaviourX
 	{
 		string uuid = SystemInfo.deviceUniqueIdentifier;
 		object[] args = new object[] { 4u, username, password, user_type, uuid };
-		string url = EvvorioHelper.GetEvvorioUrl("http://passport.example/user/login", "gameid={0}&username={1}&pwd={2}&user_type={3}&uuid={4}", args);
+		string url = EvvorioHelper.GetEvvorioUrl("https://passport.example/user/login", "gameid={0}&username={1}&pwd={2}&user_type={3}&uuid={4}", args);
 		lastUsername = username;
 		lastPassword = password;
 		SDKSender.SendSDKCommand("EventPoint", "SDKLOGIN_REQUEST");
@@ -82,7 +82,7 @@ public class EvvorioSDK_LoginUI : MonoBehaviourX
 		string uuid = SystemInfo.deviceUniqueIdentifier;
 		string text = "1";
 		object[] args = new object[] { 4u, username, password, user_type, uuid, text };
-		string url = EvvorioHelper.GetEvvorioUrl("http://passport.example/user/login", "gameid={0}&username={1}&pwd={2}&user_type={3}&uuid={4}&guest={5}", args);
+		string url = EvvorioHelper.GetEvvorioUrl("https://passport.example/user/login", "gameid={0}&username={1}&pwd={2}&user_type={3}&uuid={4}&guest={5}", args);
 		lastUsername = username;
 		lastPassword = password;
 		SDKSender.SendSDKCommand("EventPoint", "SDKLOGIN_REQUEST");
@@ -143,7 +143,7 @@ public class EvvorioSDK_LoginUI : MonoBehaviourX
 		string deviceUniqueIdentifier = SystemInfo.deviceUniqueIdentifier;
 		string macAddress = EvvorioHelper.GetMacAddress();
 		object[] args = new object[] { 4u, IOS_Evvorio_SDK_Define.platform, deviceUniqueIdentifier, macAddress };
-		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("http://passport.example/user/guest_login", "gameid={0}&platform={1}&uuid={2}&mac={3}", args);
+		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("https://passport.example/user/guest_login", "gameid={0}&platform={1}&uuid={2}&mac={3}", args);
 		DownloadManager download = DownloadManager.Ins;
 		download.PostUrl(evvorioUrl, OnGuestCallback);
 		return;

@@ -106,7 +106,7 @@ public class EvvorioSDK_ModifyPwd : MonoBehaviour
 		{
 			return;
 		}
-		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("http://account.portal.example/user/modify_pwd", "gameid={0}&passportid={1}&newpwd={2}&pwd={3}&platform={4}", 4u, text, evvorioPassword, evvorioPassword3, IOS_Evvorio_SDK_Define.platform);
+		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("https://account.portal.example/user/modify_pwd", "gameid={0}&passportid={1}&newpwd={2}&pwd={3}&platform={4}", 4u, text, evvorioPassword, evvorioPassword3, IOS_Evvorio_SDK_Define.platform);
 		lastBindPassword = evvorioPassword;
 		DownloadManager.Ins.PostUrl(evvorioUrl, OnModifyPwdCallback);
 	}

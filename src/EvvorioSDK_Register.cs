@@ -166,7 +166,7 @@ public class EvvorioSDK_Register : MonoBehaviour
 			return;
 		}
 		object[] args = new object[] { 4u, text, value, evvorioPassword };
-		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("http://passport.example/user/bind", "gameid={0}&passportid={1}&username={2}&pwd={3}", args);
+		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("https://passport.example/user/bind", "gameid={0}&passportid={1}&username={2}&pwd={3}", args);
 		lastBindUserName = value;
 		lastBindPassword = evvorioPassword;
 		DownloadManager.Ins.PostUrl(evvorioUrl, OnBindAccountCallback);
@@ -185,7 +185,7 @@ public class EvvorioSDK_Register : MonoBehaviour
 		string macAddress = EvvorioHelper.GetMacAddress();
 		string deviceUniqueIdentifier = SystemInfo.deviceUniqueIdentifier;
 		object[] args = new object[] { 4u, value, evvorioPassword, deviceUniqueIdentifier, macAddress, IOS_Evvorio_SDK_Define.platform };
-		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("http://passport.example/user/reg", "gameid={0}&username={1}&pwd={2}&uuid={3}&mac={4}&platform={5}", args);
+		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("https://passport.example/user/reg", "gameid={0}&username={1}&pwd={2}&uuid={3}&mac={4}&platform={5}", args);
 		lastBindUserName = value;
 		lastBindPassword = evvorioPassword;
 		DownloadManager download = DownloadManager.Ins;

@@ -2,13 +2,19 @@
 // service, the bug-report upload and the recharge callback. A small HTTP/1.1 server over
 // TcpListener, since runs reach it as a proxy (http_proxy) and it must take absolute-form
 // request lines such as "GET http://passport.example/user/login?... HTTP/1.1"; the host is
-// ignored and the path picks the service.
+// ignored and the path picks the service. An https host is reached by CONNECT: the tunnel speaks
+// TLS with a certificate for that host from the stand-in's own CA (SaveCa writes it for the game
+// to trust through SSL_CERT_FILE).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -18,6 +24,9 @@ public class HttpServer
     public const string BUG_REPORT_FILE = "bugreports.log";
     const string RECHARGE_PATH = "/proxy_v2_recharge";
     const string ACCOUNT_PATH = "/user/";
+
+    static readonly X509Certificate2 ca = CreateCa();
+    static readonly Dictionary<string, X509Certificate2> hostCertificates = new Dictionary<string, X509Certificate2>();
 
     readonly string root;
     readonly AccountService accounts;
@@ -60,6 +69,42 @@ public class HttpServer
         catch (SocketException)
         {
         }
+        catch (AuthenticationException)
+        {
+        }
+    }
+
+    /// <summary>Writes the CA's certificate (PEM) that signs the https hosts' certificates.</summary>
+    public static void SaveCa(string file)
+    {
+        File.WriteAllText(file, ca.ExportCertificatePem());
+    }
+
+    static X509Certificate2 CreateCa()
+    {
+        CertificateRequest request = new CertificateRequest("CN=Game servers stand-in CA", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+        request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.KeyCertSign, true));
+        return request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(10));
+    }
+
+    static X509Certificate2 CertificateFor(string host)
+    {
+        lock (hostCertificates)
+        {
+            X509Certificate2 certificate;
+            if (!hostCertificates.TryGetValue(host, out certificate))
+            {
+                RSA key = RSA.Create(2048);
+                CertificateRequest request = new CertificateRequest("CN=" + host, key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                SubjectAlternativeNameBuilder names = new SubjectAlternativeNameBuilder();
+                names.AddDnsName(host);
+                request.CertificateExtensions.Add(names.Build());
+                certificate = request.Create(ca, DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1), Guid.NewGuid().ToByteArray()).CopyWithPrivateKey(key);
+                hostCertificates[host] = certificate;
+            }
+            return certificate;
+        }
     }
 
     /// <summary>
@@ -90,6 +135,21 @@ public class HttpServer
             }
         }
         bool keepAlive = parts[2] == "HTTP/1.1" && !HeaderHas(headers, "Connection", "close") && !HeaderHas(headers, "Proxy-Connection", "close");
+
+        if (method == "CONNECT")
+        {
+            byte[] established = Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
+            stream.Write(established, 0, established.Length);
+            stream.Flush();
+            using (SslStream tls = new SslStream(stream))
+            {
+                tls.AuthenticateAsServer(CertificateFor(parts[1].Split(':')[0]));
+                while (ServeOne(tls))
+                {
+                }
+            }
+            return false;
+        }
 
         if (HeaderHas(headers, "Expect", "100-continue"))
         {

@@ -1,9 +1,12 @@
-// Stand-in for the Unity engine's WWW and WWWForm over .NET's HttpClient (which honours http_proxy);
-// file:// URLs read local files.
+// Stand-in for the Unity engine's WWW and WWWForm over .NET's HttpClient (which honours http_proxy
+// and https_proxy); file:// URLs read local files. Like a device with an installed CA, it also
+// trusts an https certificate whose chain ends at a CA in the file SSL_CERT_FILE names.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -35,7 +38,7 @@ namespace UnityEngine
 
 	public class WWW : IDisposable
 	{
-		static readonly HttpClient client = new HttpClient();
+		static readonly HttpClient client = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = Trusted });
 		readonly Task task;
 		volatile bool done;
 		byte[] body = new byte[0];
@@ -80,6 +83,16 @@ namespace UnityEngine
 				foreach (KeyValuePair<string, IEnumerable<string>> h in res.Content.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
 				if (!res.IsSuccessStatusCode) err = (int)res.StatusCode + " " + res.ReasonPhrase;
 			}
+		}
+
+		static bool Trusted(HttpRequestMessage request, X509Certificate2 certificate, X509Chain chain, SslPolicyErrors errors)
+		{
+			string file = Environment.GetEnvironmentVariable("SSL_CERT_FILE");
+			if (errors != SslPolicyErrors.RemoteCertificateChainErrors || string.IsNullOrEmpty(file) || !File.Exists(file)) return errors == SslPolicyErrors.None;
+			chain.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
+			chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+			chain.ChainPolicy.CustomTrustStore.ImportFromPemFile(file);
+			return chain.Build(certificate);
 		}
 
 		public bool isDone { get { return done; } }

@@ -21,7 +21,13 @@ namespace Game.Tests
 		/// <summary>Every request takes this proxy, as a run's take http_proxy: ServeCdn points it at the servers' stand-in, so the hosts the code names reach it; local addresses go direct.</summary>
 		static readonly WebProxy Proxy = new WebProxy { BypassProxyOnLocal = true };
 
-		static GameHost() { HttpClient.DefaultProxy = Proxy; }
+		/// <summary>The https hosts' certificates come from the servers' stand-in CA, trusted as SSL_CERT_FILE.</summary>
+		static GameHost()
+		{
+			HttpClient.DefaultProxy = Proxy;
+			HttpServer.SaveCa(Root + "-ca.pem");
+			Environment.SetEnvironmentVariable("SSL_CERT_FILE", Root + "-ca.pem");
+		}
 
 		static string FindAssets()
 		{

@@ -79,6 +79,7 @@ namespace Game.Tests
 			Input.FeedMousePosition(0, 0);
 			Input.FeedMouseButton(0, true);
 			Assert.True(System.Threading.Tasks.Task.Run(() => Engine.Step(0.05f)).Wait(5000));
+			Input.FeedMouseButton(0, false);
 		}
 
 		[Fact]

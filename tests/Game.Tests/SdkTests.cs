@@ -60,7 +60,7 @@ namespace Game.Tests
 		/// <summary>The events Lua heard ("name argument", the login token when there is none), once count have come.</summary>
 		static List<string> Fired(int count = 0)
 		{
-			Assert.True(GameHost.RunUntilServed(() => (double)Lua("return #Fired")[0] >= count));
+			Assert.True(GameHost.RunUntilServed(() => (double)Lua("return #Fired")[0] >= count, 40f));
 			string fired = (string)Lua("local f = table.concat(Fired, '|') Fired = {} return f")[0];
 			return fired.Length == 0 ? new List<string>() : new List<string>(fired.Split('|'));
 		}

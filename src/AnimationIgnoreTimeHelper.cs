@@ -41,6 +41,7 @@ public class AnimationIgnoreTimeHelper : MonoBehaviourX
 		}
 		else
 		{
+			lastAnim = animation.clip;
 			ResetState ();
 		}       
     }
@@ -55,6 +56,7 @@ public class AnimationIgnoreTimeHelper : MonoBehaviourX
                 }
 		else
 		{
+			lastAnim = animation.clip;
 			ResetState();
 		}
 	}
@@ -108,9 +110,12 @@ public class AnimationIgnoreTimeHelper : MonoBehaviourX
     /// </summary>
    private void ResetState()
     {
-		// No clip: flag and timers stay as they were.
+		// No clip: nothing is driven until a clip is set; the timers stay as they were.
 		if (myAnim == null) 
+		{
+			flag = false;
 			return;
+		}
                 _currState = animation[myAnim.name];
 	              animation.Play(myAnim.name);
         //动画时间,复位

@@ -295,6 +295,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APausedAnimationPlaysItsOwnClip()
+		{
+			GameHost.Start();
+			List<string> errors = new List<string>();
+			Application.RegisterLogCallback((text, trace, type) => { if (type == LogType.Exception) errors.Add(text); });
+			GameObject go = new GameObject("paused");
+			Animation anim = go.AddComponent<Animation>();
+			anim.AddClip(new AnimationClip { name = "Idle", length = 1 }, "Idle");
+			anim.AddClip(new AnimationClip { name = "Win", length = 1 }, "Win");
+			go.SetActive(false);
+			go.AddComponent<AnimationIgnoreTimeHelper>().myAnim = anim.GetClip("Win");
+			go.SetActive(true);
+			new GameObject("bare").AddComponent<Animation>().gameObject.AddComponent<AnimationIgnoreTimeHelper>();
+			Time.timeScale = 0;
+			GameHost.Run(0.2f);
+			Time.timeScale = 1;
+			Application.RegisterLogCallback(null);
+			Assert.True(anim.IsPlaying("Win"));
+			Assert.Empty(errors);
+		}
+
+		[Fact]
 		public void FightersFlyInWithTheirNamesAndShowTheirValue()
 		{
 			GameHost.Boot(CheckAssets);

@@ -63,6 +63,7 @@ public class BattleSceneManager : Singleton<BattleSceneManager>
 		{
 			currentFilename = string.Empty;
 			Debug.LogError(string.Format("Load Scene File Fail3: {0}", filename));
+			return false;
 		}
 
 		return true;

@@ -295,7 +295,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void APausedAnimationPlaysItsOwnClip()
+		public void APausedAnimationPlaysItsOwnClipAndABrokenSceneFileFailsToLoad()
 		{
 			GameHost.Start();
 			List<string> errors = new List<string>();
@@ -314,6 +314,9 @@ namespace Game.Tests
 			Application.RegisterLogCallback(null);
 			Assert.True(anim.IsPlaying("Win"));
 			Assert.Empty(errors);
+
+			File.WriteAllText(Path.Combine(DirDefine.DOCUMENT_DIR, "broken.unity3d"), "not a bundle");
+			Assert.False(BattleSceneManager.LoadScene("broken.unity3d"));
 		}
 
 		[Fact]

@@ -76,12 +76,18 @@ public class CameraTracker : MonoBehaviourX
 		if (Camera.main != null)
 		{
 			gameObject.SetActive(true);
+			Transform cameraTransform = Camera.main.transform;
+            // Captured before any yaw is applied and before the tracking step below turns the
+            // camera; every later rotation is built from this base, so the drag angle does not
+            // build up frame after frame.
+            originalCameraRotation = cameraTransform.rotation;
+            stableRotationDelta = 0f;
+            currentRotationDelta = 0f;
 			// Runs one tracking step at once so the camera is placed in this frame instead of
 			// waiting for the next Update.
 			Update();
 
             Camera.main.enabled = true; 
-			Transform cameraTransform = Camera.main.transform;
 			currentPosition = Vector3.zero;
 
             // Drop any dragger left from an earlier scene; a new one is added below only when the
@@ -101,12 +107,6 @@ public class CameraTracker : MonoBehaviourX
                 calcPosition = ray.GetPoint(calcCameraDistance);
             }
 
-            // Captured before any yaw is applied; every later rotation is built from this base, so
-            // the drag angle does not build up frame after frame.
-            originalCameraRotation = cameraTransform.rotation;
-            
-            stableRotationDelta = 0f;
-            currentRotationDelta = 0f;
             if (StageLoader.Ins.IsCameraRotation())
             {
                 rotationDrager = gameObject.AddComponent<CameraRotationDrager>();

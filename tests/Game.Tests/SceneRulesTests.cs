@@ -458,6 +458,10 @@ namespace Game.Tests
 			Assert.Equal(lightmaps, Actor(a).GetComponentInChildren<Renderer>().lightmapIndex);
 			SceneManager.Ins.Leave();
 			Assert.Null(Camera.main);
+
+			SceneManager.Ins.sceneCamera.transform.rotation = Quaternion.Euler(30, 0, 0);
+			SceneManager.Ins.Enter();
+			Near(new Vector3(30, 0, 0), Camera.main.transform.eulerAngles);
 		}
 	}
 }

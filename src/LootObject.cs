@@ -153,9 +153,9 @@ public class LootObject : MonoBehaviour
             var gravity = -100f;
             transform.position += Time.deltaTime * speed;
             speed.y += gravity * Time.deltaTime;
-            // Snaps to the target height when it crosses it, so that large frame steps do not
-            // leave it below the ground.
-            if (transform.position.y <= targetPosition.y)
+            // Snaps to the target height when it crosses it on the way down, so that large frame
+            // steps do not leave it below the ground.
+            if (speed.y < 0f && transform.position.y <= targetPosition.y)
             {
                 Vector3 pos = transform.position;
                 pos.y = targetPosition.y;

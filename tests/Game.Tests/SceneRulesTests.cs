@@ -292,6 +292,12 @@ namespace Game.Tests
 			GameHost.Run(2.1f);
 			Assert.Equal(0, LootDropMgr.Ins.transform.childCount);
 			Assert.Equal(0, GameObjectPointerMgr.Ins.transform.childCount);
+
+			Actor(foe).transform.position = new Vector3(0, -2, 5);
+			SpellAction.LootDrop("UIAtlas/HP", "low", false, "bg", 0.2f, hero, foe, "", "Check/Fx", "Check/Fx");
+			LootObject low = LootDropMgr.Ins.GetComponentInChildren<LootObject>();
+			GameHost.Run(0.8f);
+			Assert.InRange(Vector3.Distance(low.GetTargetPosition(), low.transform.position), 0f, 1f);
 		}
 
 		[Fact]

@@ -32,7 +32,7 @@ public class EnvFloorHelper : MonoBehaviour
 		// Removes earlier tiles back to front before rebuilding.
 		int count = root.transform.childCount;
 		for (int i = count - 1; i >= 0; --i)
-			Object.Destroy(root.transform.GetChild(i).gameObject);
+			Object.DestroyImmediate(root.transform.GetChild(i).gameObject);
 
 		Vector3 pos = gameObject.transform.position;
 		// Grid spans -xm to xp by -zm to zp including the origin; e.g. all zero gives one tile, xm
@@ -48,7 +48,7 @@ public class EnvFloorHelper : MonoBehaviour
 				// cannot rebuild the floor themselves.
 				GameObject go = Object.Instantiate(gameObject, p, gameObject.transform.rotation) as GameObject;
 				EnvFloorHelper helper = go.GetComponent<EnvFloorHelper>();
-				Object.Destroy(helper);
+				Object.DestroyImmediate(helper);
 
 				go.transform.parent = root.transform;	
 			}

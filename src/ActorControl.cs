@@ -750,9 +750,6 @@ public class ActorControl : MonoBehaviour {
 
         Vector3 newVelocity = (destination - now);
         newVelocity.y = 0;
-        // Leftover velocity from an unfinished move is folded into the new one so no distance is
-        // lost when a new target arrives mid-move.
-        newVelocity = newVelocity + velocity * leftFrames;
 
         leftFrames = FRAMES;
         velocity = newVelocity / FRAMES;

@@ -340,11 +340,14 @@ public class ActorControl : MonoBehaviour {
     }
 
     /// <summary>
-    /// agent must be set; the sync runs before the enable toggle so velocity is read while the
-    /// agent is still in its old state.
+    /// agent must be set; the sync runs with the agent on, so a disabling reads its velocity
+    /// before it goes off and an enabling writes the saved velocity once it is on.
     /// </summary>
     public void SetWalkEnable(bool enable) {
         walkEnable = enable;
+        if (enable) {
+            agent.enabled = true;
+        }
         _syncNavAgentStatus();
         agent.enabled = enable;
     }

@@ -80,7 +80,9 @@ public class FxManager : MonoBehaviourX
 		}
 
 		// Under load (fps below MiniFpsSize and more than MaxFxSize live effects), only prefabs
-		// still tagged Untagged are dropped; tagged prefabs always play.
+		// still tagged Untagged are dropped; tagged prefabs always play. Effects destroyed
+		// elsewhere leave the list first.
+		fxObjects.RemoveAll (fx => fx == null);
 		if (GameManager.fps < (ulong)MiniFpsSize && 
 		    fxObjects.Count > MaxFxSize && prefab.tag == "Untagged") {
 			return null;
@@ -145,8 +147,6 @@ public class FxManager : MonoBehaviourX
 
 		fxRes.SetActive (true);
 
-		// The list is never pruned of effects destroyed elsewhere, so Count can include dead
-		// entries toward MaxFxSize.
 		fxObjects.Add (fxRes);
 
 

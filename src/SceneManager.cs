@@ -226,6 +226,8 @@ public class SceneManager : MonoBehaviourX
         Material m;
         if (shadedMaterialsMap.TryGetValue(sharedMaterial, out m))
         {
+            // A copy kept from an earlier freeze takes this freeze's moment.
+            m.SetVector("_FrozenTime", new Vector4(Time.time / 20, Time.time, Time.time * 2, Time.time * 3));
             return m;
         }
         m = new Material(sharedMaterial);

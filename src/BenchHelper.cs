@@ -41,6 +41,7 @@ public static class BenchHelper
 		GameObject parent = GameObject.Find("_ROOT/_MANAGER/_SCENE_MANAGER/_BENCH_OBJECT");
 		if (parent == null)
 		{
+			Object.Destroy(_obj);
 			return false;
 		}
 	

@@ -73,6 +73,7 @@ public class BloodUp : MonoBehaviour
 	private Vector3 originalPosition;
 	private Camera uicamera;
 	float screenScale = 1f;
+	int critDepth = 0;
 	private static Dictionary<int, BloodUpStyle> Anim_Type = new Dictionary<int, BloodUpStyle>();
 	
 	static BloodUp()
@@ -201,10 +202,14 @@ public class BloodUp : MonoBehaviour
         // the animation starts.
         Update();
 
+        // A reused number first drops the raise of its last critical hit.
+        label.depth -= critDepth;
+        critDepth = 0;
         if (style.anim == Anim_Hurt_Crital)
         {
             // Critical hits are drawn above ordinary numbers spawned around the same time.
             label.depth += 10;
+            critDepth = 10;
         }
         animation.Play(style.anim);
 

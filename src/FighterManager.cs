@@ -176,7 +176,7 @@ public class FighterManager : MonoBehaviourX {
 		FighterControl control = fighter.GetComponent<FighterControl>();
 		if (control != null) {
 			control.id = counter;
-			if (info.fighter_animation != string.Empty) {
+			if (!string.IsNullOrEmpty(info.fighter_animation)) {
 				control.PlayState(info.fighter_animation);
 			}
 		} else {
@@ -263,7 +263,7 @@ public class FighterManager : MonoBehaviourX {
 		uiNumbers.Add(id, ui_value);
 		
 		Animation animation = ui_value.GetComponent<Animation>();
-		if (animation != null && info.value_animation != string.Empty) {
+		if (animation != null && !string.IsNullOrEmpty(info.value_animation)) {
 			animation.Play(info.value_animation);
 		} else {
 			Debug.LogError("FIGHTER_MANAGER id:" + id + " Animation is null!!!");

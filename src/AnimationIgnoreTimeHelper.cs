@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Drives the Animation by hand on real time while Time.timeScale is 0; at any positive time scale
-/// Update returns at once.
+/// Update only notes the time and returns.
 /// </summary>
 public class AnimationIgnoreTimeHelper : MonoBehaviourX
 {
@@ -64,7 +64,10 @@ public class AnimationIgnoreTimeHelper : MonoBehaviourX
     void Update()
     {
 		if (Time.timeScale > 0)
+		{
+			_timeAtLastFrame = Time.realtimeSinceStartup;
 		    return;
+		}
         
 		
       // Clip swaps are only noticed while paused.
@@ -79,8 +82,8 @@ public class AnimationIgnoreTimeHelper : MonoBehaviourX
 		if (!flag)
 			return;
 		_timeAtCurrentFrame = Time.realtimeSinceStartup;
-		// Real time, unaffected by timeScale; _timeAtLastFrame is only refreshed while paused, so
-		// the first paused frame's delta also spans any running stretch before it.
+		// Real time, unaffected by timeScale; _timeAtLastFrame is also refreshed while running, so
+		// the first paused frame's delta spans one frame only.
 		deltaTime = _timeAtCurrentFrame - _timeAtLastFrame;
 		_timeAtLastFrame = _timeAtCurrentFrame;
         _progressTime += deltaTime;

@@ -340,11 +340,14 @@ public class ActorControl : MonoBehaviour {
     }
 
     /// <summary>
-    /// agent must be set; the sync runs before the enable toggle so velocity is read while the
-    /// agent is still in its old state.
+    /// agent must be set; the sync runs with the agent on, so a disabling reads its velocity
+    /// before it goes off and an enabling writes the saved velocity once it is on.
     /// </summary>
     public void SetWalkEnable(bool enable) {
         walkEnable = enable;
+        if (enable) {
+            agent.enabled = true;
+        }
         _syncNavAgentStatus();
         agent.enabled = enable;
     }
@@ -750,9 +753,6 @@ public class ActorControl : MonoBehaviour {
 
         Vector3 newVelocity = (destination - now);
         newVelocity.y = 0;
-        // Leftover velocity from an unfinished move is folded into the new one so no distance is
-        // lost when a new target arrives mid-move.
-        newVelocity = newVelocity + velocity * leftFrames;
 
         leftFrames = FRAMES;
         velocity = newVelocity / FRAMES;

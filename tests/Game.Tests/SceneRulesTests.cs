@@ -292,6 +292,37 @@ namespace Game.Tests
 			GameHost.Run(2.1f);
 			Assert.Equal(0, LootDropMgr.Ins.transform.childCount);
 			Assert.Equal(0, GameObjectPointerMgr.Ins.transform.childCount);
+
+			Actor(foe).transform.position = new Vector3(0, -2, 5);
+			SpellAction.LootDrop("UIAtlas/HP", "low", false, "bg", 0.2f, hero, foe, "", "Check/Fx", "Check/Fx");
+			LootObject low = LootDropMgr.Ins.GetComponentInChildren<LootObject>();
+			GameHost.Run(0.8f);
+			Assert.InRange(Vector3.Distance(low.GetTargetPosition(), low.transform.position), 0f, 1f);
+		}
+
+		[Fact]
+		public void APausedAnimationPlaysItsOwnClipAndABrokenSceneFileFailsToLoad()
+		{
+			GameHost.Start();
+			List<string> errors = new List<string>();
+			Application.RegisterLogCallback((text, trace, type) => { if (type == LogType.Exception) errors.Add(text); });
+			GameObject go = new GameObject("paused");
+			Animation anim = go.AddComponent<Animation>();
+			anim.AddClip(new AnimationClip { name = "Idle", length = 1 }, "Idle");
+			anim.AddClip(new AnimationClip { name = "Win", length = 1 }, "Win");
+			go.SetActive(false);
+			go.AddComponent<AnimationIgnoreTimeHelper>().myAnim = anim.GetClip("Win");
+			go.SetActive(true);
+			new GameObject("bare").AddComponent<Animation>().gameObject.AddComponent<AnimationIgnoreTimeHelper>();
+			Time.timeScale = 0;
+			GameHost.Run(0.2f);
+			Time.timeScale = 1;
+			Application.RegisterLogCallback(null);
+			Assert.True(anim.IsPlaying("Win"));
+			Assert.Empty(errors);
+
+			File.WriteAllText(Path.Combine(DirDefine.DOCUMENT_DIR, "broken.unity3d"), "not a bundle");
+			Assert.False(BattleSceneManager.LoadScene("broken.unity3d"));
 		}
 
 		[Fact]
@@ -433,6 +464,10 @@ namespace Game.Tests
 			Assert.Equal(lightmaps, Actor(a).GetComponentInChildren<Renderer>().lightmapIndex);
 			SceneManager.Ins.Leave();
 			Assert.Null(Camera.main);
+
+			SceneManager.Ins.sceneCamera.transform.rotation = Quaternion.Euler(30, 0, 0);
+			SceneManager.Ins.Enter();
+			Near(new Vector3(30, 0, 0), Camera.main.transform.eulerAngles);
 		}
 	}
 }

@@ -302,7 +302,7 @@ public class BaseSocketTask
     {
         try
         {
-            socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            socket = new Socket(ipEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             socket.NoDelay = true;
             socket.Blocking = false;
             // Linger on with a zero timeout makes Close drop the connection at once instead of

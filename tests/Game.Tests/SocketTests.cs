@@ -8,16 +8,18 @@ namespace Game.Tests
 {
 	public class SocketTests
 	{
-		[Fact]
-		public void LuaSendsThroughTheSocketManagerAndGetsTheAnswer()
+		[Theory]
+		[InlineData("127.0.0.1")]
+		[InlineData("::1")]
+		public void LuaSendsThroughTheSocketManagerAndGetsTheAnswer(string host)
 		{
 			GameHost.Boot();
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			TcpListener listener = new TcpListener(IPAddress.Parse(host), 0);
 			listener.Start();
 			GameServer.Run(listener);
 			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 
-			Lua("task = BaseSocketTask() task:Init('127.0.0.1', " + port + ", 'ping\\0\\255', function(code, body, rest) answer = { code, body, #body } end) BaseSocketManager.Add(task)");
+			Lua("task = BaseSocketTask() task:Init('" + host + "', " + port + ", 'ping\\0\\255', function(code, body, rest) answer = { code, body, #body } end) BaseSocketManager.Add(task)");
 			Assert.True(GameHost.RunUntil(() => { Thread.Sleep(5); return Lua("return answer")[0] != null; }));
 			Assert.Equal(new object[] { (double)BaseSocketTask.SL_LOCAL_NETWORK_OK, "ping\0\u00ff", 6.0 }, Lua("return answer[1], answer[2], answer[3]"));
 

@@ -415,8 +415,7 @@ public class BaseSocketTask
                     }
 
                     int nextPosition = Mathf.Min(sendPosition + SOCKET_TASK_SEND_CHUNK, sendData.Length);
-                    socket.Send(sendData, sendPosition, nextPosition - sendPosition, SocketFlags.None);
-                    sendPosition = nextPosition;
+                    sendPosition += socket.Send(sendData, sendPosition, nextPosition - sendPosition, SocketFlags.None);
                     if (sendPosition >= sendData.Length)
                     {
                         // Whole frame sent, so switch to receiving and start the receive timeout.

@@ -34,7 +34,7 @@ public static class QaRedirect
             }
             GlobeVar.dispatchServer = dispatchServer;
             // 尝试处理dispatch port
-            string sPort = XmlReadHandle.GetAttribute(root, "dispatchPort");
+            string sPort = XmlReadHandle.GetAttribute(child, "dispatchPort");
             if (!string.IsNullOrEmpty(sPort))
             {
                 int port = 0;

@@ -47,7 +47,7 @@ namespace Game.Tests
 
 		void WriteVersion(string current, string inner = "")
 		{
-			Write("version.xml", "<Version current=\"" + current + "\" dispatchServer=\"main-dispatch\" win32=\"{0}patches.xml\">" + inner +
+			Write("version.xml", "<Version current=\"" + current + "\" dispatchServer=\"main-dispatch\" dispatchPort=\"9000\" win32=\"{0}patches.xml\">" + inner +
 				"<install win32=\"{0}install.html\"/></Version>");
 		}
 
@@ -107,15 +107,16 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData("1.0.0.0", "", "main-dispatch")]
-		[InlineData("0.9.0.0", "<qa><s bin=\"0.9.5.0\" dispatchServer=\"qa-old\"/><s bin=\"1.0.0.0\" dispatchServer=\"qa-dispatch\"/></qa>", "qa-dispatch")]
-		public void TheSameVersionOrAQaBinaryGoesStraightToTheGame(string current, string inner, string dispatch)
+		[InlineData("1.0.0.0", "", "main-dispatch", 9000)]
+		[InlineData("0.9.0.0", "<qa><s bin=\"0.9.5.0\" dispatchServer=\"qa-old\"/><s bin=\"1.0.0.0\" dispatchServer=\"qa-dispatch\" dispatchPort=\"9100\"/></qa>", "qa-dispatch", 9100)]
+		public void TheSameVersionOrAQaBinaryGoesStraightToTheGame(string current, string inner, string dispatch, int port)
 		{
 			WriteVersion(current, inner);
 			GameHost.Start(release: true);
 			Assert.True(GameHost.RunUntilServed(() => fired.Contains("ClearGameStartProgressBar")));
 			Assert.Equal(new[] { "EnterVersionCheck", "VersionUpdateFinished", "ClearGameStartProgressBar" }, fired);
 			Assert.Equal(dispatch, GlobeVar.dispatchServer);
+			Assert.Equal(port, GlobeVar.dispatchPort);
 			Assert.Equal("1.0.0.0", LocalVersion);
 		}
 

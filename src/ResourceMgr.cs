@@ -192,12 +192,12 @@ public class ResourceMgr : Singleton<ResourceMgr>
             Debug.LogError(string.Format("ResourceMgr load assetbundle:{0} fail, index content invalid!", filename));
             return false;
         }
-        
-        // 现在可以卸载了，因为已经将数据解析出来了
-        Resources.UnloadAsset(ta);
 
         // 分析该索引文件
         List<string> subItems          = LoadAssetbundleIndex(ta.text);
+
+        // 现在可以卸载了，因为已经将数据解析出来了
+        Resources.UnloadAsset(ta);
         foreach (string subItem in subItems)
         {
             // Overwrites any earlier mapping for the same path; see the note on assetbundles.

@@ -197,6 +197,7 @@ public class I18NVersionData
 	public void SetCurrentLangVersionByPackName(string packName, VersionData version)
 	{
 		string currentLang = I18NHelper.GetCurrentLanguageCode();
+		AddVersionInfoWithPackName(packName.ToLower(), currentLang, version.ToString());
 		VersionData vd = GetVersionDataByPackNameAndLanguage(packName.ToLower(), currentLang.ToLower());
 		vd.SetValue(version);
 	}

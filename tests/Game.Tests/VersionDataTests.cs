@@ -29,5 +29,16 @@ namespace Game.Tests
 			Assert.True(V("2.1.3.4").BinaryEqual(V("2.1.0.0")));
 			Assert.False(V("2.1.3.4").BinaryEqual(V("2.2.3.4")));
 		}
+
+		[Fact]
+		public void APackVersionNotYetInTheTableIsStoredThereAndTheBinaryVersionStays()
+		{
+			GameHost.Start();
+			string binary = GlobeVar.binaryVersion.ToString();
+			I18NVersionData data = new I18NVersionData();
+			data.SetCurrentLangVersionByPackName("WordImage", V("1.0.3.0"));
+			Assert.Equal(binary, GlobeVar.binaryVersion.ToString());
+			Assert.Equal("1.0.3.0", data.GetVersionDataByPackNameAndLanguage("wordimage", I18NHelper.GetCurrentLanguageCode()).ToString());
+		}
 	}
 }

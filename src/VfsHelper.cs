@@ -143,7 +143,7 @@ public static class VfsHelper
 		GlobeVar.v2GameId = XmlReadHandle.GetAttribute(se, "v2GameId");
 		GlobeVar.bugReportUrl = XmlReadHandle.GetAttribute(se, "bugReportUrl");
 		// A missing attribute gives 0. Non-numeric text throws FormatException.
-		GlobeVar.bugMaxLen = Convert.ToInt32(XmlReadHandle.GetAttribute(se, "bugMaxLength"));
+		GlobeVar.bugMaxLen = Convert.ToInt32(se.Attribute("bugMaxLength"));
 		return true;
 	}
 

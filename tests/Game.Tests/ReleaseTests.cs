@@ -129,6 +129,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AConfigWithoutTheBugReportLengthReadsItAsZero()
+		{
+			GameHost.Reset();
+			string assets = Path.Combine(GameHost.Root, "assets"), config = Path.Combine(assets, "Resources", "BinaryData", "Config");
+			Directory.CreateDirectory(config);
+			File.WriteAllText(Path.Combine(config, "Config.bytes"), "<Config cdnUrl=\"http://127.0.0.1:8080/version.xml\"/>");
+			Application.Configure(assets, GameHost.Data, RuntimePlatform.WindowsEditor);
+			Assert.True(VfsHelper.ReadInternalConfigInfo());
+			Assert.Equal(0, GlobeVar.bugMaxLen);
+		}
+
+		[Fact]
 		public void MissesReadAsNullOrEmpty()
 		{
 			GameHost.Reset();

@@ -77,6 +77,7 @@ public static class VfsHelper
 			string dir = System.IO.Path.GetDirectoryName(dst);
 			if(!BaseHelper.MakDirValid(dir))
 			{
+				Resources.UnloadAsset(ta);
 				return false;
 			}
 			System.IO.File.WriteAllBytes(dst, ta.bytes);

@@ -43,6 +43,7 @@ public class AutoPatchServer : MonoBehaviourX
 			{
 				Debug.LogError(string.Format("补丁包地址配置错误,为空,继续重试下一个地址: {0}", task.GetPickState()));
 				yield return new WaitForSeconds(0.5f); // 必须先等待, 否则会死循环
+				continue;
 			}
 			if ( fileSize == 0 )
 			{

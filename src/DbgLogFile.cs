@@ -62,5 +62,6 @@ public static class DbgLogFile
         }
 
         stream.Close();
+        stream = null;
     }
 }

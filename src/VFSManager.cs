@@ -121,10 +121,16 @@ public class VFSManager : Singleton<VFSManager>
 
         // 获取包名
         string packageName          = Path.GetFileNameWithoutExtension(filename);
+        // A second file with the same name without extension is skipped like a failed load.
+        if (packages.ContainsKey(packageName))
+        {
+            Debug.LogError(string.Format("VFSManager, package name already loaded: {0}", fullname));
+            fs.Close();
+            return false;
+        }
         VFSPackage package          = new VFSPackage();
         package.Load(fs);
 
-        // Add throws if two files share the same name without extension.
         packages.Add(packageName, package);
 
         return true;

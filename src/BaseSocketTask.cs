@@ -302,7 +302,7 @@ public class BaseSocketTask
     {
         try
         {
-            socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            socket = new Socket(ipEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             socket.NoDelay = true;
             socket.Blocking = false;
             // Linger on with a zero timeout makes Close drop the connection at once instead of
@@ -415,8 +415,7 @@ public class BaseSocketTask
                     }
 
                     int nextPosition = Mathf.Min(sendPosition + SOCKET_TASK_SEND_CHUNK, sendData.Length);
-                    socket.Send(sendData, sendPosition, nextPosition - sendPosition, SocketFlags.None);
-                    sendPosition = nextPosition;
+                    sendPosition += socket.Send(sendData, sendPosition, nextPosition - sendPosition, SocketFlags.None);
                     if (sendPosition >= sendData.Length)
                     {
                         // Whole frame sent, so switch to receiving and start the receive timeout.

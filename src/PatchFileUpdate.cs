@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Security;
 using System.Collections;
 using System.Net;
+using System.Threading;
 using UnityEngine;
 
 public static class PatchFileUpdate
@@ -147,19 +148,19 @@ public static class PatchFileUpdate
                     var response = (HttpWebResponse)webRequest.EndGetResponse(ar);
                     var size = response.ContentLength;
                     response.Close();
-                    if (callback != null)
+                    RemoteFileSizeCallback taken = Interlocked.Exchange(ref callback, null);
+                    if (taken != null)
                     {
-                        callback(url, size);
-                        callback = null;
+                        taken(url, size);
                     }
                 }
                 catch (Exception)
                 {
                     // 服务器不支持Content-Length信息
-                    if (callback != null)
+                    RemoteFileSizeCallback taken = Interlocked.Exchange(ref callback, null);
+                    if (taken != null)
                     {
-                        callback(url, 0L);
-                        callback = null;
+                        taken(url, 0L);
                     }
                 }
             }, null);
@@ -167,10 +168,10 @@ public static class PatchFileUpdate
         catch (Exception)
         {
             // 服务器不支持Content-Length信息
-            if (callback != null)
+            RemoteFileSizeCallback failed = Interlocked.Exchange(ref callback, null);
+            if (failed != null)
             {
-                callback(url, 0L);
-                callback = null;
+                failed(url, 0L);
             }
 
             yield break;
@@ -181,10 +182,10 @@ public static class PatchFileUpdate
             yield return null;
         }
 
-        if (callback != null)
+        RemoteFileSizeCallback late = Interlocked.Exchange(ref callback, null);
+        if (late != null)
         {
-            callback(url, 0L);
-            callback = null;
+            late(url, 0L);
         }
     }
         

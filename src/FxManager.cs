@@ -128,10 +128,10 @@ public class FxManager : MonoBehaviourX
 
 		GameObjectHelper.SetParticleScale (fxRes, scale);
 
-		// Type 2 uses scale as local scale directly. The others divide by the joint's x scale so
-		// the world size equals scale, e.g. scale 2 on a joint scaled 4 gives 0.5. For types other
-		// than 1 the parent is not the joint, yet the joint's scale is still divided out.
-		if (attachType == 2) {
+		// Types other than 1 are not under the joint and use scale as local scale directly. Type 1
+		// divides by the joint's x scale so the world size equals scale, e.g. scale 2 on a joint
+		// scaled 4 gives 0.5.
+		if (attachType != 1) {
 			fxRes.transform.localScale = new Vector3 (scale, scale, scale);
 		} else {
 			float joint_scale = joint.transform.lossyScale.x;

@@ -384,6 +384,8 @@ namespace Game.Tests
 			Assert.Equal("p_hit", fx.transform.parent.name);
 			Assert.Equal(2f, fx.GetComponent<ParticleSystem>().playbackSpeed);
 			Assert.True(SpellAction.RemoveFx(fx));
+			Actor(b).transform.localScale = new Vector3(2, 2, 2);
+			Assert.Equal(1f, SpellAction.PlayFx(a, b, "Check/Fx", "p_hit", 0, 1, 1, true, 1, 1, 0).transform.lossyScale.x, 3);
 
 			SpellAction.PlayActorSound(a, "Check/Hit", 1, 20);
 			Assert.Equal(20f, Actor(a).GetComponent<AudioSource>().maxDistance);

@@ -25,6 +25,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LuaWritesTheDebugLogAndWritesAfterCloseAreDropped()
+		{
+			GameHost.Boot();
+			Lua("DbgLogFile.Open('dbg.log') DbgLogFile.Append('a') DbgLogFile.Flush() DbgLogFile.WriteNow('b') DbgLogFile.Close() DbgLogFile.WriteNow('c') DbgLogFile.Flush()");
+			Assert.Equal("ab", System.IO.File.ReadAllText(System.IO.Path.Combine(DirDefine.DBGLOG_DIR, "dbg.log")));
+		}
+
+		[Fact]
 		public void TheGameCallsTheLuaGlobals()
 		{
 			GameHost.Boot();

@@ -151,6 +151,20 @@ namespace Game.Tests
 			Assert.Equal(new[] { "EnterVersionCheck", "VersionNeedInstallNewBinary" }, fired);
 		}
 
+		[Fact]
+		public void APatchWithoutAnAddressIsAskedAgainWithoutAnnouncingADownload()
+		{
+			Write("patches.xml", "<Patches><Patch prev=\"1.0.0.0\" next=\"1.0.1.0\"/></Patches>");
+			WriteVersion("1.0.1.0");
+			int announced = 0;
+			scope.Listen("StartDownloadingFile", args => announced++);
+
+			GameHost.Start(release: true);
+			Assert.True(GameHost.RunUntilServed(() => GameObject.Find(Panel + "UpdateQuaryDialog") != null));
+			Click("UpdateQuaryDialog/ConfirmUpdateBtn");
+			Assert.False(GameHost.RunUntilServed(() => announced > 0, 3f));
+		}
+
 		static string HintOf(string outcome)
 		{
 			switch (outcome)

@@ -101,6 +101,7 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { props[name] = value; }
 		public float GetFloat(string name) { object v; return props.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
 		public void SetVector(string name, Vector4 value) { props[name] = value; }
+		public Vector4 GetVector(string name) { object v; return props.TryGetValue(name, out v) && v is Vector4 ? (Vector4)v : Vector4.zero; }
 		public void EnableKeyword(string keyword) { props["#" + keyword] = true; }
 	}
 

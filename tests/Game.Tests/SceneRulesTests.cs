@@ -426,7 +426,14 @@ namespace Game.Tests
 			Assert.Equal(LayersDefine.Default, Actor(a).layer);
 			Assert.False(mask.activeSelf);
 
+			Renderer fx = SpellAction.PlayFx(b, b, "Check/Fx", "p_hit", 1, 1, 1, true, 1, 1, 0).GetComponent<LineRenderer>();
+			fx.sharedMaterial = new Material(Shader.Find("Fx"));
+			fx.sharedMaterial.SetVector("_FrozenTime", Vector4.zero);
 			SceneManager.Ins.BeginShade(a);
+			SceneManager.Ins.EndShade();
+			GameHost.Run(1f);
+			SceneManager.Ins.BeginShade(a);
+			Assert.Equal(Time.time, fx.sharedMaterial.GetVector("_FrozenTime").y);
 			SceneManager.Ins.Leave();
 			Assert.Equal(0, SceneManager.Ins.FrozenCount);
 			Assert.Equal(LayersDefine.Default, Actor(a).layer);

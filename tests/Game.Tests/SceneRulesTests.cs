@@ -316,8 +316,14 @@ namespace Game.Tests
 			new GameObject("bare").AddComponent<Animation>().gameObject.AddComponent<AnimationIgnoreTimeHelper>();
 			Time.timeScale = 0;
 			GameHost.Run(0.2f);
+			float stood = anim["Win"].time;
+			Time.timeScale = 1;
+			GameHost.Run(0.5f);
+			Time.timeScale = 0;
+			Engine.Step(0.05f);
 			Time.timeScale = 1;
 			Application.RegisterLogCallback(null);
+			Assert.Equal(stood + 0.05f, anim["Win"].time, 2);
 			Assert.True(anim.IsPlaying("Win"));
 			Assert.Empty(errors);
 

@@ -393,6 +393,11 @@ namespace Game.Tests
 			Actor(b).transform.localScale = new Vector3(2, 2, 2);
 			Assert.Equal(1f, SpellAction.PlayFx(a, b, "Check/Fx", "p_hit", 0, 1, 1, true, 1, 1, 0).transform.lossyScale.x, 3);
 
+			for (int i = 0; i <= FxManager.MaxFxSize; i++) Object.Destroy(SpellAction.PlayFx(a, b, "Check/Fx", "p_hit", 1, 1, 1, true, 1, 1, 0));
+			for (int i = 0; i < 25; i++) Engine.Step(0.1f);
+			Assert.True(GameManager.fps < (ulong)FxManager.MiniFpsSize);
+			Assert.NotNull(SpellAction.PlayFx(a, b, "Check/Fx", "p_hit", 1, 1, 1, true, 1, 1, 0));
+
 			SpellAction.PlayActorSound(a, "Check/Hit", 1, 20);
 			Assert.Equal(20f, Actor(a).GetComponent<AudioSource>().maxDistance);
 			SpellAction.SetTimeScale(0.5f);

@@ -332,6 +332,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheBenchMarkerStandsUnderItsParentOrNowhere()
+		{
+			GameHost.Boot(CheckAssets);
+			int effects = Object.FindObjectsOfType<ParticleSystem>().Length;
+			Assert.True(BenchHelper.ShowBenchFx(new Vector3(1, 0, 2), "Check/Fx"));
+			Assert.Equal("_BENCH_OBJECT", BenchHelper.obj.transform.parent.name);
+			Assert.True(BenchHelper.HideBenchFx());
+			Object.Destroy(GameObject.Find("_ROOT/_MANAGER/_SCENE_MANAGER/_BENCH_OBJECT"));
+			Engine.Step(0.05f);
+			Assert.False(BenchHelper.ShowBenchFx(Vector3.zero, "Check/Fx"));
+			Engine.Step(0.05f);
+			Assert.Equal(effects, Object.FindObjectsOfType<ParticleSystem>().Length);
+		}
+
+		[Fact]
 		public void FightersFlyInWithTheirNamesAndShowTheirValue()
 		{
 			GameHost.Boot(CheckAssets);

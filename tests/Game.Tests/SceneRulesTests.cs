@@ -209,7 +209,9 @@ namespace Game.Tests
 			Engine.Step(0.05f);
 			Transform numbers = BloodManager.Ins.transform;
 			Assert.Equal(1, numbers.childCount);
-			Assert.Equal("-8", numbers.GetChild(0).GetComponent<UILabel>().text);
+			UILabel first = numbers.GetChild(0).GetComponent<UILabel>();
+			int depth = first.depth;
+			Assert.Equal("-8", first.text);
 			GameHost.Run(0.1f);
 			Assert.Equal("Miss", numbers.GetChild(1).GetComponent<UILabel>().text);
 			GameHost.Run(1f);
@@ -217,7 +219,16 @@ namespace Game.Tests
 			BloodManager.PlayBlood(a, 302, "5", 0);
 			Engine.Step(0.05f);
 			Assert.Equal(2, numbers.childCount);
-			Assert.Equal("+5", numbers.GetChild(0).GetComponent<UILabel>().text);
+			Assert.Equal("+5", first.text);
+			GameHost.Run(1.1f);
+			BloodManager.PlayBlood(a, 103, "9", 0);
+			Engine.Step(0.05f);
+			Assert.Equal(depth + 10, first.depth);
+			GameHost.Run(1.1f);
+			BloodManager.PlayBlood(a, 101, "7", 0);
+			Engine.Step(0.05f);
+			Assert.Equal("-7", first.text);
+			Assert.Equal(depth, first.depth);
 		}
 
 		[Fact]

@@ -380,7 +380,8 @@ namespace Game.Tests
 			Assert.Null(FighterManager.Ins.GetUIName(f));
 			Assert.Equal("30", FighterManager.Ins.GetUINumber(f).GetComponentInChildren<UILabel>().text);
 			Assert.True(FighterManager.Ins.RemoveFighter(f));
-			FighterManager.Ins.AddFighter(1, "Two", args);
+			int two = FighterManager.Ins.AddFighter(1, "Two", (LuaTable)Lua("return { value = 5 }")[0]);
+			Assert.True(FighterManager.Ins.GetFighter(two).transform.Find("MotherShip_Fighter_AG").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(""));
 			FighterManager.Ins.Clear();
 			GameHost.Run(0.1f);
 			Assert.Equal(0, FighterManager.Ins.transform.childCount);

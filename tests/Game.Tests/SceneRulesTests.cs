@@ -209,7 +209,9 @@ namespace Game.Tests
 			Engine.Step(0.05f);
 			Transform numbers = BloodManager.Ins.transform;
 			Assert.Equal(1, numbers.childCount);
-			Assert.Equal("-8", numbers.GetChild(0).GetComponent<UILabel>().text);
+			UILabel first = numbers.GetChild(0).GetComponent<UILabel>();
+			int depth = first.depth;
+			Assert.Equal("-8", first.text);
 			GameHost.Run(0.1f);
 			Assert.Equal("Miss", numbers.GetChild(1).GetComponent<UILabel>().text);
 			GameHost.Run(1f);
@@ -217,7 +219,16 @@ namespace Game.Tests
 			BloodManager.PlayBlood(a, 302, "5", 0);
 			Engine.Step(0.05f);
 			Assert.Equal(2, numbers.childCount);
-			Assert.Equal("+5", numbers.GetChild(0).GetComponent<UILabel>().text);
+			Assert.Equal("+5", first.text);
+			GameHost.Run(1.1f);
+			BloodManager.PlayBlood(a, 103, "9", 0);
+			Engine.Step(0.05f);
+			Assert.Equal(depth + 10, first.depth);
+			GameHost.Run(1.1f);
+			BloodManager.PlayBlood(a, 101, "7", 0);
+			Engine.Step(0.05f);
+			Assert.Equal("-7", first.text);
+			Assert.Equal(depth, first.depth);
 		}
 
 		[Fact]
@@ -316,13 +327,34 @@ namespace Game.Tests
 			new GameObject("bare").AddComponent<Animation>().gameObject.AddComponent<AnimationIgnoreTimeHelper>();
 			Time.timeScale = 0;
 			GameHost.Run(0.2f);
+			float stood = anim["Win"].time;
+			Time.timeScale = 1;
+			GameHost.Run(0.5f);
+			Time.timeScale = 0;
+			Engine.Step(0.05f);
 			Time.timeScale = 1;
 			Application.RegisterLogCallback(null);
+			Assert.Equal(stood + 0.05f, anim["Win"].time, 2);
 			Assert.True(anim.IsPlaying("Win"));
 			Assert.Empty(errors);
 
 			File.WriteAllText(Path.Combine(DirDefine.DOCUMENT_DIR, "broken.unity3d"), "not a bundle");
 			Assert.False(BattleSceneManager.LoadScene("broken.unity3d"));
+		}
+
+		[Fact]
+		public void TheBenchMarkerStandsUnderItsParentOrNowhere()
+		{
+			GameHost.Boot(CheckAssets);
+			int effects = Object.FindObjectsOfType<ParticleSystem>().Length;
+			Assert.True(BenchHelper.ShowBenchFx(new Vector3(1, 0, 2), "Check/Fx"));
+			Assert.Equal("_BENCH_OBJECT", BenchHelper.obj.transform.parent.name);
+			Assert.True(BenchHelper.HideBenchFx());
+			Object.Destroy(GameObject.Find("_ROOT/_MANAGER/_SCENE_MANAGER/_BENCH_OBJECT"));
+			Engine.Step(0.05f);
+			Assert.False(BenchHelper.ShowBenchFx(Vector3.zero, "Check/Fx"));
+			Engine.Step(0.05f);
+			Assert.Equal(effects, Object.FindObjectsOfType<ParticleSystem>().Length);
 		}
 
 		[Fact]
@@ -348,7 +380,8 @@ namespace Game.Tests
 			Assert.Null(FighterManager.Ins.GetUIName(f));
 			Assert.Equal("30", FighterManager.Ins.GetUINumber(f).GetComponentInChildren<UILabel>().text);
 			Assert.True(FighterManager.Ins.RemoveFighter(f));
-			FighterManager.Ins.AddFighter(1, "Two", args);
+			int two = FighterManager.Ins.AddFighter(1, "Two", (LuaTable)Lua("return { value = 5 }")[0]);
+			Assert.True(FighterManager.Ins.GetFighter(two).transform.Find("MotherShip_Fighter_AG").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(""));
 			FighterManager.Ins.Clear();
 			GameHost.Run(0.1f);
 			Assert.Equal(0, FighterManager.Ins.transform.childCount);
@@ -386,6 +419,11 @@ namespace Game.Tests
 			Assert.True(SpellAction.RemoveFx(fx));
 			Actor(b).transform.localScale = new Vector3(2, 2, 2);
 			Assert.Equal(1f, SpellAction.PlayFx(a, b, "Check/Fx", "p_hit", 0, 1, 1, true, 1, 1, 0).transform.lossyScale.x, 3);
+
+			for (int i = 0; i <= FxManager.MaxFxSize; i++) Object.Destroy(SpellAction.PlayFx(a, b, "Check/Fx", "p_hit", 1, 1, 1, true, 1, 1, 0));
+			for (int i = 0; i < 25; i++) Engine.Step(0.1f);
+			Assert.True(GameManager.fps < (ulong)FxManager.MiniFpsSize);
+			Assert.NotNull(SpellAction.PlayFx(a, b, "Check/Fx", "p_hit", 1, 1, 1, true, 1, 1, 0));
 
 			SpellAction.PlayActorSound(a, "Check/Hit", 1, 20);
 			Assert.Equal(20f, Actor(a).GetComponent<AudioSource>().maxDistance);
@@ -426,7 +464,14 @@ namespace Game.Tests
 			Assert.Equal(LayersDefine.Default, Actor(a).layer);
 			Assert.False(mask.activeSelf);
 
+			Renderer fx = SpellAction.PlayFx(b, b, "Check/Fx", "p_hit", 1, 1, 1, true, 1, 1, 0).GetComponent<LineRenderer>();
+			fx.sharedMaterial = new Material(Shader.Find("Fx"));
+			fx.sharedMaterial.SetVector("_FrozenTime", Vector4.zero);
 			SceneManager.Ins.BeginShade(a);
+			SceneManager.Ins.EndShade();
+			GameHost.Run(1f);
+			SceneManager.Ins.BeginShade(a);
+			Assert.Equal(Time.time, fx.sharedMaterial.GetVector("_FrozenTime").y);
 			SceneManager.Ins.Leave();
 			Assert.Equal(0, SceneManager.Ins.FrozenCount);
 			Assert.Equal(LayersDefine.Default, Actor(a).layer);

@@ -502,12 +502,12 @@ public class ActorControl : MonoBehaviour {
                 targetPos.Normalize();
                 // Asin of the normalized vertical component is the elevation angle in degrees; the
                 // weight maps it linearly from aimOrgAngle across aimAddAngle, clamped to 0..1.
-                float tanAngle = Mathf.Asin(targetPos.y) * Mathf.Rad2Deg;
-                animatorCtl.SetLayerWeight(aimAnimatorLayer, Mathf.Clamp01((tanAngle - aimOrgAngle) / aimAddAngle));
+                float elevationAngle = Mathf.Asin(targetPos.y) * Mathf.Rad2Deg;
+                animatorCtl.SetLayerWeight(aimAnimatorLayer, Mathf.Clamp01((elevationAngle - aimOrgAngle) / aimAddAngle));
             }
             // Holding the weapon weight at 1 while aiming stops the return blend from fighting the
             // LookAt.
-            weaponAngle = 1.0f;
+            weaponAngle = DEFAULT_WEAPON_ANGLE;
         }
 
         if (isPositionBinding)
@@ -520,10 +520,10 @@ public class ActorControl : MonoBehaviour {
         }
 
         //Update weapon rotation position.
-        if (weaponObject && weaponAngle != 1.0f) {
+        if (weaponObject && weaponAngle != DEFAULT_WEAPON_ANGLE) {
             weaponAngle += 0.05f;
-            if (weaponAngle >= 1.0f) {
-                weaponAngle = 1.0f;
+            if (weaponAngle >= DEFAULT_WEAPON_ANGLE) {
+                weaponAngle = DEFAULT_WEAPON_ANGLE;
             }
 
             weaponObject.transform.localRotation = Quaternion.Lerp(weaponCurrent, weaponOriginal, weaponAngle);

@@ -831,8 +831,8 @@ public class ActorManager : MonoBehaviourX
 	{
 		if (actors.ContainsKey(actorId))
 		{
-			GameObject oo = actors[actorId];
-			oo.transform.position = new Vector3((float)x, (float)y, (float)z);
+			GameObject actor = actors[actorId];
+			actor.transform.position = new Vector3((float)x, (float)y, (float)z);
 		}
 	}
 
@@ -840,9 +840,9 @@ public class ActorManager : MonoBehaviourX
 	{
 		if (actors.ContainsKey(actorId))
 		{
-			GameObject oo = actors[actorId];
-			Vector3 euler = oo.transform.localRotation.eulerAngles;
-			oo.transform.localRotation = Quaternion.Euler(new Vector3(euler.x, (float)y, euler.z));
+			GameObject actor = actors[actorId];
+			Vector3 euler = actor.transform.localRotation.eulerAngles;
+			actor.transform.localRotation = Quaternion.Euler(new Vector3(euler.x, (float)y, euler.z));
 		}
 	}
 

@@ -18,18 +18,18 @@ public static class ActorFxHelper
 		if (prefab == null)
 			return false;
 		
-		GameObject obj = Object.Instantiate(prefab) as GameObject;
-        if (obj == null)
+		GameObject fx = Object.Instantiate(prefab) as GameObject;
+        if (fx == null)
 			return false;
         
         
 		// fx is using scene layout
 		// change it to default(spell effect)
-		GameObjectHelper.ChangeLayer(obj, LayersDefine.Default);
+		GameObjectHelper.ChangeLayer(fx, LayersDefine.Default);
 				
 		// Parent first, so the local scale, rotation and position set below are relative to the
 		// bind node.
-		obj.transform.parent = bindNode.transform;
+		fx.transform.parent = bindNode.transform;
 		
 		//trick:处理mix fx尺寸问题
 		//unity的特性是
@@ -37,17 +37,17 @@ public static class ActorFxHelper
 		//2.当父节点scale不为1的时候，对节点的position加乘关系
 		//如果是模型相关资源，1使用更好一些，如果是特效相关，则用2比较好
 		//这里用2会使绑点类型fx失去缩放性
-		float s = mixedFxScale / bindNode.transform.lossyScale.x;
+		float fxScale = mixedFxScale / bindNode.transform.lossyScale.x;
 		// Dividing by the node's world x scale cancels inherited scale; e.g. 0.5 under a 2x node
 		// gives local 0.25, world 0.5.
-		obj.transform.localScale = new Vector3(s, s, s);
+		fx.transform.localScale = new Vector3(fxScale, fxScale, fxScale);
 		
-		obj.transform.localRotation = Quaternion.identity;
-		obj.transform.localPosition = Vector3.zero;
-		obj.SetActive(true);		
+		fx.transform.localRotation = Quaternion.identity;
+		fx.transform.localPosition = Vector3.zero;
+		fx.SetActive(true);		
 
 		// Del finds the fx by this name.
-		obj.name = name;
+		fx.name = name;
 		return true;
 	}
 

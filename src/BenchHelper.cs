@@ -33,27 +33,27 @@ public static class BenchHelper
 			return false;
 		}
 		
-		GameObject _obj = Object.Instantiate(prefab) as GameObject;
-        if (_obj == null)
+		GameObject fx = Object.Instantiate(prefab) as GameObject;
+        if (fx == null)
 			return false;
 		
-		GameObjectHelper.ChangeLayer(_obj, 0);
+		GameObjectHelper.ChangeLayer(fx, LayersDefine.Default);
 		GameObject parent = GameObject.Find("_ROOT/_MANAGER/_SCENE_MANAGER/_BENCH_OBJECT");
 		if (parent == null)
 		{
-			Object.Destroy(_obj);
+			Object.Destroy(fx);
 			return false;
 		}
 	
-		_obj.transform.parent = parent.transform;
+		fx.transform.parent = parent.transform;
 		
-		obj = _obj;
-		_obj.transform.localScale = new Vector3(1f,1f,1f);
-		_obj.transform.localRotation = Quaternion.Euler(new Vector3(90f,0f,0f));
+		obj = fx;
+		fx.transform.localScale = new Vector3(1f,1f,1f);
+		fx.transform.localRotation = Quaternion.Euler(new Vector3(90f,0f,0f));
 		pos = GetSamplePosition(pos);
-		_obj.transform.position = last = pos;			
-		_obj.SetActive(true);		
-		_obj.name = "bench area fx";
+		fx.transform.position = last = pos;			
+		fx.SetActive(true);		
+		fx.name = "bench area fx";
 		
 		// Clears any glide left over so it cannot move the new marker.
 		leftTimes = 0;

@@ -43,14 +43,14 @@ public class EnvFloorHelper : MonoBehaviour
 			{
 				float xx = pos.x + xi * width;
 				float zz = pos.z + zi * height;
-				Vector3 p = new Vector3(xx, pos.y, zz);
+				Vector3 tilePos = new Vector3(xx, pos.y, zz);
 				// Each tile clones this object with its children, then drops the helper so tiles
 				// cannot rebuild the floor themselves.
-				GameObject go = Object.Instantiate(gameObject, p, gameObject.transform.rotation) as GameObject;
-				EnvFloorHelper helper = go.GetComponent<EnvFloorHelper>();
+				GameObject tile = Object.Instantiate(gameObject, tilePos, gameObject.transform.rotation) as GameObject;
+				EnvFloorHelper helper = tile.GetComponent<EnvFloorHelper>();
 				Object.DestroyImmediate(helper);
 
-				go.transform.parent = root.transform;	
+				tile.transform.parent = root.transform;	
 			}
 		}
 	}	

@@ -24,7 +24,7 @@ public class AnimationIgnoreTimeHelper : MonoBehaviourX
 	private float _timeAtCurrentFrame = 0f;
 	private float deltaTime;
 	
-	private bool flag = true;
+	private bool playing = true;
 
     /// <summary>
     /// 当脚本初始化之后，会执行此方法。
@@ -79,7 +79,7 @@ public class AnimationIgnoreTimeHelper : MonoBehaviourX
         }
  
         //更新时间
-		if (!flag)
+		if (!playing)
 			return;
 		_timeAtCurrentFrame = Time.realtimeSinceStartup;
 		// Real time, unaffected by timeScale; _timeAtLastFrame is also refreshed while running, so
@@ -97,7 +97,7 @@ public class AnimationIgnoreTimeHelper : MonoBehaviourX
             if (_currState.wrapMode != WrapMode.Loop)
             {
                 _progressTime = 0.0f;
-				flag = false; 
+				playing = false; 
             }
             else
 		{
@@ -116,13 +116,13 @@ public class AnimationIgnoreTimeHelper : MonoBehaviourX
 		// No clip: nothing is driven until a clip is set; the timers stay as they were.
 		if (myAnim == null) 
 		{
-			flag = false;
+			playing = false;
 			return;
 		}
                 _currState = animation[myAnim.name];
 	              animation.Play(myAnim.name);
         //动画时间,复位
 	        _timeAtLastFrame = Time.realtimeSinceStartup;
-		flag = true;
+		playing = true;
     }
 }

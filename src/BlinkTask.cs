@@ -11,7 +11,7 @@ public class BlinkTask: HitEffectTask
 	float timeLen;
 	float timeCount;
 	float radius;
-	bool flag;
+	bool running;
 	Vector3 forward;
 	Vector3 position;
 
@@ -26,10 +26,10 @@ public class BlinkTask: HitEffectTask
 		target = _target;
 		timeLen = _timeLen;
 		timeCount = 0;
-		flag = true;
+		running = true;
 		if(source == null || target == null)
 		{
-			flag = false;
+			running = false;
 			return;
 		}
 		
@@ -65,7 +65,7 @@ public class BlinkTask: HitEffectTask
 	}
 	public override bool Update(float dt, bool shaded)
 	{
-		if (!flag)
+		if (!running)
 			return false;
 		
 		if (source == null)
@@ -87,23 +87,23 @@ public class BlinkTask: HitEffectTask
 		}
 		Vector3 dir = ( GetTargetPosition() - source.transform.position).normalized;
 		float dist = Vector3.Distance(GetTargetPosition(),source.transform.position) - radius;
-		float tl = timeLen - timeCount;
+		float timeLeft = timeLen - timeCount;
 		// Last step lands exactly at the stop point; if no NavMesh lies within 5 units the fighter
 		// stays put.
-		if( tl <= dt )
+		if( timeLeft <= dt )
 		{
-			Vector3 p = GetTargetPosition() - forward * radius;
+			Vector3 stopPoint = GetTargetPosition() - forward * radius;
 			NavMeshHit navhit; // NavMesh sample info
-			if(NavMesh.SamplePosition(p, out navhit, 5, NavMesh.AllAreas))
+			if(NavMesh.SamplePosition(stopPoint, out navhit, 5, NavMesh.AllAreas))
 			{
 				source.transform.position = navhit.position;
 			}
 			return true;
 		}
-		// Covers dist in the remaining time: e.g. dist 4, dt 0.1, tl 0.4 moves 1 unit this frame.
+		// Covers dist in the remaining time: e.g. dist 4, dt 0.1, timeLeft 0.4 moves 1 unit this frame.
 		// A failed sample leaves the position unchanged.
-		Vector3 delt = dir * dist * dt / tl;		
-		Vector3 newpos = source.transform.position + delt;
+		Vector3 step = dir * dist * dt / timeLeft;		
+		Vector3 newpos = source.transform.position + step;
 		
 		NavMeshHit hit; // NavMesh sample info
 		if(NavMesh.SamplePosition(newpos, out hit, 5, NavMesh.AllAreas))

@@ -37,9 +37,9 @@ public class JumpMgr : MonoBehaviourX
 		});
 	}
 	
-	public void SetShaded(bool var)
+	public void SetShaded(bool value)
 	{
-		shaded = var;
+		shaded = value;
 	}
 
 	public bool IsShaded()

@@ -32,14 +32,14 @@ public class PoseHelper : MonoBehaviour {
             return;
         }
         //增加眩晕状态
-        int cnt = actorCtrl.AddDazedState();
+        int dazedCount = actorCtrl.AddDazedState();
         // Plays the pose whenever the count is still positive, so a nested daze replays it. When
         // the count drops to 0, only the bool is cleared.
-        bool areadty = (cnt > 0);
+        bool dazed = (dazedCount > 0);
         //设置动画状态
-        animator.SetBool("dazed", cnt > 0);
+        animator.SetBool("dazed", dazedCount > 0);
         //设置姿势
-        if (areadty)
+        if (dazed)
 		{
 			Play(obj, "dazed", "EnterDazed");
         }
@@ -64,12 +64,12 @@ public class PoseHelper : MonoBehaviour {
             return;
         }
         //减弱眩晕状态
-        int cnt = actorCtrl.DecDazedState();
-        bool areadty = (cnt > 0);
+        int dazedCount = actorCtrl.DecDazedState();
+        bool dazed = (dazedCount > 0);
         //设置动画状态
-        animator.SetBool("dazed", cnt > 0);
+        animator.SetBool("dazed", dazedCount > 0);
         //设置姿势
-        if (areadty)
+        if (dazed)
         {
 			Play(obj, "dazed", "LeaveDazed");
         }

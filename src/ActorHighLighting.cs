@@ -27,8 +27,8 @@ public class ActorHighLighting {
 
     float timePoint;
 
-    ActorHighLighting(ActorLightingNodes s) {
-        nodes = s;
+    ActorHighLighting(ActorLightingNodes lightingNodes) {
+        nodes = lightingNodes;
     }
 
     public void Update() {

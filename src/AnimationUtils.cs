@@ -51,8 +51,8 @@ public class AnimationUtils
 		go.SampleAnimation(clip, 0.0f);
 		
 		anim.clip = clip;
-		bool bRet = anim.Play();
-		if (false == bRet)
+		bool played = anim.Play();
+		if (false == played)
 		{
 			return 0.0f;
 		}
@@ -85,8 +85,8 @@ public class AnimationUtils
 		// Unlike PlayClipByName, running clips are stopped before the default clip is replaced.
 		anim.Stop();
 		anim.clip = clip;
-		bool bRet = anim.Play();
-		if (false == bRet)
+		bool played = anim.Play();
+		if (false == played)
 		{
 			return 0.0f;
 		}
@@ -102,15 +102,15 @@ public class AnimationUtils
 		{
 			return false;
 		}
-		Animator effItem = go.GetComponent<Animator>();
-		if (null == effItem)
+		Animator animator = go.GetComponent<Animator>();
+		if (null == animator)
 		{
 			return false;
 		}
 		
 		// Layer -1 plays the first state with this name. True only means an Animator was found,
 		// not that the state exists.
-		effItem.Play(stateName, -1);
+		animator.Play(stateName, -1);
 		return true;
 	}
 	
@@ -120,14 +120,14 @@ public class AnimationUtils
 		{
 			return false;
 		}
-		Animator effItem = go.GetComponent<Animator>();
-		if (null == effItem)
+		Animator animator = go.GetComponent<Animator>();
+		if (null == animator)
 		{
 			return false;
 		}
 		
 		// point is normalized time: 0 is the start and 1 the end of the state.
-		effItem.Play(stateName, -1, point);
+		animator.Play(stateName, -1, point);
 		return true;
 	}
 	
@@ -148,23 +148,23 @@ public class AnimationUtils
 			return 0.0f;
 		}
 
-		UITweener tmpTweener = null;
+		UITweener longestTweener = null;
 		for (int i = 0; i < tweeners.Length; i ++)
 		{
-			if (null == tmpTweener)
+			if (null == longestTweener)
 			{
-				tmpTweener = tweeners[i];
+				longestTweener = tweeners[i];
 			}
 			else
 			{
-				if (tmpTweener.duration < tweeners[i].duration)
+				if (longestTweener.duration < tweeners[i].duration)
 				{
-					tmpTweener = tweeners[i];
+					longestTweener = tweeners[i];
 				}
 			}
 		}
 
-		return tmpTweener.duration;
+		return longestTweener.duration;
 	}
 
 
@@ -195,8 +195,7 @@ public class AnimationUtils
 		if (anim != null)
 		{
 			// Reads layer 0 only.
-			AnimatorStateInfo asi = anim.GetCurrentAnimatorStateInfo(0);
-			return asi.length;
+			return anim.GetCurrentAnimatorStateInfo(0).length;
 		}
 		
 		return 0.0f;
@@ -232,13 +231,13 @@ public class AnimationUtils
 			return false;
 		}
 
-		Animator effItem = go.GetComponent<Animator>();
-		if (null == effItem)
+		Animator animator = go.GetComponent<Animator>();
+		if (null == animator)
 		{
 			return false;
 		}
 		
-		effItem.enabled = value;
+		animator.enabled = value;
 		return true;
 	}
 }

@@ -14,8 +14,7 @@ public class AttachPointSet
         /// </summary>
         public void Load(GameObject node)
         {
-            string name = node.name;
-            attachPoints[name] = node;
+            attachPoints[node.name] = node;
             for (int i = 0, n = node.transform.childCount; i < n; ++i )
             {
                 this.Load(node.transform.GetChild(i).gameObject);

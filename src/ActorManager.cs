@@ -20,7 +20,7 @@ public class ActorManager : MonoBehaviourX
 	public int syncCount = 0;
 	public int gameFrame = 0;
 
-	private int battleState = 0;
+	private int battleState = BS_NONE;
 
 	private Dictionary<int, GameObject> actors = new Dictionary<int, GameObject>();
 	private Dictionary<int, GameObject> dummies = new Dictionary<int, GameObject>();
@@ -146,7 +146,7 @@ public class ActorManager : MonoBehaviourX
         {
 			ActorAttr attr = goKv.Value.GetComponent<ActorAttr>();
 			// Only camp 1 actors are told to leave battle state.
-			if (attr.camp == 1)
+			if (attr.camp == CampType.CT_PLAYER)
 			{
                 ActorControl control = goKv.Value.GetComponent<ActorControl>();
                 control.LeaveBattleState();
@@ -463,7 +463,7 @@ public class ActorManager : MonoBehaviourX
         foreach (KeyValuePair<int, GameObject> goKv in actors)
         {
 			ActorAttr attr = goKv.Value.GetComponent<ActorAttr>();
-			if (attr.camp == 1 && attr.alive && attr.sequence < minSeq)
+			if (attr.camp == CampType.CT_PLAYER && attr.alive && attr.sequence < minSeq)
 			{
                 minSeq = attr.sequence;
 				followObject = goKv.Value;
@@ -480,7 +480,7 @@ public class ActorManager : MonoBehaviourX
 		foreach (KeyValuePair<int, GameObject> goKv in actors)
         {
 			ActorAttr attr = goKv.Value.GetComponent<ActorAttr>();
-			if (attr.camp == 1 && attr.alive)
+			if (attr.camp == CampType.CT_PLAYER && attr.alive)
 			{
 				pos += attr.transform.position;
 				count++;
@@ -722,7 +722,7 @@ public class ActorManager : MonoBehaviourX
         {
 			foreach (KeyValuePair<int, GameObject> goKv in actors)
 	        {
-				if (goKv.Value.GetComponent<ActorAttr>().camp == 1)
+				if (goKv.Value.GetComponent<ActorAttr>().camp == CampType.CT_PLAYER)
 				{
 		            // The click plane is horizontal at the height of the first camp 1 actor found.
 		            // If there is none, the plane keeps its last value, because it is static.

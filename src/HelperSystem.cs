@@ -39,7 +39,7 @@ public class HelperSystem : MonoBehaviour
 	void Start()
 	{
 		// uiCamera is set only here, so PositionWorldToUIScrenn needs Start to have run first.
-		uiCamera = NGUITools.FindCameraForLayer(8);
+		uiCamera = NGUITools.FindCameraForLayer(LayersDefine.Ngui);
 		diedColliderList = new List<ColliderRecord> ();
 		nokillList = new List<BoxCollider> ();
 	}

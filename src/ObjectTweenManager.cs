@@ -266,7 +266,7 @@ public class ObjectTweenManager : MonoBehaviourX
 		if(Camera.main == null)	return;
 		// Layer 8 is taken as the interface layer whose camera maps screen points to interface
 		// space.
-		var cam = NGUITools.FindCameraForLayer(8);
+		var cam = NGUITools.FindCameraForLayer(LayersDefine.Ngui);
 		if(cam == null) return;
 		
 		// Converts a scene position through screen space into the interface camera's world space;
@@ -284,7 +284,7 @@ public class ObjectTweenManager : MonoBehaviourX
 	public static void PlaySceneFlyToUI2(GameObject go, Vector3 from, Vector3 to, float duration, double lua, int seqId, float delay, GameObject template)
 	{
 		if(Camera.main == null)	return;
-		var cam = NGUITools.FindCameraForLayer(8);
+		var cam = NGUITools.FindCameraForLayer(LayersDefine.Ngui);
 		if(cam == null) return;
 		
 		// Unlike PlaySceneFlyToUI, both ends are scene positions converted to interface space.

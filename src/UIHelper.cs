@@ -720,8 +720,7 @@ public static class UIHelper
     /// <param name="visible"></param>
     public static void SetUICameraVisible(bool visible)
     {
-        // Layer 8 is taken to be the UI layer here.
-        Camera camera = NGUITools.FindCameraForLayer(8);
+        Camera camera = NGUITools.FindCameraForLayer(LayersDefine.Ngui);
         if (camera == null)
         {
             return;

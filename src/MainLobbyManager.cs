@@ -48,11 +48,11 @@ public class MainLobbyManager: MonoBehaviourX {
         if(myCamera == null || sceneName == null) {
             return;
         }
-        GameObject gameobjectRoot = GameObject.Find("_ROOT/_MANAGER/_APPEARS/_APPEAR_OBJS");          
+        GameObject gameobjectRoot = GameObject.Find(UIDefine.APPEAR_OBJS_ROOT);          
 		if(gameobjectRoot == null) {	
             return;
         }
-        GameObject mainLobbyRootObj = GameObjectHelper.FindChildByName(gameobjectRoot, "_MAIN_LOBBY_ROOT");
+        GameObject mainLobbyRootObj = GameObjectHelper.FindChildByName(gameobjectRoot, UIDefine.MAIN_LOBBY_NAME);
         if(mainLobbyRootObj == null) {
             return;
         }

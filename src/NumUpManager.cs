@@ -331,7 +331,7 @@ public class NumUpManager :  MonoBehaviour
 
 
 	public GameObject getPrefab(){
-		const string path = "UILayout/Internal/Control/UI_LabelFadeOut";
+		const string path = UIDefine.NUM_UP_PREFABE;
 		// Loaded once and cached; the fallback is cached as well, so a failed load is logged only
 		// once.
 		if(template == null){

@@ -482,12 +482,12 @@ public static class UIHelper
         //设置字体
         if (fontType == 0)
         {
-            Font font = ResourceMgr.Load("UIFont/Content") as Font;
+            Font font = ResourceMgr.Load(UIDefine.DEFAULT_FONT_PATH) as Font;
             label.trueTypeFont = font;
         }
         else
         {
-            Font font = ResourceMgr.Load("UIFont/Title") as Font;
+            Font font = ResourceMgr.Load(UIDefine.ZONGYI_FONT_PATH) as Font;
             label.trueTypeFont = font;
         }
 
@@ -611,7 +611,7 @@ public static class UIHelper
 
         // Every texture starts from the shared CommonTexture prefab. Only its mainTexture is
         // swapped.
-        GameObject go = (GameObject)ResourceMgr.Load("UILayout/Internal/Control/CommonTexture");
+        GameObject go = (GameObject)ResourceMgr.Load(UIDefine.COMMON_TEXTURE_PREFAB);
         GameObject goTexture = NGUITools.AddChild(parent, go);
         UITexture texture = goTexture.GetComponent<UITexture>();
         if (texture == null)
@@ -1132,7 +1132,7 @@ public static class UIHelper
         }
 
         GameObject go_root = GameObject.Find("_ROOT/_UI_ROOT");
-        go = GameObjectHelper.AddChildPrefab(go_root, "Internal/Loading/ComebackGame");
+        go = GameObjectHelper.AddChildPrefab(go_root, UIDefine.GAME_LOADING_PREFAB);
         if (go != null)
         {
             // The clone is renamed so that the next Find and RemoveLoadingUI can locate it.

@@ -35,10 +35,10 @@ public class UIRes : Singleton<UIRes>
 	/// </summary>
 	public void LoadResource()
 	{
-		_defaultFont = ResourceMgr.Load("UIFont/Content") as Font;
-		_zongyiFont = ResourceMgr.Load("UIFont/Title") as Font;
+		_defaultFont = ResourceMgr.Load(UIDefine.DEFAULT_FONT_PATH) as Font;
+		_zongyiFont = ResourceMgr.Load(UIDefine.ZONGYI_FONT_PATH) as Font;
 
-		GameObject go = ResourceMgr.Load("UIAtlas/HP") as GameObject;
+		GameObject go = ResourceMgr.Load(UIDefine.BLOODBAR_ATLASNAME) as GameObject;
 		if(go != null)
 		{
 			// The health-bar atlas is the UIAtlas component on the loaded prefab.

@@ -45,9 +45,9 @@ public class HelperSystem : MonoBehaviour
 	}
 	//获取目标游戏对象的世界坐标
 	public Vector3 GetTargetGoPosition(string goName){
-		GameObject taregtObj = GameObject.Find (goName);
+		GameObject targetObj = GameObject.Find (goName);
 	
-		return taregtObj.transform.position;
+		return targetObj.transform.position;
 	}
 
 	private bool CheckColliderInDiedList(BoxCollider col){
@@ -197,8 +197,8 @@ public class HelperSystem : MonoBehaviour
 		}
 		// Assumes an object named "HelpText" with a UILabel exists.
 		GameObject helper_label = GameObject.Find ("HelpText");
-		UILabel text = helper_label.GetComponent<UILabel> ();
-		text.text = content;
+		UILabel label = helper_label.GetComponent<UILabel> ();
+		label.text = content;
 	}
 
 	// 将世界坐标的3D模型对应的位置换成NGUI上的位置；

@@ -16,10 +16,10 @@ public class LotteryPostAspectKeeper : MonoBehaviour {
 		{
 			float width = Screen.width;
 			float height = Screen.height;
-			float thisSceenAspect = width / height;
+			float screenAspect = width / height;
 			// Scale follows the aspect ratio; 16:9 gives about 0.178 on x and y, and z is left as
 			// it is.
-			float scaleX = thisSceenAspect / 10f;
+			float scaleX = screenAspect / 10f;
 			Vector3 localScale = gameObject.transform.localScale;
 			gameObject.transform.localScale = new Vector3(scaleX, scaleX, localScale.z);
 			lastScreenWidth = Screen.width;

@@ -18,14 +18,14 @@ public class MyOpenURLOnClick : MonoBehaviour
     {
         if (characterIndex != -1 && characterIndex < text.Length)
         {
-            int num = text.IndexOf("[url=", characterIndex);
-            if (num != -1)
+            int start = text.IndexOf("[url=", characterIndex);
+            if (start != -1)
             {
-                num += 5;
-                int num2 = text.IndexOf("]", num);
-                if (num2 != -1)
+                start += 5;
+                int end = text.IndexOf("]", start);
+                if (end != -1)
                 {
-                    return text.Substring(num, num2 - num);
+                    return text.Substring(start, end - start);
                 }
             }
         }

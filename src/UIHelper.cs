@@ -191,12 +191,12 @@ public static class UIHelper
             EventDelegate edTouch = new EventDelegate(cbTouch);
 
             //绑定touch release
-			EventDelegate.Callback cbRelase = delegate()
+			EventDelegate.Callback cbRelease = delegate()
             {
                 LuaFunSet.FireUIEvent(release);
             };
 
-            EventDelegate edRelease = new EventDelegate(cbRelase);
+            EventDelegate edRelease = new EventDelegate(cbRelease);
 
             // Clearing before adding keeps exactly one press and one release callback bound.
             trigger.onPress.Clear();
@@ -1196,7 +1196,7 @@ public static class UIHelper
     /// <summary>
     /// 组件是否启用
     /// </summary>
-    public static void SetComponentEnable(GameObject obj, String ComponentType, bool enable)
+    public static void SetComponentEnable(GameObject obj, String componentType, bool enable)
     {
         if (obj == null)
         {
@@ -1204,7 +1204,7 @@ public static class UIHelper
         }
         // The component is looked up by its type name given as a string. Only MonoBehaviours can
         // be toggled, so other components are ignored.
-        MonoBehaviour mb = obj.GetComponent(ComponentType) as MonoBehaviour;
+        MonoBehaviour mb = obj.GetComponent(componentType) as MonoBehaviour;
         if (mb == null)
         {
             return;

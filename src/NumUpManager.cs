@@ -74,7 +74,7 @@ public class NumUpManager :  MonoBehaviour
 			}
 			// When the prefab failed to load, getPrefab returns an empty GameObject, so the tweens
 			// and label below can be absent.
-			go = Object.Instantiate(prefab as GameObject) as GameObject;
+			go = Object.Instantiate(prefab) as GameObject;
 			
 			TweenPosition tween = go.GetComponent<TweenPosition>();
 			if(tween != null)
@@ -157,7 +157,7 @@ public class NumUpManager :  MonoBehaviour
 			if(prefab==null){
 				return ;
 			}
-			go = Object.Instantiate(prefab as GameObject) as GameObject;
+			go = Object.Instantiate(prefab) as GameObject;
 			
 			TweenPosition tween = go.GetComponent<TweenPosition>();
 			if(tween != null)
@@ -263,10 +263,10 @@ public class NumUpManager :  MonoBehaviour
 
 	private void AddEquipUse(float x, float y, string text, int seqId, float delay, float duration, int fontSize, Color color)
 	{
-		var num = task.Count;
+		var count = task.Count;
 		// Searches only running tasks, so a matching task still in waitList is not found and a
 		// second one is queued.
-		for(var i=num-1;i>=0;--i){
+		for(var i=count-1;i>=0;--i){
 			var tmp = task[i];
 			if(tmp is EquipTask){
 				var ts = tmp as EquipTask;

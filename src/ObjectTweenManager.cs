@@ -322,8 +322,8 @@ public class ObjectTweenManager : MonoBehaviourX
             tm = uit.GetComponent<UITweener>();
         }
 
-        var num = task.Count;
-		for(int i = num - 1; i >= 0; --i)
+        var count = task.Count;
+		for(int i = count - 1; i >= 0; --i)
 		{
 			Task tempTask = task[i];
 			// A running task with the same seqId gets the new action instead of a new task; tasks
@@ -360,8 +360,8 @@ public class ObjectTweenManager : MonoBehaviourX
 	
 	private void AddPlayScaleAction(GameObject go, Vector3 from, Vector3 to, float duration, double lua, int seqId, float delay)
 	{
-		var num = task.Count;
-		for(int i = num - 1; i >= 0; --i)
+		var count = task.Count;
+		for(int i = count - 1; i >= 0; --i)
 		{
 			Task tempTask = task[i];
 			if(seqId!=-1 && tempTask.seqId == seqId)
@@ -394,8 +394,8 @@ public class ObjectTweenManager : MonoBehaviourX
 
 	private void AddPlayAlphaAction(GameObject go, float from, float to, float duration, double lua, int seqId, float delay)
 	{
-		var num = task.Count;
-		for(int i = num - 1; i >= 0; --i)
+		var count = task.Count;
+		for(int i = count - 1; i >= 0; --i)
 		{
 			Task tempTask = task[i];
 			if(seqId!=-1 && tempTask.seqId == seqId)

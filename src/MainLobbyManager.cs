@@ -68,27 +68,27 @@ public class MainLobbyManager: MonoBehaviourX {
             isSetRootDisabled = true;
         }
 
-        MainLobbyLayer l = sceneObj.GetComponentInParent<MainLobbyLayer>();        
-        if (l != null)
+        MainLobbyLayer sceneLayer = sceneObj.GetComponentInParent<MainLobbyLayer>();        
+        if (sceneLayer != null)
         {
-            float centerFactor = l.speedFactor;            
-            Vector3 r = myCamera.transform.position;            
+            float centerFactor = sceneLayer.speedFactor;            
+            Vector3 cameraPos = myCamera.transform.position;            
             Vector3 scenePos = sceneObj.transform.position;            
             // Offset is converted to base-layer units then rescaled per layer, so every layer
             // shifts consistently. Example: offset 6 on a layer with factor 2 gives tx 3; a layer
             // with factor 0.5 moves 1.5 plus targetX*0.5, clamped to its borders.
-            float orgTX = scenePos.x - r.x;
+            float orgTX = scenePos.x - cameraPos.x;
             float tx = orgTX / centerFactor;
             MainLobbyLayer[] parallelLayerArr = FindObjectsOfType<MainLobbyLayer>();
-            foreach(MainLobbyLayer tl in parallelLayerArr) {
-                if(null ==  tl.gameObject) {
+            foreach(MainLobbyLayer layer in parallelLayerArr) {
+                if(null ==  layer.gameObject) {
                     continue;
                 }
-                float layerFactor = tl.speedFactor;
+                float layerFactor = layer.speedFactor;
                 float floatX = tx * layerFactor;
-                Vector3 originPos = tl.gameObject.transform.position;
-                float finalX = Mathf.Clamp(originPos.x - floatX - targetX * tl.speedFactor, tl.XLeftBorder, tl.XRightBorder);
-                tl.gameObject.transform.position = new Vector3(finalX, originPos.y, originPos.z);
+                Vector3 originPos = layer.gameObject.transform.position;
+                float finalX = Mathf.Clamp(originPos.x - floatX - targetX * layer.speedFactor, layer.XLeftBorder, layer.XRightBorder);
+                layer.gameObject.transform.position = new Vector3(finalX, originPos.y, originPos.z);
             }
         }
 

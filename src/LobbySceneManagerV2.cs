@@ -202,8 +202,7 @@ public class LobbySceneManagerV2 : MonoBehaviourX
             else
             {
                 notMoveTime = 0;
-                float moveRateMagic = MOVE_TIME_RATE;
-                float move = (lastX - hitPos.x) / moveRateMagic;
+                float move = (lastX - hitPos.x) / MOVE_TIME_RATE;
                 // Direct drag moves 1 unit per 60 reference pixels, and is refused if it would
                 // leave the range; velocity uses 120 pixels per unit.
                 float sm = (lastX - hitPos.x) / STRAIGHT_MOVE;                

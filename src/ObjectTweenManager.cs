@@ -266,7 +266,7 @@ public class ObjectTweenManager : MonoBehaviourX
 		if(Camera.main == null)	return;
 		// Layer 8 is taken as the interface layer whose camera maps screen points to interface
 		// space.
-		var cam = NGUITools.FindCameraForLayer(8);
+		var cam = NGUITools.FindCameraForLayer(LayersDefine.Ngui);
 		if(cam == null) return;
 		
 		// Converts a scene position through screen space into the interface camera's world space;
@@ -284,7 +284,7 @@ public class ObjectTweenManager : MonoBehaviourX
 	public static void PlaySceneFlyToUI2(GameObject go, Vector3 from, Vector3 to, float duration, double lua, int seqId, float delay, GameObject template)
 	{
 		if(Camera.main == null)	return;
-		var cam = NGUITools.FindCameraForLayer(8);
+		var cam = NGUITools.FindCameraForLayer(LayersDefine.Ngui);
 		if(cam == null) return;
 		
 		// Unlike PlaySceneFlyToUI, both ends are scene positions converted to interface space.
@@ -322,8 +322,8 @@ public class ObjectTweenManager : MonoBehaviourX
             tm = uit.GetComponent<UITweener>();
         }
 
-        var num = task.Count;
-		for(int i = num - 1; i >= 0; --i)
+        var count = task.Count;
+		for(int i = count - 1; i >= 0; --i)
 		{
 			Task tempTask = task[i];
 			// A running task with the same seqId gets the new action instead of a new task; tasks
@@ -360,8 +360,8 @@ public class ObjectTweenManager : MonoBehaviourX
 	
 	private void AddPlayScaleAction(GameObject go, Vector3 from, Vector3 to, float duration, double lua, int seqId, float delay)
 	{
-		var num = task.Count;
-		for(int i = num - 1; i >= 0; --i)
+		var count = task.Count;
+		for(int i = count - 1; i >= 0; --i)
 		{
 			Task tempTask = task[i];
 			if(seqId!=-1 && tempTask.seqId == seqId)
@@ -394,8 +394,8 @@ public class ObjectTweenManager : MonoBehaviourX
 
 	private void AddPlayAlphaAction(GameObject go, float from, float to, float duration, double lua, int seqId, float delay)
 	{
-		var num = task.Count;
-		for(int i = num - 1; i >= 0; --i)
+		var count = task.Count;
+		for(int i = count - 1; i >= 0; --i)
 		{
 			Task tempTask = task[i];
 			if(seqId!=-1 && tempTask.seqId == seqId)

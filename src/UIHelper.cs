@@ -191,12 +191,12 @@ public static class UIHelper
             EventDelegate edTouch = new EventDelegate(cbTouch);
 
             //绑定touch release
-			EventDelegate.Callback cbRelase = delegate()
+			EventDelegate.Callback cbRelease = delegate()
             {
                 LuaFunSet.FireUIEvent(release);
             };
 
-            EventDelegate edRelease = new EventDelegate(cbRelase);
+            EventDelegate edRelease = new EventDelegate(cbRelease);
 
             // Clearing before adding keeps exactly one press and one release callback bound.
             trigger.onPress.Clear();
@@ -482,12 +482,12 @@ public static class UIHelper
         //设置字体
         if (fontType == 0)
         {
-            Font font = ResourceMgr.Load("UIFont/Content") as Font;
+            Font font = ResourceMgr.Load(UIDefine.DEFAULT_FONT_PATH) as Font;
             label.trueTypeFont = font;
         }
         else
         {
-            Font font = ResourceMgr.Load("UIFont/Title") as Font;
+            Font font = ResourceMgr.Load(UIDefine.ZONGYI_FONT_PATH) as Font;
             label.trueTypeFont = font;
         }
 
@@ -611,7 +611,7 @@ public static class UIHelper
 
         // Every texture starts from the shared CommonTexture prefab. Only its mainTexture is
         // swapped.
-        GameObject go = (GameObject)ResourceMgr.Load("UILayout/Internal/Control/CommonTexture");
+        GameObject go = (GameObject)ResourceMgr.Load(UIDefine.COMMON_TEXTURE_PREFAB);
         GameObject goTexture = NGUITools.AddChild(parent, go);
         UITexture texture = goTexture.GetComponent<UITexture>();
         if (texture == null)
@@ -720,8 +720,7 @@ public static class UIHelper
     /// <param name="visible"></param>
     public static void SetUICameraVisible(bool visible)
     {
-        // Layer 8 is taken to be the UI layer here.
-        Camera camera = NGUITools.FindCameraForLayer(8);
+        Camera camera = NGUITools.FindCameraForLayer(LayersDefine.Ngui);
         if (camera == null)
         {
             return;
@@ -1133,7 +1132,7 @@ public static class UIHelper
         }
 
         GameObject go_root = GameObject.Find("_ROOT/_UI_ROOT");
-        go = GameObjectHelper.AddChildPrefab(go_root, "Internal/Loading/ComebackGame");
+        go = GameObjectHelper.AddChildPrefab(go_root, UIDefine.GAME_LOADING_PREFAB);
         if (go != null)
         {
             // The clone is renamed so that the next Find and RemoveLoadingUI can locate it.
@@ -1197,7 +1196,7 @@ public static class UIHelper
     /// <summary>
     /// 组件是否启用
     /// </summary>
-    public static void SetComponentEnable(GameObject obj, String ComponentType, bool enable)
+    public static void SetComponentEnable(GameObject obj, String componentType, bool enable)
     {
         if (obj == null)
         {
@@ -1205,7 +1204,7 @@ public static class UIHelper
         }
         // The component is looked up by its type name given as a string. Only MonoBehaviours can
         // be toggled, so other components are ignored.
-        MonoBehaviour mb = obj.GetComponent(ComponentType) as MonoBehaviour;
+        MonoBehaviour mb = obj.GetComponent(componentType) as MonoBehaviour;
         if (mb == null)
         {
             return;

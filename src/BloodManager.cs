@@ -78,7 +78,7 @@ public class BloodManager : MonoBehaviourX
                 instance.transform.parent = this.transform;
                 go = instance;
 
-                go.layer = 8;
+                go.layer = LayersDefine.Ngui;
                 // Set after parenting, so the new parent's scale does not distort the number.
                 go.transform.localScale = Vector3.one;
             }

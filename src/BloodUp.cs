@@ -174,7 +174,7 @@ public class BloodUp : MonoBehaviour
 			return false;
 		}
 		ActorAttr attr = moveActor.GetComponent<ActorAttr>();
-        uicamera = NGUITools.FindCameraForLayer(8);
+        uicamera = NGUITools.FindCameraForLayer(LayersDefine.Ngui);
         
 		#region 生成位置
 		Vector3 pos = moveActor.transform.position;

@@ -43,7 +43,7 @@ public class EntityEffectManager : MonoBehaviourX
 			for (int i = 0, cnt = entityEffectTasks.Count; i < cnt; ++i) {
 				EntityEffectTaskBase te = entityEffectTasks [i];
 				if (null != te.effect) {
-					GameObjectHelper.ChangeFxLayer (te.effect, 0);
+					GameObjectHelper.ChangeFxLayer (te.effect, LayersDefine.Default);
 				}
 			}
 		}
@@ -58,7 +58,7 @@ public class EntityEffectManager : MonoBehaviourX
 		for (int i = 0, cnt = entityEffectTasks.Count; i < cnt; ++i) {
 			EntityEffectTaskBase te = entityEffectTasks [i];
 			if (shaded) {
-				if (null == te.source || te.source.layer != 10) {
+				if (null == te.source || te.source.layer != LayersDefine.SpellFrontObject) {
 					continue;
 				}
 			}

@@ -137,7 +137,7 @@ public class FighterManager : MonoBehaviourX {
 	}
 	
 	protected GameObject generateUIObj(string prefab, string key, string value) {
-		GameObject obj = GameObjectHelper.InstancePrefab(prefab, 9);
+		GameObject obj = GameObjectHelper.InstancePrefab(prefab, LayersDefine.Ngui3D);
 		if (obj == null) {
 			Debug.LogError("FIGHTER_MANAGER generateUIObj InstancePrefab failed:" + prefab);
 			return null;
@@ -157,7 +157,7 @@ public class FighterManager : MonoBehaviourX {
 	
 	public int AddFighter(int type, string name, LuaTable args) {
 		
-		GameObject fighter = GameObjectHelper.InstancePrefab(FIGHTER_PREFAB, 0);
+		GameObject fighter = GameObjectHelper.InstancePrefab(FIGHTER_PREFAB, LayersDefine.Default);
 		if (fighter == null) {
 			Debug.LogError("FIGHTER_MANAGER AddFighter InstancePrefab failed:" + FIGHTER_PREFAB);
 			return -1;

@@ -37,7 +37,7 @@ public class FxManager : MonoBehaviourX
 			for (int i = fxObjects.Count - 1; i >= 0; --i) {
 				GameObject go = fxObjects [i];
 				if (null != go) {
-					GameObjectHelper.ChangeFxLayer (go, 0);
+					GameObjectHelper.ChangeFxLayer (go, LayersDefine.Default);
 				}
 			}
 		}
@@ -101,7 +101,7 @@ public class FxManager : MonoBehaviourX
 		fxRes.tag = "EffectObject";
 		// Uses the target's layer unless it is layer 0; in that case the caster's layer is used
 		// when there is a caster.
-		if (targetObject.layer != 0) {
+		if (targetObject.layer != LayersDefine.Default) {
 		
 			GameObjectHelper.ChangeFxLayer (fxRes, targetObject.layer);
 		} else if (null != caster) {

@@ -37,12 +37,12 @@ public class LootDropMgr : MonoBehaviourX
                 {
                     if (!lootObject.stabled)
                     {
-                        GameObjectHelper.ChangeLayer(lootObject.gameObject, 10);
+                        GameObjectHelper.ChangeLayer(lootObject.gameObject, LayersDefine.SpellFrontObject);
                     }
                 }
                 else
                 {
-                    GameObjectHelper.ChangeLayer(lootObject.gameObject, 0);
+                    GameObjectHelper.ChangeLayer(lootObject.gameObject, LayersDefine.Default);
                 }
             }
         }
@@ -249,7 +249,7 @@ public class LootDropMgr : MonoBehaviourX
                 , objectTemplate
                 , fxTemplate
                 , transform.childCount /* sequence, this information is used to append depth on item icon*/);
-        GameObjectHelper.ChangeLayer(dropObject, shaded ? 10 : 0);
+        GameObjectHelper.ChangeLayer(dropObject, shaded ? LayersDefine.SpellFrontObject : LayersDefine.Default);
         dropObject.SetActive(true);
     }
 

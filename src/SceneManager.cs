@@ -317,7 +317,7 @@ public class SceneManager : MonoBehaviourX
         GameObject[] logicArr = GameObject.FindGameObjectsWithTag("ActorLogic");
         foreach (GameObject logicObj in logicArr)
         {
-            if (logicObj.layer == 10)
+            if (logicObj.layer == LayersDefine.SpellFrontObject)
                 continue;
 
             _toggleActorLogic(logicObj, true);
@@ -325,7 +325,7 @@ public class SceneManager : MonoBehaviourX
         GameObject[] bodyArr = GameObject.FindGameObjectsWithTag("ActorBody");
         foreach (GameObject bodyObj in bodyArr)
         {
-            if (bodyObj.layer == 10)
+            if (bodyObj.layer == LayersDefine.SpellFrontObject)
                 continue;
 
             _toggleActorBody(bodyObj, true);
@@ -334,7 +334,7 @@ public class SceneManager : MonoBehaviourX
         GameObject[] effArr = GameObject.FindGameObjectsWithTag("EffectObject");
         foreach (GameObject effObj in effArr)
         {
-            if (!effObj.activeSelf || effObj.layer == 10)
+            if (!effObj.activeSelf || effObj.layer == LayersDefine.SpellFrontObject)
                 continue;
 
             _stopEffect(effObj);

@@ -147,9 +147,9 @@ public class CameraTracker : MonoBehaviourX
         }
 
         pool.Push(lastFollowPoint);
-        // In battle state 2 the point is pushed three times, so it weighs more in the average and
+        // In the idle battle state the point is pushed three times, so it weighs more in the average and
         // the camera catches up faster.
-        if (ActorManager.Ins.GetBattleState() == 2)
+        if (ActorManager.Ins.GetBattleState() == ActorManager.BS_IDLE)
         {
             pool.Push(lastFollowPoint);
             pool.Push(lastFollowPoint);

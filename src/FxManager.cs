@@ -109,7 +109,7 @@ public class FxManager : MonoBehaviourX
 		}
 	
 		// parent 及坐标的构建
-		if (attachType == 1) {
+		if (attachType == SpellEffectAttachType.SEAT_BODY) {
 			fxRes.transform.parent = joint.transform;
 			fxRes.transform.localPosition = Vector3.zero;
 			fxRes.transform.localRotation = Quaternion.identity;
@@ -128,10 +128,10 @@ public class FxManager : MonoBehaviourX
 
 		GameObjectHelper.SetParticleScale (fxRes, scale);
 
-		// Types other than 1 are not under the joint and use scale as local scale directly. Type 1
+		// Types other than SEAT_BODY are not under the joint and use scale as local scale directly. SEAT_BODY
 		// divides by the joint's x scale so the world size equals scale, e.g. scale 2 on a joint
 		// scaled 4 gives 0.5.
-		if (attachType != 1) {
+		if (attachType != SpellEffectAttachType.SEAT_BODY) {
 			fxRes.transform.localScale = new Vector3 (scale, scale, scale);
 		} else {
 			float joint_scale = joint.transform.lossyScale.x;

@@ -24,7 +24,7 @@ public class LootObject : MonoBehaviour
     private bool leaving = false;
 
     private int sequence;
-    private float stayPending = 8f;
+    private float stayPending = STAY_PENDING;
 	
 	public Vector3 GetTargetPosition()
 	{
@@ -50,7 +50,7 @@ public class LootObject : MonoBehaviour
         targetPosition = _targetPosition;
         speed = _speed;
         // Reset here so an instance that is reused gets the full 2 s exit delay again.
-        destoryPending = 2f;
+        destoryPending = DESTORY_PENDING;
         fxTemplate = _fxTemplate;
         sequence = _sequence;
 
@@ -92,7 +92,7 @@ public class LootObject : MonoBehaviour
         }
     }
 
-    private float destoryPending = 2f;
+    private float destoryPending = DESTORY_PENDING;
     private void Leave()
     {
         leaving = true;
@@ -150,7 +150,7 @@ public class LootObject : MonoBehaviour
         if (!stabled)
         {
             //not stabled
-            var gravity = -100f;
+            var gravity = LootDropMgr.G;
             transform.position += Time.deltaTime * speed;
             speed.y += gravity * Time.deltaTime;
             // Snaps to the target height when it crosses it on the way down, so that large frame

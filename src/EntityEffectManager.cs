@@ -36,9 +36,9 @@ public class EntityEffectManager : MonoBehaviourX
 	/// Turning shading off resets every live effect to layer 0; turning it on changes no layers
 	/// here.
 	/// </summary>
-	public void SetShaded (bool var)
+	public void SetShaded (bool value)
 	{
-		shaded = var;
+		shaded = value;
 		if (shaded == false) {
 			for (int i = 0, cnt = entityEffectTasks.Count; i < cnt; ++i) {
 				EntityEffectTaskBase te = entityEffectTasks [i];
@@ -224,8 +224,7 @@ public class EntityEffectManager : MonoBehaviourX
 			return null;
 		}
 		
-		EntityEffectTaskBase task = null;
-		task = new EntityLineEffectTask ();
+		EntityEffectTaskBase task = new EntityLineEffectTask ();
 		task.effect = effect;
 		if (task.Init (caster, srcObject, targetObject)) {
 			entityEffectTasks.Add (task);

@@ -141,7 +141,7 @@ public class FlyPathNode
 
 			GameObject landingObj = actor;
 			if (jointPointName.Length > 0) {
-				GameObject endObj = GameObjectHelper.FindChildByName (actor, jointPointName) as GameObject;
+				GameObject endObj = GameObjectHelper.FindChildByName (actor, jointPointName);
 				if (endObj != null) {
 					landingObj = endObj;
 				}else{
@@ -252,14 +252,14 @@ public class EntityFlyPathEffectTask : EntityEffectTaskBase
 			fpn.SectionLength = (fpn2.GetPosition () - fpn.GetPosition()).magnitude;
 			totalLength += fpn.SectionLength;
 		}
-		float iOffset = 0f;
+		float offset = 0f;
 		for (int i = 0; i < nodes.Count - 1; ++i) {
 			FlyPathNode fpn = pathNodes[i];
 			// If every node is at the same position, totalLength is 0 and this division gives
 			// not-a-number durations.
-			float fDuration = fpn.SectionLength / totalLength;
-			fpn.SetTimeline(iOffset, fDuration);
-			iOffset += fDuration;
+			float duration = fpn.SectionLength / totalLength;
+			fpn.SetTimeline(offset, duration);
+			offset += duration;
 		}
 		currentPathNode = pathNodes [0];
 		nextPathNode = pathNodes [1];

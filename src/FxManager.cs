@@ -90,9 +90,9 @@ public class FxManager : MonoBehaviourX
 
 		GameObject joint = targetObject;
 		if (attachPoint.Length > 0) {
-			GameObject jOyj = GameObjectHelper.FindChildByName (targetObject, attachPoint);
-			if (jOyj != null) {
-				joint = jOyj;
+			GameObject attachObj = GameObjectHelper.FindChildByName (targetObject, attachPoint);
+			if (attachObj != null) {
+				joint = attachObj;
 			}
 		}
 

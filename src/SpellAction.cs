@@ -24,9 +24,9 @@ public static class SpellAction
         return JumpMgr.Ins.PlayBlink(source, target, timeLen, reverse);
     }
 
-    public static bool RemoveHitEffectTask(int t)
+    public static bool RemoveHitEffectTask(int taskId)
     {
-        return JumpMgr.Ins.RemoveTask(t);
+        return JumpMgr.Ins.RemoveTask(taskId);
     }
 
     public static GameObject PlayFly(int casterId, int sourceId, string sourcePoint, int targetId, string targetPoint, string resource, float timeLen, float parabolaHeight, bool keepLookForward, float acceleration, float scale)
@@ -41,8 +41,8 @@ public static class SpellAction
 
         // The caster is optional and passed on as null if missing; only source and target are
         // required.
-        GameObject relativeEffect = ActorManager.Ins.GetActor(casterId);
-        return EntityEffectManager.Ins.PlayFlyEffect(relativeEffect, source, target, Vector3.zero, resource, sourcePoint, targetPoint, timeLen, parabolaHeight, keepLookForward, acceleration, scale);
+        GameObject caster = ActorManager.Ins.GetActor(casterId);
+        return EntityEffectManager.Ins.PlayFlyEffect(caster, source, target, Vector3.zero, resource, sourcePoint, targetPoint, timeLen, parabolaHeight, keepLookForward, acceleration, scale);
     }
 
     public static GameObject PlayFlyToPos(int casterId, int sourceId, string sourcePoint, float x, float y, float z, string resource, float timeLen, float parabolaHeight, bool keepLookForward, float acceleration, float scale)
@@ -53,9 +53,9 @@ public static class SpellAction
             Debug.LogWarning("null for PlayFly");
             return null;
         }
-        GameObject relativeEffect = ActorManager.Ins.GetActor(casterId);
+        GameObject caster = ActorManager.Ins.GetActor(casterId);
         // With no target actor, the effect flies to the given world position.
-        return EntityEffectManager.Ins.PlayFlyEffect(relativeEffect, source, null, new Vector3(x, y, z), resource, sourcePoint, string.Empty, timeLen, parabolaHeight, keepLookForward, acceleration, scale);
+        return EntityEffectManager.Ins.PlayFlyEffect(caster, source, null, new Vector3(x, y, z), resource, sourcePoint, string.Empty, timeLen, parabolaHeight, keepLookForward, acceleration, scale);
     }
 
     /// <summary>
@@ -65,29 +65,29 @@ public static class SpellAction
     /// </summary>
     public static GameObject PlayFlyPath(int casterId, LuaTable nodesConfig, string resource, float timeLen, float parabolaHeight, bool keepLookForward, float acceleration, float scale)
     {
-        GameObject follow = ActorManager.Ins.GetActor(casterId);
+        GameObject caster = ActorManager.Ins.GetActor(casterId);
         List<FlyPathNode> nodes = new List<FlyPathNode>();
 
         for (int i = 1; i <= nodesConfig.Values.Count; i++)
         {
-            LuaTable one = nodesConfig[i] as LuaTable;
-            int size = one.Values.Count;
+            LuaTable nodeConfig = nodesConfig[i] as LuaTable;
+            int size = nodeConfig.Values.Count;
             if (size == 2)
             {
-                int curId = (int)(double)one[1];
-                GameObject actor = ActorManager.Ins.GetActor(curId);
+                int actorId = (int)(double)nodeConfig[1];
+                GameObject actor = ActorManager.Ins.GetActor(actorId);
                 if (null != actor)
                 {
-                    nodes.Add(FlyPathNode.CreateByActor(actor, one[2] as string));
+                    nodes.Add(FlyPathNode.CreateByActor(actor, nodeConfig[2] as string));
                 }
             }
             else if (size == 3)
             {
-                nodes.Add(FlyPathNode.CreateByPosition(new Vector3((float)(double)one[1], (float)(double)one[2], (float)(double)one[3])));
+                nodes.Add(FlyPathNode.CreateByPosition(new Vector3((float)(double)nodeConfig[1], (float)(double)nodeConfig[2], (float)(double)nodeConfig[3])));
             }
         }
 
-        return EntityEffectManager.Ins.PlayFlyPathEffect(follow, nodes, resource, timeLen, parabolaHeight, keepLookForward, acceleration, scale);
+        return EntityEffectManager.Ins.PlayFlyPathEffect(caster, nodes, resource, timeLen, parabolaHeight, keepLookForward, acceleration, scale);
     }
 
     public static GameObject PlayLine(int casterId, int sourceId, string sourcePoint, int targetId, string targetPoint, string resource, float scale)
@@ -99,8 +99,8 @@ public static class SpellAction
             Debug.LogWarning("null for PlayLine");
             return null;
         }
-        GameObject follow = ActorManager.Ins.GetActor(casterId);
-        return EntityEffectManager.Ins.PlayLineffect(follow, source, target, resource, sourcePoint, targetPoint, scale);
+        GameObject caster = ActorManager.Ins.GetActor(casterId);
+        return EntityEffectManager.Ins.PlayLineffect(caster, source, target, resource, sourcePoint, targetPoint, scale);
     }
 
     public static bool FinishFlyPath(GameObject effect, float timeLen)
@@ -128,7 +128,7 @@ public static class SpellAction
     public static GameObject PlayFx(int casterId, int targetObjectId, string resource, string attachPoint, int attachType, float mixedFxScale, float bodyScale, bool useScale, float externalScale, float spdFactor, int lookAtId)
     {
         GameObject target = ActorManager.Ins.GetActor(targetObjectId);
-        GameObject relativeEffect = ActorManager.Ins.GetActor(casterId);
+        GameObject caster = ActorManager.Ins.GetActor(casterId);
         GameObject lookAtObj = null;
         // A lookAtId of 0 means no look-at object.
         if(lookAtId != 0)
@@ -140,7 +140,7 @@ public static class SpellAction
             return null;
         }
 
-        return FxManager.Ins.PlayFx(relativeEffect, target, resource, attachPoint, attachType, mixedFxScale, bodyScale, useScale, externalScale, spdFactor, lookAtObj);
+        return FxManager.Ins.PlayFx(caster, target, resource, attachPoint, attachType, mixedFxScale, bodyScale, useScale, externalScale, spdFactor, lookAtObj);
     }
 
     public static bool RemoveFx(GameObject effect)
@@ -295,14 +295,14 @@ public static class SpellAction
 
     public static void PlayBornSound(string sound)
     {
-        float sTick = Time.time;
+        float now = Time.time;
         // Born sounds less than 0.03 s apart are dropped. At 60 fps, with frames about 0.0167 s
         // apart, at most one plays every second frame. Time.time follows the time scale, so at
         // scale 0 only the first plays.
-        if (sTick - sLastBornSoundTick > 0.03f)
+        if (now - sLastBornSoundTick > 0.03f)
         {
             AudioControl.PlayOneShot(sound);
-            sLastBornSoundTick = sTick;
+            sLastBornSoundTick = now;
         }
     }
 

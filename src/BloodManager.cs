@@ -74,9 +74,8 @@ public class BloodManager : MonoBehaviourX
                     }
                 }
 
-                GameObject instance = UnityEngine.Object.Instantiate(bloodTemplate) as GameObject;
-                instance.transform.parent = this.transform;
-                go = instance;
+                go = UnityEngine.Object.Instantiate(bloodTemplate) as GameObject;
+                go.transform.parent = this.transform;
 
                 go.layer = LayersDefine.Ngui;
                 // Set after parenting, so the new parent's scale does not distort the number.

@@ -134,13 +134,13 @@ public class BloodUp : MonoBehaviour
 		Camera camera = Camera.main;
 		if (null != camera && null != uicamera)
 		{
-			Vector3 res = camera.WorldToScreenPoint(pos);
+			Vector3 screenPos = camera.WorldToScreenPoint(pos);
 			// The 30-pixel lift is scaled by screen width against a 1280 reference, so it keeps
 			// the same relative size on any resolution.
-			res.y += 30 * screenScale;
-			Vector3 ret2 = uicamera.ScreenToWorldPoint(res);
-			ret2.z = 0;
-			return ret2;
+			screenPos.y += 30 * screenScale;
+			Vector3 uiPos = uicamera.ScreenToWorldPoint(screenPos);
+			uiPos.z = 0;
+			return uiPos;
 		}
         return Vector3.zero;
 	}
@@ -151,15 +151,15 @@ public class BloodUp : MonoBehaviour
 	/// </summary>
 	private static string randomModifyValue(string s)
 	{
-		int val = int.Parse(s);
+		int value = int.Parse(s);
 		// 小于10的伤害不做随机
-		if (val <= 10)
+		if (value <= 10)
 		{
 			return s;
 		}
 		float modifyBase = UnityEngine.Random.Range(0.95f, 1.05f);
-		int valNew = (int)Mathf.Round(val * modifyBase);
-		return Mathf.Max(1, valNew).ToString();
+		int newValue = (int)Mathf.Round(value * modifyBase);
+		return Mathf.Max(1, newValue).ToString();
 	}
 	
 	/// <summary>

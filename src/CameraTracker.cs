@@ -211,18 +211,18 @@ public class CameraTracker : MonoBehaviourX
         if (null != rotationDrager)
         {
             //get rotation delta
-            float deltaRadius = 0f;
+            float dragDelta = 0f;
             // While the drag goes on, the angle is the stored base plus the drag; when it ends,
             // the current angle becomes the new base.
-            bool returnValue = rotationDrager.GetDelta(out deltaRadius);
-            if (!returnValue)
+            bool dragging = rotationDrager.GetDelta(out dragDelta);
+            if (!dragging)
             {
                 stableRotationDelta = currentRotationDelta;
             }
             else
             {
                 // The delta is scaled by 360 to give degrees; for example 0.25 adds 90 degrees.
-                currentRotationDelta = stableRotationDelta + deltaRadius * 360f; 
+                currentRotationDelta = stableRotationDelta + dragDelta * 360f; 
             }
         }
 

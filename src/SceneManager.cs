@@ -131,19 +131,19 @@ public class SceneManager : MonoBehaviourX
 
     public void ShadeActor(int actorId)
     {
-        GameObject temp = ActorManager.Ins.GetActor(actorId);
-        if (temp == null)
+        GameObject actor = ActorManager.Ins.GetActor(actorId);
+        if (actor == null)
         {
             return;
         }
-        _toggleActorLogic(temp, true);
-        GameObject tempBody = GameObjectHelper.FindChildByName(temp, "BODY");
+        _toggleActorLogic(actor, true);
+        GameObject actorBody = GameObjectHelper.FindChildByName(actor, "BODY");
 
-        if (null != tempBody)
+        if (null != actorBody)
         {
-            _toggleActorBody(tempBody, true);
+            _toggleActorBody(actorBody, true);
         }
-        shadeMgr.ShadeActor(temp);
+        shadeMgr.ShadeActor(actor);
     }
 
     public void EndShade()

@@ -74,11 +74,10 @@ public class BloodManager : MonoBehaviourX
                     }
                 }
 
-                GameObject instance = UnityEngine.Object.Instantiate(bloodTemplate) as GameObject;
-                instance.transform.parent = this.transform;
-                go = instance;
+                go = UnityEngine.Object.Instantiate(bloodTemplate) as GameObject;
+                go.transform.parent = this.transform;
 
-                go.layer = 8;
+                go.layer = LayersDefine.Ngui;
                 // Set after parenting, so the new parent's scale does not distort the number.
                 go.transform.localScale = Vector3.one;
             }

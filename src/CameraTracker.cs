@@ -147,9 +147,9 @@ public class CameraTracker : MonoBehaviourX
         }
 
         pool.Push(lastFollowPoint);
-        // In battle state 2 the point is pushed three times, so it weighs more in the average and
+        // In the idle battle state the point is pushed three times, so it weighs more in the average and
         // the camera catches up faster.
-        if (ActorManager.Ins.GetBattleState() == 2)
+        if (ActorManager.Ins.GetBattleState() == ActorManager.BS_IDLE)
         {
             pool.Push(lastFollowPoint);
             pool.Push(lastFollowPoint);
@@ -211,18 +211,18 @@ public class CameraTracker : MonoBehaviourX
         if (null != rotationDrager)
         {
             //get rotation delta
-            float deltaRadius = 0f;
+            float dragDelta = 0f;
             // While the drag goes on, the angle is the stored base plus the drag; when it ends,
             // the current angle becomes the new base.
-            bool returnValue = rotationDrager.GetDelta(out deltaRadius);
-            if (!returnValue)
+            bool dragging = rotationDrager.GetDelta(out dragDelta);
+            if (!dragging)
             {
                 stableRotationDelta = currentRotationDelta;
             }
             else
             {
                 // The delta is scaled by 360 to give degrees; for example 0.25 adds 90 degrees.
-                currentRotationDelta = stableRotationDelta + deltaRadius * 360f; 
+                currentRotationDelta = stableRotationDelta + dragDelta * 360f; 
             }
         }
 

@@ -26,8 +26,8 @@ public class DbgTool
     public static void PrintMemoryInfo(int count)
     {
         List<MemInfo> list = new List<MemInfo>();
-        UnityEngine.Object[] Objects = UnityEngine.Object.FindObjectsOfType<UnityEngine.Object>();
-        foreach (UnityEngine.Object o in Objects)
+        UnityEngine.Object[] objects = UnityEngine.Object.FindObjectsOfType<UnityEngine.Object>();
+        foreach (UnityEngine.Object o in objects)
         {
             MemInfo info = new MemInfo();
             info.size = Profiler.GetRuntimeMemorySize(o);

@@ -25,7 +25,7 @@ public class Eventer
 			int count = list.events.Count;
 			for (int i = 0; i < count; ++i)
 			{
-				CALLBACK callback = list.events[i] as CALLBACK;
+				CALLBACK callback = list.events[i];
 				callback(args);
 			}
 			list.Leave();

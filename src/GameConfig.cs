@@ -4,10 +4,10 @@ public sealed class GameConfig
 {
 	public const float PATHPOINT_RADIUS = 10.0f;
 	/// <summary>
-	/// 0.0166666675 is 1/60 as a float. AI_NORMAL_UPDATE is the float nearest 0.1.
+	/// AI_FAST_UPDATE is a 60th of a second. AI_NORMAL_UPDATE is the float one step above 0.1f.
 	/// </summary>
-	public const float AI_FAST_UPDATE = (0.0166666675f);
-	public const float AI_NORMAL_UPDATE = (0.10000001f);
+	public const float AI_FAST_UPDATE = 1f / 60f;
+	public const float AI_NORMAL_UPDATE = 0.10000001f;
 	
 	public const string ACTOR_FOLDER = "Actor/";
 	

@@ -27,9 +27,9 @@ public class GameObjectPointer : MonoBehaviour
 	/// Stores the target before the null check, so a null target also clears any earlier one. The
 	/// offsets are in screen pixels at a 1280-wide reference.
 	/// </summary>
-	public bool PointObject(GameObject _target, float offsetX, float offsetY)
+	public bool PointObject(GameObject targetObject, float offsetX, float offsetY)
 	{
-		target = _target;
+		target = targetObject;
 		xOffsetValue = offsetX;
 		yOffsetValue = offsetY;
 
@@ -37,7 +37,7 @@ public class GameObjectPointer : MonoBehaviour
 		{
 			return false;
 		}
-        uicamera = NGUITools.FindCameraForLayer(8);
+        uicamera = NGUITools.FindCameraForLayer(LayersDefine.Ngui);
         gameObject.SetActive(true);
         screenScale = Screen.width / 1280.0f;
         

@@ -50,15 +50,15 @@ public class GameObjectPointerMgr : MonoBehaviourX
             return null;
         }
 
-        GameObject dropObject = GameObject.Instantiate(instanceTemplate) as GameObject;
-        dropObject.transform.parent = transform;
-        // Layer 8 and unit scale are applied to both pointer sources so they look the same under
+        GameObject pointerObject = GameObject.Instantiate(instanceTemplate) as GameObject;
+        pointerObject.transform.parent = transform;
+        // The NGUI layer and unit scale are applied to both pointer sources so they look the same under
         // this parent.
-        dropObject.layer = 8;
-        dropObject.transform.localScale = Vector3.one;
-        GameObjectPointer pointer = dropObject.GetComponent<GameObjectPointer>();
+        pointerObject.layer = LayersDefine.Ngui;
+        pointerObject.transform.localScale = Vector3.one;
+        GameObjectPointer pointer = pointerObject.GetComponent<GameObjectPointer>();
         pointer.PointObject(targetObject, offsetX, offsetY);
-        return dropObject;
+        return pointerObject;
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ public class GameObjectPointerMgr : MonoBehaviourX
         }
 
         pointerObject.transform.parent = transform;
-        pointerObject.layer = 8;
+        pointerObject.layer = LayersDefine.Ngui;
         pointerObject.transform.localScale = Vector3.one;
         pointer.PointObject(targetObject, offsetX, offsetY);
         return pointerObject;

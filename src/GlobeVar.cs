@@ -57,8 +57,7 @@ public class GlobeVar
             return "55555";
         }
 
-        String bundleVersionCode = XmlReadHandle.GetAttribute(root, "bundleVersionCode");
-        return bundleVersionCode;
+        return XmlReadHandle.GetAttribute(root, GameConfig.BUNDLE_VERSION_CODE_FIELDNAME);
     }
 
     public static void setCdnUrl(string url)
@@ -139,7 +138,6 @@ public class GlobeVar
 
     public static VersionData GetExtraPackVersionByLanguage(string packName, string langCode)
     {
-        VersionData version = new VersionData();
         return i18nLocalPackVer.GetVersionDataByPackNameAndLanguage(packName, langCode);
     }
 

@@ -116,7 +116,7 @@ public class LuaManager : Singleton<LuaManager>
 
     public void StartLua()
     {
-        GameLog.Procedure(string.Format("LuaManager: start lua"));
+        GameLog.Procedure("LuaManager: start lua");
         var timeBegin = Time.realtimeSinceStartup;
         // Boot.lua must define the globals looked up below, so it runs before them.
         DoFile("Boot.lua");

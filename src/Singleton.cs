@@ -6,7 +6,7 @@ public class Singleton<T> where T: new()
 		get {
 			if (instance == null) {
 				// Created lazily on first access through the parameterless constructor.
-				instance = (default(T) == null) ? System.Activator.CreateInstance<T>() : default(T);
+				instance = new T();
 			}
 			return instance;
 		}

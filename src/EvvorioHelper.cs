@@ -20,16 +20,16 @@ public class EvvorioHelper
 
 	public static string GetEvvorioUrl(string url, string fmt, params object[] args)
 	{
-		StringBuilder stringBuilder = new StringBuilder();
-		object[] array = new object[args.Length];
+		StringBuilder signSource = new StringBuilder();
+		object[] escapedArgs = new object[args.Length];
 		for (int i = 0; i < args.Length; i++)
 		{
-			stringBuilder.Append(args[i].ToString());
-			array[i] = Uri.EscapeDataString(args[i].ToString());
+			signSource.Append(args[i].ToString());
+			escapedArgs[i] = Uri.EscapeDataString(args[i].ToString());
 		}
-		string text = BaseHelper.StringToMd5("<SIGN_SALT_PREFIX>" + stringBuilder.ToString() + "<SIGN_SALT_SUFFIX>");
-		string text2 = string.Format(fmt, array);
-		return $"{url}?{text2}&sign={text}";
+		string sign = BaseHelper.StringToMd5("<SIGN_SALT_PREFIX>" + signSource.ToString() + "<SIGN_SALT_SUFFIX>");
+		string query = string.Format(fmt, escapedArgs);
+		return $"{url}?{query}&sign={sign}";
 	}
 
 	public static string EncodeBase64(string value)
@@ -58,9 +58,9 @@ public class EvvorioHelper
 		}
 		try
 		{
-			byte[] array = Convert.FromBase64String(value);
-			VfsHelper.XorBuff(ref array, 1);
-			return Encoding.UTF8.GetString(array);
+			byte[] bytes = Convert.FromBase64String(value);
+			VfsHelper.XorBuff(ref bytes, 1);
+			return Encoding.UTF8.GetString(bytes);
 		}
 		catch (Exception)
 		{
@@ -96,30 +96,29 @@ public class EvvorioHelper
 		}
 		for (int j = 1; j < 3; j++)
 		{
-			string key2 = "oldUserName_" + j;
-			string key3 = "oldUserName_" + (j + 1);
-			PlayerPrefs.SetString(key2, PlayerPrefs.GetString(key3));
+			string key = "oldUserName_" + j;
+			string nextKey = "oldUserName_" + (j + 1);
+			PlayerPrefs.SetString(key, PlayerPrefs.GetString(nextKey));
 		}
 		PlayerPrefs.SetString("oldUserName_3", value);
 	}
 
 	public static string[] ReadUserName()
 	{
-		string[] array = new string[3];
+		string[] userNames = new string[3];
 		for (int i = 0; i < 3; i++)
 		{
 			string key = "oldUserName_" + (i + 1);
 			if (PlayerPrefs.GetString(key) != null)
 			{
-				string text = PlayerPrefs.GetString(key);
-				array[i] = text;
+				userNames[i] = PlayerPrefs.GetString(key);
 			}
 			else
 			{
-				array[i] = string.Empty;
+				userNames[i] = string.Empty;
 			}
 		}
-		return array;
+		return userNames;
 	}
 
 	public static string GetMacAddress()
@@ -131,9 +130,7 @@ public class EvvorioHelper
 		_macAddress = "unknow_mac";
 		try
 		{
-			NetworkInterface[] allNetworkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
-			NetworkInterface[] array = allNetworkInterfaces;
-			foreach (NetworkInterface networkInterface in array)
+			foreach (NetworkInterface networkInterface in NetworkInterface.GetAllNetworkInterfaces())
 			{
 				if (networkInterface.Description == "en0")
 				{

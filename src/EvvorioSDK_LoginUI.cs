@@ -14,7 +14,7 @@ public class EvvorioSDK_LoginUI : MonoBehaviourX
 
 	private GameObject ctlUserNameMenu;
 
-	private bool Isopen;
+	private bool isUserNameMenuOpen;
 
 	private string lastUsername = string.Empty;
 
@@ -39,62 +39,57 @@ public class EvvorioSDK_LoginUI : MonoBehaviourX
 			AutoLogin(username, password);
 		}
 		EvvorioHelper.SaveConfig("auto_login_game", "1");
-		scope.Listen("EvvorioGameRegisterSuccess", OnEvvorioGameReigisterSuccess);
-		return;
+		scope.Listen("EvvorioGameRegisterSuccess", OnEvvorioGameRegisterSuccess);
 	}
 
 	private void AutoLogin(string username, string password)
 	{
 		string userType = EvvorioHelper.ReadConfig("user_type");
-		if (userType == "1")
+		if (userType == IOS_Evvorio_SDK_Define.account_guest)
 		{
 			DoGuestLoginAgain(username, password, userType);
 		}
-		else if (userType == "0")
+		else if (userType == IOS_Evvorio_SDK_Define.account_normal)
 		{
 			DoAccountLogin(username, password, userType);
 		}
-		return;
 	}
 
-	private void OnEvvorioGameReigisterSuccess(object[] args)
+	private void OnEvvorioGameRegisterSuccess(object[] args)
 	{
 		string password = EvvorioHelper.ReadConfig("password");
 		string username = EvvorioHelper.ReadConfig("username");
-		DoAccountLogin(username, password, "0");
-		return;
+		DoAccountLogin(username, password, IOS_Evvorio_SDK_Define.account_normal);
 	}
 
 	private void DoAccountLogin(string username, string password, string user_type)
 	{
 		string uuid = SystemInfo.deviceUniqueIdentifier;
-		object[] args = new object[] { 4u, username, password, user_type, uuid };
+		object[] args = new object[] { IOS_Evvorio_SDK_Define.gameid, username, password, user_type, uuid };
 		string url = EvvorioHelper.GetEvvorioUrl("https://passport.example/user/login", "gameid={0}&username={1}&pwd={2}&user_type={3}&uuid={4}", args);
 		lastUsername = username;
 		lastPassword = password;
 		SDKSender.SendSDKCommand("EventPoint", "SDKLOGIN_REQUEST");
 		DownloadManager.Ins.PostUrl(url, OnLoginAccountCallback);
-		return;
 	}
 
 	private void DoGuestLoginAgain(string username, string password, string user_type)
 	{
 		string uuid = SystemInfo.deviceUniqueIdentifier;
-		string text = "1";
-		object[] args = new object[] { 4u, username, password, user_type, uuid, text };
+		string guest = "1";
+		object[] args = new object[] { IOS_Evvorio_SDK_Define.gameid, username, password, user_type, uuid, guest };
 		string url = EvvorioHelper.GetEvvorioUrl("https://passport.example/user/login", "gameid={0}&username={1}&pwd={2}&user_type={3}&uuid={4}&guest={5}", args);
 		lastUsername = username;
 		lastPassword = password;
 		SDKSender.SendSDKCommand("EventPoint", "SDKLOGIN_REQUEST");
 		DownloadManager.Ins.PostUrl(url, OnLoginAccountCallback);
-		return;
 	}
 
 	private void LoginSuccess(string username, string password, string passportid, string user_type)
 	{
 		SDKSender.SendSDKCommand("EventPoint", "SDKLOGIN_SUCCESS");
-		string val = EvvorioHelper.ReadConfig("Patch");
-		if (val == "1")
+		string patchSuccess = EvvorioHelper.ReadConfig("Patch");
+		if (patchSuccess == "1")
 		{
 			LuaFunSet.FireEvent("PatchSuccessOnce", null);
 			EvvorioHelper.SaveConfig("Patch", "0");
@@ -102,7 +97,7 @@ public class EvvorioSDK_LoginUI : MonoBehaviourX
 		EvvorioHelper.SaveConfig("username", username);
 		EvvorioHelper.SaveConfig("password", password);
 		EvvorioHelper.SaveConfig("passportid", passportid);
-		if (user_type == "0")
+		if (user_type == IOS_Evvorio_SDK_Define.account_normal)
 		{
 			EvvorioHelper.SaveUserName(username);
 			EvvorioHelper.SaveConfig(username, password);
@@ -122,31 +117,28 @@ public class EvvorioSDK_LoginUI : MonoBehaviourX
 		}
 		else
 		{
-			JsonData obj = JsonMapper.ToObject(www.text);
-			string text = obj["status"].ToString();
-			if (text != "0")
+			JsonData jsonData = JsonMapper.ToObject(www.text);
+			string status = jsonData["status"].ToString();
+			if (status != "0")
 			{
-				LuaFunSet.FireEvent("ShowAlertOSD", obj["msg"].ToString());
+				LuaFunSet.FireEvent("ShowAlertOSD", jsonData["msg"].ToString());
 			}
 			else
 			{
-				string text2 = obj["data"]["passportid"].ToString();
-				string text3 = obj["data"]["user_type"].ToString();
-				LoginSuccess(lastUsername, lastPassword, text2, text3);
+				string passportid = jsonData["data"]["passportid"].ToString();
+				string user_type = jsonData["data"]["user_type"].ToString();
+				LoginSuccess(lastUsername, lastPassword, passportid, user_type);
 			}
 		}
-		return;
 	}
 
 	private void DoFirstGuestLogin(GameObject obj)
 	{
 		string deviceUniqueIdentifier = SystemInfo.deviceUniqueIdentifier;
 		string macAddress = EvvorioHelper.GetMacAddress();
-		object[] args = new object[] { 4u, IOS_Evvorio_SDK_Define.platform, deviceUniqueIdentifier, macAddress };
+		object[] args = new object[] { IOS_Evvorio_SDK_Define.gameid, IOS_Evvorio_SDK_Define.platform, deviceUniqueIdentifier, macAddress };
 		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("https://passport.example/user/guest_login", "gameid={0}&platform={1}&uuid={2}&mac={3}", args);
-		DownloadManager download = DownloadManager.Ins;
-		download.PostUrl(evvorioUrl, OnGuestCallback);
-		return;
+		DownloadManager.Ins.PostUrl(evvorioUrl, OnGuestCallback);
 	}
 
 	private void OnGuestCallback(string error, string url, WWW www)
@@ -157,49 +149,46 @@ public class EvvorioSDK_LoginUI : MonoBehaviourX
 		}
 		else
 		{
-			JsonData obj = JsonMapper.ToObject(www.text);
-			string text = obj["status"].ToString();
-			if (text != "0")
+			JsonData jsonData = JsonMapper.ToObject(www.text);
+			string status = jsonData["status"].ToString();
+			if (status != "0")
 			{
-				LuaFunSet.FireEvent("ShowAlertOSD", obj["msg"].ToString());
+				LuaFunSet.FireEvent("ShowAlertOSD", jsonData["msg"].ToString());
 			}
 			else
 			{
-				string passportid = obj["data"]["passportid"].ToString();
-				string user_type = obj["data"]["user_type"].ToString();
-				string username = obj["data"]["username"].ToString();
-				string password = obj["data"]["pwd"].ToString();
+				string passportid = jsonData["data"]["passportid"].ToString();
+				string user_type = jsonData["data"]["user_type"].ToString();
+				string username = jsonData["data"]["username"].ToString();
+				string password = jsonData["data"]["pwd"].ToString();
 				LoginSuccess(username, password, passportid, user_type);
 			}
 		}
-		return;
 	}
 
 	private void OnButtonLogin(GameObject obj)
 	{
-		string value = ctlUsername.GetComponent<UIInput>().value;
+		string username = ctlUsername.GetComponent<UIInput>().value;
 		string evvorioPassword = EvvorioHelper.GetEvvorioPassword(ctlPassword.GetComponent<UIInput>().value);
-		if (string.IsNullOrEmpty(value) || string.IsNullOrEmpty(evvorioPassword))
+		if (string.IsNullOrEmpty(username) || string.IsNullOrEmpty(evvorioPassword))
 		{
 			LuaFunSet.FireEvent("ShowConfigAlertOSD", "MOBYGAME_HIT_ACCOUNT_OR_PASSWORD_EMPTY");
 		}
 		else
 		{
-			DoAccountLogin(value, evvorioPassword, "0");
-			EvvorioHelper.SaveConfig("username", value);
+			DoAccountLogin(username, evvorioPassword, IOS_Evvorio_SDK_Define.account_normal);
+			EvvorioHelper.SaveConfig("username", username);
 			EvvorioHelper.SaveConfig("password", evvorioPassword);
 		}
-		return;
 	}
 
 	private void OnButtonRegister(GameObject obj)
 	{
 		if (gameObject.GetComponent<EvvorioSDK_Register>() == null)
 		{
-			EvvorioSDK_Register evvorioSDK_Register = gameObject.AddComponent<EvvorioSDK_Register>();
-			evvorioSDK_Register.SetRegisterMode(EvvorioSDK_Register.EvvorioRegisterType.REGISTER_MODE);
+			EvvorioSDK_Register register = gameObject.AddComponent<EvvorioSDK_Register>();
+			register.SetRegisterMode(EvvorioSDK_Register.EvvorioRegisterType.REGISTER_MODE);
 		}
-		return;
 	}
 
 	private void OnButtonaFastStart(GameObject obj)
@@ -208,7 +197,6 @@ public class EvvorioSDK_LoginUI : MonoBehaviourX
 		{
 			ctlGuestDialog.SetActive(true);
 		}
-		return;
 	}
 
 	private void OnCancelGuestMode(GameObject obj)
@@ -217,86 +205,82 @@ public class EvvorioSDK_LoginUI : MonoBehaviourX
 		{
 			ctlGuestDialog.SetActive(false);
 		}
-		return;
 	}
 
 	private void OnBtnUserNameMenu(GameObject obj)
 	{
-		if (!(ctlUserNameMenu == null))
+		if (ctlUserNameMenu != null)
 		{
-			Isopen = !Isopen;
-			ctlUserNameMenu.SetActive(Isopen);
-			if (Isopen)
+			isUserNameMenuOpen = !isUserNameMenuOpen;
+			ctlUserNameMenu.SetActive(isUserNameMenuOpen);
+			if (isUserNameMenuOpen)
 			{
-				string[] array = EvvorioHelper.ReadUserName();
-				int num = 0;
-				while (num < 3)
+				string[] userNames = EvvorioHelper.ReadUserName();
+				int i = 0;
+				while (i < 3)
 				{
-					string key = "PanelUserName_" + (num + 1);
-					SetUserNameImport(key, array[num]);
-					num++;
+					string key = "PanelUserName_" + (i + 1);
+					SetUserNameImport(key, userNames[i]);
+					i++;
 				}
 			}
 		}
-		return;
 	}
 
 	private void SetUserNameImport(string key, string value)
 	{
-		GameObject gameObject = GameObjectHelper.FindChildByName(layoutInstance, key);
-		UILabel component = gameObject.GetComponent<UILabel>();
+		GameObject entry = GameObjectHelper.FindChildByName(layoutInstance, key);
+		UILabel label = entry.GetComponent<UILabel>();
 		if (value == string.Empty)
 		{
-			gameObject.SetActive(false);
+			entry.SetActive(false);
 		}
 		else
 		{
-			component.text = value;
+			label.text = value;
 		}
-		return;
 	}
 
 	private void OnchangeUserName(GameObject obj)
 	{
-		UILabel component = obj.GetComponent<UILabel>();
+		UILabel label = obj.GetComponent<UILabel>();
 		if (ctlUsername != null)
 		{
-			ctlUsername.GetComponent<UIInput>().value = component.text;
+			ctlUsername.GetComponent<UIInput>().value = label.text;
 		}
 		if (ctlPassword != null)
 		{
-			ctlPassword.GetComponent<UIInput>().value = EvvorioHelper.ReadConfig(component.text.ToString());
+			ctlPassword.GetComponent<UIInput>().value = EvvorioHelper.ReadConfig(label.text);
 		}
 		if (ctlUserNameMenu != null)
 		{
-			Isopen = !Isopen;
-			ctlUserNameMenu.SetActive(Isopen);
+			isUserNameMenuOpen = !isUserNameMenuOpen;
+			ctlUserNameMenu.SetActive(isUserNameMenuOpen);
 		}
-		return;
 	}
 
 	private bool LoadUI()
 	{
 		GameObject prefab = ResourceMgr.Load("UILayout/V2/PanelAccountEntry") as GameObject;
-		GameObject gameObject = GameObject.Find("_ROOT/_UI_ROOT");
-		layoutInstance = NGUITools.AddChild(gameObject, prefab);
-		GameObject gameObject2 = GameObjectHelper.FindChildByName(layoutInstance, "ButtonLogin");
-		UIEventListener.Get(gameObject2).onClick = OnButtonLogin;
-		GameObject gameObject3 = GameObjectHelper.FindChildByName(layoutInstance, "ButtonRegister");
-		UIEventListener.Get(gameObject3).onClick = OnButtonRegister;
-		GameObject gameObject4 = GameObjectHelper.FindChildByName(layoutInstance, "ButtonaFastStart");
-		UIEventListener.Get(gameObject4).onClick = OnButtonaFastStart;
-		GameObject gameObject5 = GameObjectHelper.FindChildByName(layoutInstance, "BtnUserNameMenu");
-		UIEventListener.Get(gameObject5).onClick = OnBtnUserNameMenu;
-		GameObject gameObject6 = GameObjectHelper.FindChildByName(layoutInstance, "BtnCloseUserNameMenu");
-		UIEventListener.Get(gameObject6).onClick = OnBtnUserNameMenu;
+		GameObject uiRoot = GameObject.Find("_ROOT/_UI_ROOT");
+		layoutInstance = NGUITools.AddChild(uiRoot, prefab);
+		GameObject buttonLogin = GameObjectHelper.FindChildByName(layoutInstance, "ButtonLogin");
+		UIEventListener.Get(buttonLogin).onClick = OnButtonLogin;
+		GameObject buttonRegister = GameObjectHelper.FindChildByName(layoutInstance, "ButtonRegister");
+		UIEventListener.Get(buttonRegister).onClick = OnButtonRegister;
+		GameObject buttonFastStart = GameObjectHelper.FindChildByName(layoutInstance, "ButtonaFastStart");
+		UIEventListener.Get(buttonFastStart).onClick = OnButtonaFastStart;
+		GameObject btnUserNameMenu = GameObjectHelper.FindChildByName(layoutInstance, "BtnUserNameMenu");
+		UIEventListener.Get(btnUserNameMenu).onClick = OnBtnUserNameMenu;
+		GameObject btnCloseUserNameMenu = GameObjectHelper.FindChildByName(layoutInstance, "BtnCloseUserNameMenu");
+		UIEventListener.Get(btnCloseUserNameMenu).onClick = OnBtnUserNameMenu;
 		ctlUsername = GameObjectHelper.FindChildByName(layoutInstance, "UsernameBox");
 		ctlPassword = GameObjectHelper.FindChildByName(layoutInstance, "PasswordBox");
 		for (int i = 1; i < 4; i++)
 		{
 			string name = "PanelUserName_" + i;
-			GameObject gameObject7 = GameObjectHelper.FindChildByName(layoutInstance, name);
-			UIEventListener.Get(gameObject7).onClick = OnchangeUserName;
+			GameObject userNameEntry = GameObjectHelper.FindChildByName(layoutInstance, name);
+			UIEventListener.Get(userNameEntry).onClick = OnchangeUserName;
 		}
 		ctlUserNameMenu = GameObjectHelper.FindChildByName(layoutInstance, "UserNameMenu");
 		ctlGuestDialog = GameObjectHelper.FindChildByName(layoutInstance, "GuestDialog");
@@ -304,24 +288,24 @@ public class EvvorioSDK_LoginUI : MonoBehaviourX
 		{
 			ctlGuestDialog.SetActive(false);
 		}
-		GameObject gameObject8 = GameObjectHelper.FindChildByName(layoutInstance, "btnUseGuestMode");
-		if (gameObject8 != null)
+		GameObject btnUseGuestMode = GameObjectHelper.FindChildByName(layoutInstance, "btnUseGuestMode");
+		if (btnUseGuestMode != null)
 		{
-			UIEventListener.Get(gameObject8).onClick = DoFirstGuestLogin;
+			UIEventListener.Get(btnUseGuestMode).onClick = DoFirstGuestLogin;
 		}
-		GameObject gameObject9 = GameObjectHelper.FindChildByName(layoutInstance, "btnGuestCancel");
-		if (gameObject9 != null)
+		GameObject btnGuestCancel = GameObjectHelper.FindChildByName(layoutInstance, "btnGuestCancel");
+		if (btnGuestCancel != null)
 		{
-			UIEventListener.Get(gameObject9).onClick = OnCancelGuestMode;
+			UIEventListener.Get(btnGuestCancel).onClick = OnCancelGuestMode;
 		}
-		GameObject gameObject10 = GameObjectHelper.FindChildByName(layoutInstance, "GuestHitText");
-		if (gameObject10 != null)
+		GameObject guestHitText = GameObjectHelper.FindChildByName(layoutInstance, "GuestHitText");
+		if (guestHitText != null)
 		{
-			string luaString = LuaFunSet.GetLuaString("MOBYGAME_GUEST_HIT");
-			UILabel component = gameObject10.GetComponent<UILabel>();
-			if (component != null)
+			string guestHit = LuaFunSet.GetLuaString("MOBYGAME_GUEST_HIT");
+			UILabel label = guestHitText.GetComponent<UILabel>();
+			if (label != null)
 			{
-				component.text = luaString;
+				label.text = guestHit;
 			}
 		}
 		return true;

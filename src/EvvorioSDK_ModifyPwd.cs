@@ -26,13 +26,13 @@ public class EvvorioSDK_ModifyPwd : MonoBehaviour
 
 	private bool LoadUI()
 	{
-		GameObject gameObject = ResourceMgr.Load("UILayout/V2/PanelModifyPwd") as GameObject;
+		GameObject prefab = ResourceMgr.Load("UILayout/V2/PanelModifyPwd") as GameObject;
 		GameObject parent = GameObject.Find("_ROOT/_UI_ROOT");
-		layoutInstance = NGUITools.AddChild(parent, gameObject);
-		GameObject gameObject2 = GameObjectHelper.FindChildByName(layoutInstance, "ButtonCancel");
-		UIEventListener.Get(gameObject2).onClick = OnButtonCancel;
-		GameObject gameObject3 = GameObjectHelper.FindChildByName(layoutInstance, "ButtonTrue");
-		UIEventListener.Get(gameObject3).onClick = OnButtonTrue;
+		layoutInstance = NGUITools.AddChild(parent, prefab);
+		GameObject buttonCancel = GameObjectHelper.FindChildByName(layoutInstance, "ButtonCancel");
+		UIEventListener.Get(buttonCancel).onClick = OnButtonCancel;
+		GameObject buttonTrue = GameObjectHelper.FindChildByName(layoutInstance, "ButtonTrue");
+		UIEventListener.Get(buttonTrue).onClick = OnButtonTrue;
 		ctlPassword = GameObjectHelper.FindChildByName(layoutInstance, "NewPassword1");
 		ctlPassword2 = GameObjectHelper.FindChildByName(layoutInstance, "NewPassword2");
 		ctlOldPassword = GameObjectHelper.FindChildByName(layoutInstance, "OldPassword");
@@ -53,16 +53,16 @@ public class EvvorioSDK_ModifyPwd : MonoBehaviour
 		}
 		Debug.Log(www.text);
 		JsonData jsonData = JsonMapper.ToObject(www.text);
-		string text = jsonData["status"].ToString();
+		string status = jsonData["status"].ToString();
 		LuaFunSet.FireEvent("ShowAlertOSD", jsonData["msg"].ToString());
-		if (!(text != "0"))
+		if (status == "0")
 		{
 			ClosePanel();
-			string text2 = EvvorioHelper.ReadConfig("username");
-			EvvorioHelper.SaveUserName(text2);
-			EvvorioHelper.SaveConfig(text2, lastBindPassword);
+			string username = EvvorioHelper.ReadConfig("username");
+			EvvorioHelper.SaveUserName(username);
+			EvvorioHelper.SaveConfig(username, lastBindPassword);
 			EvvorioHelper.SaveConfig("password", lastBindPassword);
-			EvvorioHelper.SaveConfig("user_type", "0");
+			EvvorioHelper.SaveConfig("user_type", IOS_Evvorio_SDK_Define.account_normal);
 		}
 	}
 
@@ -71,9 +71,9 @@ public class EvvorioSDK_ModifyPwd : MonoBehaviour
 		OnButtonTrueAccount();
 	}
 
-	private bool CommonCheck(string password, string password2, string username)
+	private bool CommonCheck(string password, string password2, string oldPassword)
 	{
-		if (string.IsNullOrEmpty(password) || string.IsNullOrEmpty(password2) || string.IsNullOrEmpty(username))
+		if (string.IsNullOrEmpty(password) || string.IsNullOrEmpty(password2) || string.IsNullOrEmpty(oldPassword))
 		{
 			LuaFunSet.FireEvent("ShowConfigAlertOSD", "RENSAVO_HIT_NEW_AND_OLD_PASSWORD");
 			return false;
@@ -83,7 +83,7 @@ public class EvvorioSDK_ModifyPwd : MonoBehaviour
 			LuaFunSet.FireEvent("ShowConfigAlertOSD", "RENSAVO_HIT_CHECK_2PASSWORD");
 			return false;
 		}
-		if (password.Length < 3 || username.Length < 3)
+		if (password.Length < 3 || oldPassword.Length < 3)
 		{
 			LuaFunSet.FireEvent("ShowConfigAlertOSD", "RENSAVO_HIT_ACCOUNT_ORPASSWORD_SHORT");
 			return false;
@@ -93,20 +93,20 @@ public class EvvorioSDK_ModifyPwd : MonoBehaviour
 
 	private void OnButtonTrueAccount()
 	{
-		string text = EvvorioHelper.ReadConfig("passportid");
-		if (string.IsNullOrEmpty(text))
+		string passportid = EvvorioHelper.ReadConfig("passportid");
+		if (string.IsNullOrEmpty(passportid))
 		{
 			LuaFunSet.FireEvent("ShowConfigAlertOSD", "RENSAVO_HIT_PASSPORTID_INVALID");
 			return;
 		}
 		string evvorioPassword = EvvorioHelper.GetEvvorioPassword(ctlPassword.GetComponent<UIInput>().value);
 		string evvorioPassword2 = EvvorioHelper.GetEvvorioPassword(ctlPassword2.GetComponent<UIInput>().value);
-		string evvorioPassword3 = EvvorioHelper.GetEvvorioPassword(ctlOldPassword.GetComponent<UIInput>().value);
-		if (!CommonCheck(evvorioPassword, evvorioPassword2, evvorioPassword3))
+		string oldPassword = EvvorioHelper.GetEvvorioPassword(ctlOldPassword.GetComponent<UIInput>().value);
+		if (!CommonCheck(evvorioPassword, evvorioPassword2, oldPassword))
 		{
 			return;
 		}
-		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("https://account.portal.example/user/modify_pwd", "gameid={0}&passportid={1}&newpwd={2}&pwd={3}&platform={4}", 4u, text, evvorioPassword, evvorioPassword3, IOS_Evvorio_SDK_Define.platform);
+		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("https://account.portal.example/user/modify_pwd", "gameid={0}&passportid={1}&newpwd={2}&pwd={3}&platform={4}", IOS_Evvorio_SDK_Define.gameid, passportid, evvorioPassword, oldPassword, IOS_Evvorio_SDK_Define.platform);
 		lastBindPassword = evvorioPassword;
 		DownloadManager.Ins.PostUrl(evvorioUrl, OnModifyPwdCallback);
 	}

@@ -35,20 +35,20 @@ public class EvvorioSDK_Register : MonoBehaviour
 		LoadUI();
 	}
 
-	public void SetRegisterMode(EvvorioRegisterType mrt)
+	public void SetRegisterMode(EvvorioRegisterType mode)
 	{
-		registerType = mrt;
+		registerType = mode;
 	}
 
 	private bool LoadUI()
 	{
 		GameObject prefab = ResourceMgr.Load("UILayout/V2/PanelNewAccount") as GameObject;
-		GameObject gameObject = GameObject.Find("_ROOT/_UI_ROOT");
-		layoutInstance = NGUITools.AddChild(gameObject, prefab);
-		GameObject gameObject2 = GameObjectHelper.FindChildByName(layoutInstance, "ButtonCancel");
-		UIEventListener.Get(gameObject2).onClick = OnButtonCancel;
-		GameObject gameObject3 = GameObjectHelper.FindChildByName(layoutInstance, "ButtonRegister");
-		UIEventListener.Get(gameObject3).onClick = OnButtonRegister;
+		GameObject uiRoot = GameObject.Find("_ROOT/_UI_ROOT");
+		layoutInstance = NGUITools.AddChild(uiRoot, prefab);
+		GameObject buttonCancel = GameObjectHelper.FindChildByName(layoutInstance, "ButtonCancel");
+		UIEventListener.Get(buttonCancel).onClick = OnButtonCancel;
+		GameObject buttonRegister = GameObjectHelper.FindChildByName(layoutInstance, "ButtonRegister");
+		UIEventListener.Get(buttonRegister).onClick = OnButtonRegister;
 		ctlPassword = GameObjectHelper.FindChildByName(layoutInstance, "Password1");
 		ctlPassword2 = GameObjectHelper.FindChildByName(layoutInstance, "Password2");
 		ctlUserName = GameObjectHelper.FindChildByName(layoutInstance, "Username");
@@ -58,7 +58,6 @@ public class EvvorioSDK_Register : MonoBehaviour
 	private void OnButtonCancel(object obj)
 	{
 		ClosePanel();
-		return;
 	}
 
 	private void OnBindAccountCallback(string error, string url, WWW www)
@@ -71,8 +70,8 @@ public class EvvorioSDK_Register : MonoBehaviour
 		{
 			Debug.Log(www.text);
 			JsonData jsonData = JsonMapper.ToObject(www.text);
-			string text = jsonData["status"].ToString();
-			if (text != "0")
+			string status = jsonData["status"].ToString();
+			if (status != "0")
 			{
 				return;
 			}
@@ -81,10 +80,9 @@ public class EvvorioSDK_Register : MonoBehaviour
 			EvvorioHelper.SaveConfig(lastBindUserName, lastBindPassword);
 			EvvorioHelper.SaveConfig("username", lastBindUserName);
 			EvvorioHelper.SaveConfig("password", lastBindPassword);
-			EvvorioHelper.SaveConfig("user_type", "0");
+			EvvorioHelper.SaveConfig("user_type", IOS_Evvorio_SDK_Define.account_normal);
 			Eventer.Fire("EvvorioGameBindSuccess");
 		}
-		return;
 	}
 
 	private void OnRegisterAccountCallback(string error, string url, WWW www)
@@ -96,26 +94,25 @@ public class EvvorioSDK_Register : MonoBehaviour
 		else
 		{
 			Debug.Log(www.text);
-			JsonData obj = JsonMapper.ToObject(www.text);
-			LuaFunSet.FireEvent("ShowAlertOSD", obj["msg"].ToString());
-			string text = obj["status"].ToString();
-			if (!(text != "0"))
+			JsonData jsonData = JsonMapper.ToObject(www.text);
+			LuaFunSet.FireEvent("ShowAlertOSD", jsonData["msg"].ToString());
+			string status = jsonData["status"].ToString();
+			if (status == "0")
 			{
-				string text2 = obj["data"]["passportid"].ToString();
-				string text3 = obj["data"]["user_type"].ToString();
-				string evvorioPassword = lastBindPassword;
-				string value = lastBindUserName;
+				string passportid = jsonData["data"]["passportid"].ToString();
+				string userType = jsonData["data"]["user_type"].ToString();
+				string password = lastBindPassword;
+				string username = lastBindUserName;
 				ClosePanel();
-				EvvorioHelper.SaveUserName(value);
-				EvvorioHelper.SaveConfig(value, evvorioPassword);
-				EvvorioHelper.SaveConfig("password", evvorioPassword);
-				EvvorioHelper.SaveConfig("username", value);
-				EvvorioHelper.SaveConfig("passportid", text2);
-				EvvorioHelper.SaveConfig("user_type", text3);
+				EvvorioHelper.SaveUserName(username);
+				EvvorioHelper.SaveConfig(username, password);
+				EvvorioHelper.SaveConfig("password", password);
+				EvvorioHelper.SaveConfig("username", username);
+				EvvorioHelper.SaveConfig("passportid", passportid);
+				EvvorioHelper.SaveConfig("user_type", userType);
 				Eventer.Fire("EvvorioGameRegisterSuccess");
 			}
 		}
-		return;
 	}
 
 	private void OnButtonRegister(object obj)
@@ -152,44 +149,41 @@ public class EvvorioSDK_Register : MonoBehaviour
 
 	private void OnBindAccount()
 	{
-		string text = EvvorioHelper.ReadConfig("passportid");
-		if (string.IsNullOrEmpty(text))
+		string passportid = EvvorioHelper.ReadConfig("passportid");
+		if (string.IsNullOrEmpty(passportid))
 		{
 			LuaFunSet.FireEvent("ShowConfigAlertOSD", "MOBYGAME_HIT_PASSPORTID_INVALID");
 			return;
 		}
 		string evvorioPassword = EvvorioHelper.GetEvvorioPassword(ctlPassword.GetComponent<UIInput>().value);
 		string evvorioPassword2 = EvvorioHelper.GetEvvorioPassword(ctlPassword2.GetComponent<UIInput>().value);
-		string value = ctlUserName.GetComponent<UIInput>().value;
-		if (!CommonCheck(evvorioPassword, evvorioPassword2, value))
+		string username = ctlUserName.GetComponent<UIInput>().value;
+		if (!CommonCheck(evvorioPassword, evvorioPassword2, username))
 		{
 			return;
 		}
-		object[] args = new object[] { 4u, text, value, evvorioPassword };
+		object[] args = new object[] { IOS_Evvorio_SDK_Define.gameid, passportid, username, evvorioPassword };
 		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("https://passport.example/user/bind", "gameid={0}&passportid={1}&username={2}&pwd={3}", args);
-		lastBindUserName = value;
+		lastBindUserName = username;
 		lastBindPassword = evvorioPassword;
 		DownloadManager.Ins.PostUrl(evvorioUrl, OnBindAccountCallback);
-		return;
 	}
 
 	private void OnRegisterAccount()
 	{
 		string evvorioPassword = EvvorioHelper.GetEvvorioPassword(ctlPassword.GetComponent<UIInput>().value);
 		string evvorioPassword2 = EvvorioHelper.GetEvvorioPassword(ctlPassword2.GetComponent<UIInput>().value);
-		string value = ctlUserName.GetComponent<UIInput>().value;
-		if (!CommonCheck(evvorioPassword, evvorioPassword2, value))
+		string username = ctlUserName.GetComponent<UIInput>().value;
+		if (!CommonCheck(evvorioPassword, evvorioPassword2, username))
 		{
 			return;
 		}
 		string macAddress = EvvorioHelper.GetMacAddress();
 		string deviceUniqueIdentifier = SystemInfo.deviceUniqueIdentifier;
-		object[] args = new object[] { 4u, value, evvorioPassword, deviceUniqueIdentifier, macAddress, IOS_Evvorio_SDK_Define.platform };
+		object[] args = new object[] { IOS_Evvorio_SDK_Define.gameid, username, evvorioPassword, deviceUniqueIdentifier, macAddress, IOS_Evvorio_SDK_Define.platform };
 		string evvorioUrl = EvvorioHelper.GetEvvorioUrl("https://passport.example/user/reg", "gameid={0}&username={1}&pwd={2}&uuid={3}&mac={4}&platform={5}", args);
-		lastBindUserName = value;
+		lastBindUserName = username;
 		lastBindPassword = evvorioPassword;
-		DownloadManager download = DownloadManager.Ins;
-		download.PostUrl(evvorioUrl, OnRegisterAccountCallback);
-		return;
+		DownloadManager.Ins.PostUrl(evvorioUrl, OnRegisterAccountCallback);
 	}
 }

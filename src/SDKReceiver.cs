@@ -92,12 +92,12 @@ public static class SDKReceiver {
 	{
 		// With clearLoginToken the token is returned once, then reset to the offline marker, so a
 		// second call gets "OFFLINE".
-		string rt = loginToken;
+		string token = loginToken;
 		if( clearLoginToken ){ 
 			loginToken = OFFLINE_LOGIN_PARAM;
 			loginTokenTick = float.MinValue;
 		}
-		return rt;
+		return token;
 	}
 	
 	
@@ -149,8 +149,8 @@ public static class SDKReceiver {
 
 	static public bool IsGuestMode()
 	{
-		string isGuestMode = EvvorioHelper.ReadConfig("user_type");
-		return isGuestMode == "1";
+		string userType = EvvorioHelper.ReadConfig("user_type");
+		return userType == IOS_Evvorio_SDK_Define.account_guest;
 	}
 
 	static public string GetSdkAccountName()
@@ -170,7 +170,7 @@ public static class SDKReceiver {
 
 	public static int GetSdkSpecVersionId()
 	{
-		return (int)IOS_Evvorio_SDK_Define.sdk_ver_id;
+		return IOS_Evvorio_SDK_Define.sdk_ver_id;
 	}
 	
 	public static void IapConfirmPaySuccess()

@@ -15,7 +15,7 @@ public class SDKReceiver_Android_AP : MonoBehaviourX
 		});
 		
 		scope.Listen ("GuestBindAccount", delegate(object[] args) {
-			if((EvvorioSDK_Register)gameObject.GetComponent<EvvorioSDK_Register>() == null)
+			if(gameObject.GetComponent<EvvorioSDK_Register>() == null)
 			{
 				EvvorioSDK_Register register = gameObject.AddComponent<EvvorioSDK_Register>();
 				register.SetRegisterMode(EvvorioSDK_Register.EvvorioRegisterType.BIND_MODE);
@@ -23,7 +23,7 @@ public class SDKReceiver_Android_AP : MonoBehaviourX
 		});
 		
 		scope.Listen ("ModifyPwdAccount", delegate(object[] args) {
-			if((EvvorioSDK_ModifyPwd)gameObject.GetComponent<EvvorioSDK_ModifyPwd>() == null)
+			if(gameObject.GetComponent<EvvorioSDK_ModifyPwd>() == null)
 			{
 				gameObject.AddComponent<EvvorioSDK_ModifyPwd>();
 			}
@@ -35,8 +35,8 @@ public class SDKReceiver_Android_AP : MonoBehaviourX
 		});
 		
 		//Purchase server listener
-		EvvorioIapListener iapListenter = GetComponent<EvvorioIapListener>();
-		if(null == iapListenter)
+		EvvorioIapListener iapListener = GetComponent<EvvorioIapListener>();
+		if(null == iapListener)
 		{
 			gameObject.AddComponent<EvvorioIapListener>();
 		}  
@@ -53,8 +53,8 @@ public class SDKReceiver_Android_AP : MonoBehaviourX
 		Debug.LogWarning( "[ANDROID_Evvorio_SDK] Login Success: " + loginJson );
 		EvvorioHelper.SaveConfig("passportid", loginJson);
 		
-		var noAuth = EvvorioHelper.ReadConfig("Patch");
-		if ( noAuth == "1" )
+		var patchSuccess = EvvorioHelper.ReadConfig("Patch");
+		if ( patchSuccess == "1" )
 		{
 			LuaFunSet.FireEvent("PatchSuccessOnce",null);
 			EvvorioHelper.SaveConfig("Patch", "0");

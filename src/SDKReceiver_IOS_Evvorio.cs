@@ -12,27 +12,27 @@ public class SDKReceiver_IOS_Evvorio : MonoBehaviourX
 		});
 		scope.Listen("GuestBindAccount", delegate
 		{
-			if (base.gameObject.GetComponent<EvvorioSDK_Register>() == null)
+			if (gameObject.GetComponent<EvvorioSDK_Register>() == null)
 			{
-				EvvorioSDK_Register evvorioSDK_Register = base.gameObject.AddComponent<EvvorioSDK_Register>();
-				evvorioSDK_Register.SetRegisterMode(EvvorioSDK_Register.EvvorioRegisterType.BIND_MODE);
+				EvvorioSDK_Register register = gameObject.AddComponent<EvvorioSDK_Register>();
+				register.SetRegisterMode(EvvorioSDK_Register.EvvorioRegisterType.BIND_MODE);
 			}
 		});
 		scope.Listen("ModifyPwdAccount", delegate
 		{
-			if (base.gameObject.GetComponent<EvvorioSDK_ModifyPwd>() == null)
+			if (gameObject.GetComponent<EvvorioSDK_ModifyPwd>() == null)
 			{
-				base.gameObject.AddComponent<EvvorioSDK_ModifyPwd>();
+				gameObject.AddComponent<EvvorioSDK_ModifyPwd>();
 			}
 		});
 		scope.Listen("EvvorioGameBindSuccess", delegate
 		{
 			LuaFunSet.FireEvent("RensaVoBindSuccess", null);
 		});
-		EvvorioIapListener evvorioIapListener = GetComponent<EvvorioIapListener>();
-		if (evvorioIapListener == null)
+		EvvorioIapListener iapListener = GetComponent<EvvorioIapListener>();
+		if (iapListener == null)
 		{
-			base.gameObject.AddComponent<EvvorioIapListener>();
+			gameObject.AddComponent<EvvorioIapListener>();
 		}
 	}
 
@@ -46,8 +46,8 @@ public class SDKReceiver_IOS_Evvorio : MonoBehaviourX
 	{
 		Debug.LogWarning("[IOS_Evvorio_SDK] Login Success: " + loginJson);
 		EvvorioHelper.SaveConfig("passportid", loginJson);
-		string text = EvvorioHelper.ReadConfig("Patch");
-		if (text == "1")
+		string patchSuccess = EvvorioHelper.ReadConfig("Patch");
+		if (patchSuccess == "1")
 		{
 			LuaFunSet.FireEvent("PatchSuccessOnce", null);
 			EvvorioHelper.SaveConfig("Patch", "0");

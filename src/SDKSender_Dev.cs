@@ -12,16 +12,16 @@ public class SDKSender_Dev : SDKSenderImplInterface
 
 	private void sendSdkMessage(string funcName, string param)
 	{
-		GameObject gameObject = GameObjectHelper.Find("_ROOT/_MANAGER/_SDK_MANAGER");
-		if (null != gameObject)
+		GameObject sdkManager = GameObjectHelper.Find(CALLBACK_GAMEOBJECT_NAME);
+		if (null != sdkManager)
 		{
-			gameObject.SendMessage(funcName, param, SendMessageOptions.RequireReceiver);
+			sdkManager.SendMessage(funcName, param, SendMessageOptions.RequireReceiver);
 		}
 	}
 
 	public override string GetSDKType()
 	{
-		return "DEV_MAYDAY";
+		return SDK_TYPE_NAME;
 	}
 
 	public override bool InitSDK()
@@ -32,11 +32,11 @@ public class SDKSender_Dev : SDKSenderImplInterface
 
 	public override void ShowLogin()
 	{
-		GameObject gameObject = GameObjectHelper.Find("_ROOT/_MANAGER/_SDK_MANAGER");
-		if (null != gameObject)
+		GameObject sdkManager = GameObjectHelper.Find(CALLBACK_GAMEOBJECT_NAME);
+		if (null != sdkManager)
 		{
-			DevSDK_LoginUI devSDK_LoginUI = gameObject.AddComponent<DevSDK_LoginUI>();
-			devSDK_LoginUI.ShowLogin(justLogout);
+			DevSDK_LoginUI loginUI = sdkManager.AddComponent<DevSDK_LoginUI>();
+			loginUI.ShowLogin(justLogout);
 			justLogout = false;
 		}
 	}
@@ -74,7 +74,6 @@ public class SDKSender_Dev : SDKSenderImplInterface
 
 	public override string GetSDKParam(string paramType)
 	{
-		string empty = string.Empty;
 		if (paramType.Equals("CPSID"))
 		{
 			return "0";
@@ -87,6 +86,6 @@ public class SDKSender_Dev : SDKSenderImplInterface
 		{
 			return string.Empty;
 		}
-		return empty;
+		return string.Empty;
 	}
 }

@@ -67,7 +67,7 @@ public class SDKSender_IOS_Evvorio : SDKSenderImplInterface
 
 	public override string GetSDKType()
 	{
-		return "IOS_EVVORIO";
+		return SDK_TYPE_NAME;
 	}
 
 	public override bool InitSDK()
@@ -97,7 +97,6 @@ public class SDKSender_IOS_Evvorio : SDKSenderImplInterface
 
 	public override string GetSDKParam(string paramType)
 	{
-		string empty = string.Empty;
 		if (paramType.Equals("GAMEID"))
 		{
 			return GlobeVar.v2GameId;
@@ -106,13 +105,13 @@ public class SDKSender_IOS_Evvorio : SDKSenderImplInterface
 		{
 			return "false";
 		}
-		return empty;
+		return string.Empty;
 	}
 
 	public override void SendSDKCommand(string command, string param)
 	{
-		string empty = string.Empty;
-		if (!eventPointArray.TryGetValue(param, out empty))
+		string point = string.Empty;
+		if (!eventPointArray.TryGetValue(param, out point))
 		{
 			return;
 		}
@@ -120,10 +119,10 @@ public class SDKSender_IOS_Evvorio : SDKSenderImplInterface
 
 	public static void SendEvvorioSdkMessage(string funcName, string param)
 	{
-		GameObject gameObject = GameObjectHelper.Find("_ROOT/_MANAGER/_SDK_MANAGER");
-		if (null != gameObject)
+		GameObject sdkManager = GameObjectHelper.Find(CALLBACK_GAMEOBJECT_NAME);
+		if (null != sdkManager)
 		{
-			gameObject.SendMessage(funcName, param, SendMessageOptions.RequireReceiver);
+			sdkManager.SendMessage(funcName, param, SendMessageOptions.RequireReceiver);
 		}
 	}
 }

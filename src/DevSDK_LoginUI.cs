@@ -60,8 +60,8 @@ public class DevSDK_LoginUI : MonoBehaviour
 	bool LoadUI()
 	{
 		GameObject prefab = ResourceMgr.Load("UILayout/Internal/DevSDK/PanelDevSDKLogin") as GameObject;
-		GameObject UIRoot = GameObject.Find("_ROOT/_UI_ROOT");
-		layoutInstance = NGUITools.AddChild (UIRoot, prefab);
+		GameObject uiRoot = GameObject.Find("_ROOT/_UI_ROOT");
+		layoutInstance = NGUITools.AddChild (uiRoot, prefab);
 		
 		groupLogin = GameObjectHelper.FindChildByName (layoutInstance, "LoginGroup");
 		inputId = GetComponentByName<UIInput>("InputUserName");
@@ -79,15 +79,15 @@ public class DevSDK_LoginUI : MonoBehaviour
 		//btnRelogin events
 		UIEventListener.Get (btnRelogin).onClick = OnReloginClick;
 		
-		string name = PlayerPrefs.GetString("LastLoginUserName");
-		if (name.Length > 0) 
+		string lastUserName = PlayerPrefs.GetString("LastLoginUserName");
+		if (lastUserName.Length > 0) 
 		{
-			id = name;
-			inputId.value = name;
+			id = lastUserName;
+			inputId.value = lastUserName;
 			if (noAutoLogin == false)
 			{
 				//PanelAutoLogin.label
-				labelAutoLogin.text = string.Format ("[bb8844][b]欢迎回来[/b][-]\n[ffffff]{0}[-]", name);
+				labelAutoLogin.text = string.Format ("[bb8844][b]欢迎回来[/b][-]\n[ffffff]{0}[-]", lastUserName);
 				NGUITools.SetActiveSelf (groupAutoLogin, true);
 				Invoke ("doAutoLoginCallback", AUTO_LOGIN_PENDING);
 			} 

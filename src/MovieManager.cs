@@ -60,7 +60,7 @@ public class MovieManager : MonoBehaviour
         StartCoroutine(_PlayCompanyLogoMovieTask(filename, cSharpEvent));
     }
 
-    private IEnumerator _PlayCompanyLogoMovieTask(string filename, string CSharpEvent)
+    private IEnumerator _PlayCompanyLogoMovieTask(string filename, string cSharpEvent)
     {
         PlayMovieNow(filename, false);
         yield return new WaitForEndOfFrame();
@@ -68,7 +68,7 @@ public class MovieManager : MonoBehaviour
         UIHelper.PresentLoadingUI();
         yield return new WaitForSeconds(0.1f);
 
-        Eventer.Fire(CSharpEvent);
+        Eventer.Fire(cSharpEvent);
 
         yield break;
     }

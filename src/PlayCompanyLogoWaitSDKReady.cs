@@ -21,7 +21,6 @@ public class PlayCompanyLogoWaitSDKReady : MonoBehaviour
     void Start()
     {
         startTime = Time.realtimeSinceStartup;
-        GameObject uiRoot = GameObject.Find("_ROOT/_UI_ROOT");
     }
 
     //--------------------------------------------------
@@ -31,7 +30,7 @@ public class PlayCompanyLogoWaitSDKReady : MonoBehaviour
     {
         if ( SDKReceiver.IsSDKReady() ) // 第一次玩家要和SDK有交互
         {
-            Single showTime = Time.realtimeSinceStartup - startTime;
+            float showTime = Time.realtimeSinceStartup - startTime;
 
             if ( showTime > LOGO_SHOW_MIN_TIME )
             {

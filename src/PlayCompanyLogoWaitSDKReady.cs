@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class PlayCompanyLogoWaitSDKReady : MonoBehaviour
@@ -21,7 +20,6 @@ public class PlayCompanyLogoWaitSDKReady : MonoBehaviour
     void Start()
     {
         startTime = Time.realtimeSinceStartup;
-        GameObject uiRoot = GameObject.Find("_ROOT/_UI_ROOT");
     }
 
     //--------------------------------------------------
@@ -31,7 +29,7 @@ public class PlayCompanyLogoWaitSDKReady : MonoBehaviour
     {
         if ( SDKReceiver.IsSDKReady() ) // 第一次玩家要和SDK有交互
         {
-            Single showTime = Time.realtimeSinceStartup - startTime;
+            float showTime = Time.realtimeSinceStartup - startTime;
 
             if ( showTime > LOGO_SHOW_MIN_TIME )
             {

@@ -62,19 +62,19 @@ public class AutoPatchServer : MonoBehaviourX
 			}
 
 			object[] arg = new object[] { url };
-			int result = 1;
+			int result = DownloadState.DS_DOWNLOADING;
 			DownloadManager.Ins.Download( url, (error, _url, www) =>
 			{
 				result = PatchFileUpdate.PatchFileDownload(error, _url, www);
 			}, true);
 
-			while (result == 1)
+			while (result == DownloadState.DS_DOWNLOADING)
 			{
 				yield return null;
 			}
 
 			// 文件下载成功
-			if (result == 0)
+			if (result == DownloadState.DS_OK)
 			{
 				Debug.Log(string.Format("补丁包下载成功: {0}", url));
 				Eventer.Fire("DownloadingFileDone", arg);
@@ -83,7 +83,7 @@ public class AutoPatchServer : MonoBehaviourX
 				break;
 			}
 			// 磁盘写入失败，返回上层直接提示用户不可修改
-			else if (result == -2)
+			else if (result == DownloadState.DS_WRITE_FILE_FAIL)
 			{
 				Debug.LogError(string.Format("补丁包写入失败: {0}", url));
 				Eventer.Fire("DownloadFileWriteError", arg);
@@ -92,7 +92,7 @@ public class AutoPatchServer : MonoBehaviourX
 				break;
 			}
 			// 失败下载
-			else if (result == -1)
+			else if (result == DownloadState.DS_DOWNLOAD_FAIL)
 			{
 				// 先等下载管理器完成缓冲
 				Debug.LogError(string.Format("补丁包下载失败: {0}", url));
@@ -140,13 +140,13 @@ public class AutoPatchServer : MonoBehaviourX
 			Eventer.Fire("NewVersionBatchDownload", GlobeVar.localVersion, task.version);
 
 			// 去下载
-			bool taksSucc = false;
+			bool taskSucc = false;
 			yield return StartCoroutine( DownloadPatchFile( task, (bool succ) =>
 			{
-				taksSucc = succ;
+				taskSucc = succ;
 			}) );
 
-			if (!taksSucc)
+			if (!taskSucc)
 			{
 				yield return false;
 				yield break;

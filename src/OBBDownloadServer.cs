@@ -140,58 +140,58 @@ public class OBBDownloadServer:MonoBehaviourX
                 }
 
                 object[] arg = new object[] { taskURL };
-                int taskRet = 1;
+                int taskRet = DownloadState.DS_DOWNLOADING;
                 DownloadManager.Ins.Download(
                                 taskURL,
                                 delegate(string error, string _url, WWW www)
                                 {
                                     if (error != null)
                                     {
-                                        taskRet = -1;
+                                        taskRet = DownloadState.DS_DOWNLOAD_FAIL;
                                         Debug.LogError(string.Format("Download Fail: {0}, {1}", _url, error));
                                     }
                                     else
                                     {
-                                        taskRet = 0;
+                                        taskRet = DownloadState.DS_OK;
                                         BaseHelper.MakDirValid(getOBBDir());
 
-                                        string utfPath = getMainOBBPath();
-                                        BaseHelper.ForceDeleteFile(utfPath);
+                                        string obbPath = getMainOBBPath();
+                                        BaseHelper.ForceDeleteFile(obbPath);
                                         try
                                         {
-                                            System.IO.File.WriteAllBytes(utfPath, www.bytes);
-                                            FileInfo info = new FileInfo(utfPath);
+                                            System.IO.File.WriteAllBytes(obbPath, www.bytes);
+                                            FileInfo info = new FileInfo(obbPath);
                                             if (www.bytes.Length != info.Length)
                                             {
-                                                taskRet = -2;
-                                                BaseHelper.ForceDeleteFile(utfPath);
+                                                taskRet = DownloadState.DS_WRITE_FILE_FAIL;
+                                                BaseHelper.ForceDeleteFile(obbPath);
                                             }
                                         }
                                         catch (System.Exception)
                                         {
-                                            taskRet = -2;
-                                            BaseHelper.ForceDeleteFile(utfPath);
+                                            taskRet = DownloadState.DS_WRITE_FILE_FAIL;
+                                            BaseHelper.ForceDeleteFile(obbPath);
                                         }
                                     }
                                 },
                                 true);			//reget=true
-                while (taskRet == 1) //预防下载完成但文件未写入硬盘完成
+                while (taskRet == DownloadState.DS_DOWNLOADING) //预防下载完成但文件未写入硬盘完成
                 {
                     yield return null;
                 }
                 switch (taskRet)
                 { 
-                    case 0:
+                    case DownloadState.DS_OK:
                         Debug.Log(string.Format("OBB下载成功: {0}", taskURL));
                         Eventer.Fire("DownloadingFileDone", arg);
                         taskCallback(true);
                         yield break;
-                    case -2:
+                    case DownloadState.DS_WRITE_FILE_FAIL:
                         Debug.LogError(string.Format("OBB写入失败: {0}", taskURL));
                         Eventer.Fire("DownloadFileWriteError", arg);
                         taskCallback(false);
                         yield break;
-                    case -1:
+                    case DownloadState.DS_DOWNLOAD_FAIL:
                         Debug.LogError(string.Format("OBB下载失败: {0}", taskURL));
                         yield return new WaitForSeconds(1.0f);
                         Debug.LogError(string.Format("Download Again: {0}", taskURL));
@@ -214,12 +214,12 @@ public class OBBDownloadServer:MonoBehaviourX
         Destroy(this.gameObject);
     }
 
-    //3, main task
+    // main task
     IEnumerator MakeOBBFileReady(string obbURL)
     {
         bool taskResult = false;
 
-        // 1, 写SD卡，获得路径
+        // 写SD卡，获得路径
         yield return StartCoroutine(DownloadOBBFile(obbURL, delegate(bool succ) { taskResult = succ; }));
         if (!taskResult)
         {

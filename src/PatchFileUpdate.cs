@@ -97,15 +97,15 @@ public static class PatchFileUpdate
     //--------------------------------------------------
     public static Int32 PatchFileDownload(String error, String url, WWW www)
     {
-        Int32 downloadFileOk = 0;
+        Int32 downloadState = DownloadState.DS_OK;
         if (error != null)
         {
-            downloadFileOk = -1;
+            downloadState = DownloadState.DS_DOWNLOAD_FAIL;
             Debug.LogError(string.Format("Download Fail: {0}, {1}", url, error));
         }
         else
         {
-            downloadFileOk = 0;
+            downloadState = DownloadState.DS_OK;
             BaseHelper.MakDirValid(DirDefine.PATCH_DL_CACHE);
 
             // 保存到缓存目录，其它人继续处理
@@ -118,18 +118,18 @@ public static class PatchFileUpdate
                 System.IO.FileInfo fInfo = new FileInfo(filepath);
                 if (www.bytes.Length != fInfo.Length)
                 {
-                    downloadFileOk = -2;
+                    downloadState = DownloadState.DS_WRITE_FILE_FAIL;
                 }
             }
             catch (Exception)
             {
-                downloadFileOk = -2;
+                downloadState = DownloadState.DS_WRITE_FILE_FAIL;
             }
 
             GameLog.Procedure(string.Format("Download Finish: {0}", url));
         }
 
-        return downloadFileOk;
+        return downloadState;
     }
 
     #region 异步获取服务器文件的大小

@@ -252,9 +252,9 @@ public class AutoPatchUI : MonoBehaviourX
 			FileProgressPrecent.text = FormatSize(CurrentDownloadFileSize*value) + "/" + FormatSize(CurrentDownloadFileSize);
 
 			// 总进度信息显示(app更新显示)
-			float perVal = 1.0f/(float)DownloadTotalNum;
-			float perTemp = (float)(CurrentDownloadNum + value)*perVal;
-			float final = 0.5f + perTemp*0.5f; // 0.5f是游戏启动检测用了的进度换算
+			float perVal = 1.0f/DownloadTotalNum;
+			float perTemp = (CurrentDownloadNum + value)*perVal;
+			float final = ReleaseFileProcedure.ReleaseFileProgress + perTemp*ReleaseFileProcedure.UpdateFileProgress; // 游戏启动检测用了的进度换算
 			Eventer.Fire("GameStartProgressValue", final);
 		}
 	}
@@ -338,11 +338,11 @@ public class AutoPatchUI : MonoBehaviourX
 	void OnGameVersionInitFailed(object[] args)
 	{
 		int reasonCode = (int)args[0];
-		if (reasonCode == 1)
+		if (reasonCode == VersionInitErrorCode.DATA_BAD)
 			guiHintContent = LanguageRes.BAD_DATA;
-		else if (reasonCode == 2)
+		else if (reasonCode == VersionInitErrorCode.SPACE_NOT_ENOUGH)
 			guiHintContent = LanguageRes.SPACE_NOT_ENOUGH;
-		else if (reasonCode == 3)
+		else if (reasonCode == VersionInitErrorCode.ENV_CHECK_FAIL)
 			guiHintContent = LanguageRes.ENV_CHECK_FAIL;
 
 		LoadGuiFont();

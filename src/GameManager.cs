@@ -155,7 +155,7 @@ public class GameManager : MonoBehaviourX
                 }
                 else
                 {
-                    Eventer.Fire("GameStartProgressValue", 0.5F);
+                    Eventer.Fire("GameStartProgressValue", ReleaseFileProcedure.ReleaseFileProgress);
                     yield return new WaitForEndOfFrame();
 
                     Eventer.Fire("EnterVersionUpdateCheck");

@@ -60,7 +60,7 @@ public class ReleaseFileProcedure : MonoBehaviour
 			string pathname     = Path.Combine(DirDefine.DOCUMENT_DIR, fi.documentPathname);
 
             // 这里对i18n资源做了特殊处理
-            if(fi.fileType != 3 && fi.fileType != 5)
+            if(fi.fileType != BDFileInfo.TYPE_ASSETBUNDLE_I18N && fi.fileType != BDFileInfo.TYPE_WORDIMAGE)
             {
                 if (VfsHelper.ReleaseAssetToPersistent(pathname, fi.internalAssetPath))
                 {
@@ -76,7 +76,7 @@ public class ReleaseFileProcedure : MonoBehaviour
                     Debug.LogError(string.Format("Release File {0} Fail!", fi.internalAssetPath));
 
                     // 释放文件时错误，明确现在是Release足迹
-					Eventer.Fire("GameVersionInitFailed", 1);
+					Eventer.Fire("GameVersionInitFailed", VersionInitErrorCode.DATA_BAD);
 
 					// On failure nothing below runs, so no local version is written and version
 					// update check is never entered.
@@ -178,7 +178,7 @@ public class ReleaseFileProcedure : MonoBehaviour
 	{
 		// Run only creates the host object. Start does the work, and Clear destroys the object
 		// when finished.
-		GameObject procdure	= new GameObject("__ReleaseFileProcedure__");
-		procdure.AddComponent<ReleaseFileProcedure>();
+		GameObject procedure	= new GameObject("__ReleaseFileProcedure__");
+		procedure.AddComponent<ReleaseFileProcedure>();
 	}
 }

@@ -257,7 +257,7 @@ public class ResourceMgr : Singleton<ResourceMgr>
     public bool LoadInternalFiles()
     {
         // 加载内部包
-        BDFileInfo[] files              = BDFileDef.GetFilesByType(2);
+        BDFileInfo[] files              = BDFileDef.GetFilesByType(BDFileInfo.TYPE_ASSETBUNDLE);
         for (int i = 0; i < files.Length; i++)
         {
             string filename             = Path.Combine(DirDefine.DOCUMENT_DIR, files[i].documentPathname);
@@ -279,7 +279,7 @@ public class ResourceMgr : Singleton<ResourceMgr>
     public bool LoadI18NResourceBundles()
     {
         // 加载本地化资源包
-        BDFileInfo[] files = BDFileDef.GetFilesByType(3, 5);
+        BDFileInfo[] files = BDFileDef.GetFilesByType(BDFileInfo.TYPE_ASSETBUNDLE_I18N, BDFileInfo.TYPE_WORDIMAGE);
         for (int i = 0; i < files.Length; i++)
         {
             string filename         = Path.Combine(DirDefine.DOCUMENT_DIR, files[i].documentPathname);

@@ -146,7 +146,7 @@ public class VFSManager : Singleton<VFSManager>
         // Unloading first keeps a reload from hitting duplicate keys in Add.
         UnloadAllPackage();
 
-        BDFileInfo[] files          = BDFileDef.GetFilesByType(1);
+        BDFileInfo[] files          = BDFileDef.GetFilesByType(BDFileInfo.TYPE_STREAM);
         for(int i = 0; i < files.Length; i++)
         {
             // A package that fails to load is logged and skipped; the others still load.

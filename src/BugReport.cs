@@ -61,16 +61,16 @@ public class BugReport : UnityEngine.MonoBehaviour
 		String bugReport = outFilename = Path.Combine(DirDefine.DOCUMENT_DIR, logName);
 		if (File.Exists(bugReport))
 		{
-			int limitMb = GlobeVar.bugMaxLen;
+			int limitBytes = GlobeVar.bugMaxLen;
 			if (SystemUtils.IsWifiEnable())
-				limitMb *= 4;
+				limitBytes *= 4;
 
 			string content = string.Empty;
 
 			try
 			{
 				FileStream fs = File.OpenRead(bugReport);
-				int byteSize = (int) Math.Min(fs.Length, limitMb);
+				int byteSize = (int) Math.Min(fs.Length, limitBytes);
 				byte[] bytes = new byte[byteSize];
 				fs.Read(bytes, 0, byteSize);
 				fs.Close();
@@ -138,12 +138,12 @@ public class BugReport : UnityEngine.MonoBehaviour
 			String time = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
 
 			VersionData localVersion = BDFileDef.ReadLocalVersionData();
-			string tempStr1 = string.Format("Time={0},Bin={1},Local={2}{3}",
+			string versionInfo = string.Format("Time={0},Bin={1},Local={2}{3}",
 				time,
 				GlobeVar.binaryVersion.ToString(),
 				localVersion.ToString(),
 				SegmentSeparator);
-			header.Append(tempStr1);
+			header.Append(versionInfo);
 
 			header.Append("dev=" + SystemInfo.deviceModel + ";");
 			header.Append("uid=" + SystemInfo.deviceUniqueIdentifier + ";");

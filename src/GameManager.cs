@@ -44,8 +44,8 @@ public class GameManager : MonoBehaviourX
     //--------------------------------------------------
     // 监控器
     //--------------------------------------------------
-    private static uint _gameFame = 0;
-    public static uint gameFrame { get { return _gameFame; } }
+    private static uint _gameFrame = 0;
+    public static uint gameFrame { get { return _gameFrame; } }
 
     private static uint _fpsCount = 0;
     private static float _lastTime = 0F;
@@ -129,7 +129,7 @@ public class GameManager : MonoBehaviourX
         VfsManagerEditorHelper.SetupEditorHelper();
 
         // 绑定事件
-        BindEnvents();
+        BindEvents();
 
         if (BuildSetting.ReleaseMode)
         {
@@ -174,7 +174,7 @@ public class GameManager : MonoBehaviourX
     //--------------------------------------------------
     void Update()
     {
-        _gameFame++;
+        _gameFrame++;
         _fpsCount++;
         if (Time.realtimeSinceStartup > _lastTime + 1F)
         {
@@ -281,7 +281,7 @@ public class GameManager : MonoBehaviourX
         Eventer.Fire("EnterVersionCheck");
     }
 
-    private void BindEnvents()
+    private void BindEvents()
     {
         scope.Listen("SwitchToAutoPatchProcedure", (args) =>
         {

@@ -4,7 +4,7 @@ public static class HttpHelper
 {
 	public static void HttpPost( string url, LuaTable param, string eventName )
 	{
-		WWWForm _form = new WWWForm();
+		WWWForm form = new WWWForm();
 
 		// param is a Lua array of alternating key and value at 1-based indices. {"a","1","b","2"}
 		// gives the fields a=1 and b=2.
@@ -12,10 +12,10 @@ public static class HttpHelper
 		{
 			string key = param[i] as string;
 			string value = param[i + 1] as string;
-			_form.AddField(key, value);
+			form.AddField(key, value);
 		}
 
-		DownloadManager.Ins.Post(url, _form, delegate(string error, string _url, WWW www)
+		DownloadManager.Ins.Post(url, form, delegate(string error, string _url, WWW www)
 			{
 				// On failure this only logs, and eventName is not fired.
 				if( error != null )
@@ -34,10 +34,10 @@ public static class HttpHelper
         DownloadManager.Ins.Download(url0, delegate(string error, string url, WWW www)
 			{
 				string value = string.Empty;
-				bool error_fg = false;
+				bool failed = false;
 				if( error != null )
 				{
-					error_fg = true;
+					failed = true;
 				}
 				else
 				{
@@ -45,7 +45,7 @@ public static class HttpHelper
 				}
 				// Unlike HttpPost, this always fires, passing the error flag, the url and the
 				// BOM-trimmed text (empty on failure).
-				LuaFunSet.FireEvent(eventName, error_fg, url, value);
+				LuaFunSet.FireEvent(eventName, failed, url, value);
 			}
 		, false);
 	}

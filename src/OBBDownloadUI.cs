@@ -218,12 +218,12 @@ public class OBBDownloadUI : MonoBehaviourX
 		// Updates from any file other than the one announced by OBBStartDownloadingFile are
 		// ignored.
 		var file = (string)args[0];
-		var p = (float)args[1];
+		var progress = (float)args[1];
 		if(file == CurrentDownloadFile)
 		{
-			FileProgressBar.value = p;
-			// p is a 0..1 fraction; with a size of 2097152 and p = 0.5 this shows "1.00M/2.00M".
-			FileProgressPrecent.text = FormatSize(CurrentDownloadFileSize * p) + "/" + FormatSize(CurrentDownloadFileSize);
+			FileProgressBar.value = progress;
+			// progress is a 0..1 fraction; with a size of 2097152 and progress = 0.5 this shows "1.00M/2.00M".
+			FileProgressPrecent.text = FormatSize(CurrentDownloadFileSize * progress) + "/" + FormatSize(CurrentDownloadFileSize);
 		}
 	}
 	void OnDownloadingFileDone(object[] args)

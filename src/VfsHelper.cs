@@ -202,8 +202,7 @@ public static class VfsHelper
 		{
 			path = path.Substring(0, path.Length - ext.Length);
 		}
-		string _path = string.Format(@"BinaryData/{0}", path);
-		TextAsset tex = Resources.Load(_path) as TextAsset;
-		return tex;
+		string resourcePath = string.Format(@"BinaryData/{0}", path);
+		return Resources.Load(resourcePath) as TextAsset;
 	}
 }

@@ -94,11 +94,11 @@ public static class PatchAssist
             patch.version = nextVersion;
 
             Int64 fsize = 0;
-            String _size = XmlReadHandle.GetAttribute(nextNode, "size");
-            if (!String.IsNullOrEmpty(_size))
+            String sizeText = XmlReadHandle.GetAttribute(nextNode, "size");
+            if (!String.IsNullOrEmpty(sizeText))
             {
                 Int64 value = 0;
-                if (Int64.TryParse(_size, out value))
+                if (Int64.TryParse(sizeText, out value))
                 {
                     fsize = value;
                 }
@@ -137,8 +137,8 @@ public static class PatchAssist
             return true;
         }
 
-        string[] _files = Directory.GetFiles(DirDefine.DOCUMENT_PATCH_DIR);
-        foreach (String oldPatchFile in _files)
+        string[] files = Directory.GetFiles(DirDefine.DOCUMENT_PATCH_DIR);
+        foreach (String oldPatchFile in files)
         {
             String fileName = Path.GetFileNameWithoutExtension(oldPatchFile);
 

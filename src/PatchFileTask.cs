@@ -41,10 +41,10 @@ public class PatchFileTask
         return String.Format("{0}/{1}", urlIndex, urlList.Count);
     }
 
-    public void pushUrl(String _url, Int64 size)
+    public void pushUrl(String url, Int64 size)
     {
         var finfo = new PatchFileInfo();
-        finfo.url = _url;
+        finfo.url = url;
         finfo.size = size;
 
         urlList.Add(finfo);

@@ -102,7 +102,7 @@ public class ResourceMgr : Singleton<ResourceMgr>
     /// <summary>
     /// Every bundle opened, including those without an index, so Clear can unload all of them.
     /// </summary>
-    private List<AssetBundle> assetbundlHolds               = new List<AssetBundle>();
+    private List<AssetBundle> assetbundleHolds              = new List<AssetBundle>();
     /// <summary>
     /// Weak references, so this cache alone does not keep a loaded asset alive.
     /// </summary>
@@ -177,7 +177,7 @@ public class ResourceMgr : Singleton<ResourceMgr>
 
         // Recorded before the index check, so a bundle without an index is still unloaded by
         // Clear.
-        assetbundlHolds.Add(assetBundle);
+        assetbundleHolds.Add(assetBundle);
 
         // 如果不存在索引，这不要紧，我们允许不存在，那么就没有加载该包的任何资源
         if (!assetBundle.Contains("index"))
@@ -382,14 +382,14 @@ public class ResourceMgr : Singleton<ResourceMgr>
 	/// </summary>
 	void Clear()
     {
-        foreach (AssetBundle internalBundle in assetbundlHolds)
+        foreach (AssetBundle internalBundle in assetbundleHolds)
         {
             // Unload(true) also destroys objects already loaded from the bundle, which is why the
             // weak cache is cleared with it.
             internalBundle.Unload(true);
         }
 
-        assetbundlHolds.Clear();
+        assetbundleHolds.Clear();
 		caches.Clear();
 		assetbundles.Clear();
 
@@ -427,9 +427,7 @@ public class ResourceMgr : Singleton<ResourceMgr>
         UnityEngine.Object obj  = bundle.Load(url);
         if (obj == null)
         {
-			string bundleName   = bundle.name;
-
-            Debug.LogError(string.Format("Load_BundleObj:{0} Fail, bundleName={1}!", url, bundleName));
+            Debug.LogError(string.Format("Load_BundleObj:{0} Fail, bundleName={1}!", url, bundle.name));
             occurError      = true;
             return null;
         }
@@ -637,10 +635,10 @@ public class ResourceMgr : Singleton<ResourceMgr>
             {
                 // The mask texture path is resPath plus the postfix, for example "icon/a" +
                 // "_mask".
-                Texture2D zhezhao   = Load(resPath + maskPostfix) as Texture2D;
-                if (zhezhao != null)
+                Texture2D maskTexture = Load(resPath + maskPostfix) as Texture2D;
+                if (maskTexture != null)
                 {
-                    m.SetTexture("_MaskTex", zhezhao);
+                    m.SetTexture("_MaskTex", maskTexture);
                     // Setting null first means re-assigning the same material is seen as a change,
                     // so the new mask texture takes effect.
                     uiText.material = null;
@@ -763,14 +761,14 @@ public class ResourceMgr : Singleton<ResourceMgr>
         // Null or empty input gives an empty string instead of the digest of no bytes.
         if (String.IsNullOrEmpty(text)) return String.Empty;
 
-        byte[] xBytes           = System.Text.Encoding.UTF8.GetBytes(text);
-        byte[] yBytes           = new MD5CryptoServiceProvider().ComputeHash(xBytes);
+        byte[] textBytes        = System.Text.Encoding.UTF8.GetBytes(text);
+        byte[] hashBytes        = new MD5CryptoServiceProvider().ComputeHash(textBytes);
 
         // 16 digest bytes become 32 lower-case hex characters.
-        StringBuilder builder   = new StringBuilder(yBytes.Length);
-        for (int i = 0; i < yBytes.Length; ++i)
+        StringBuilder builder   = new StringBuilder(hashBytes.Length);
+        for (int i = 0; i < hashBytes.Length; ++i)
         {
-            builder.Append(yBytes[i].ToString("x2"));
+            builder.Append(hashBytes[i].ToString("x2"));
         }
         return builder.ToString();
     }
@@ -793,7 +791,7 @@ public class ResourceMgr : Singleton<ResourceMgr>
         }
 
         // Whole seconds since 1970-01-01 UTC; ticks are 100 ns, hence the divisor of 10,000,000.
-        long curTime            = (DateTime.UtcNow.Ticks - (new DateTime(1970, 1, 1)).Ticks) / ((long)10000000);
+        long curTime            = (DateTime.UtcNow.Ticks - (new DateTime(1970, 1, 1)).Ticks) / 10000000;
 
         // Example: "<md5>_1435133331.png". The cache lookup and expiry code parse this exact
         // layout.
@@ -914,7 +912,7 @@ public class ResourceMgr : Singleton<ResourceMgr>
         DirectoryInfo dirInfo                               = new DirectoryInfo(path);
         if (null == dirInfo || !dirInfo.Exists)             return 0;
 
-        long curTime                                        = (DateTime.UtcNow.Ticks - (new DateTime(1970, 1, 1)).Ticks) / ((long)10000000);
+        long curTime                                        = (DateTime.UtcNow.Ticks - (new DateTime(1970, 1, 1)).Ticks) / 10000000;
 
         // 首先，该缓存路径肯定是md5_1435133331.png这样子的，
         // 每次去掉扩展名(.png)，并且搜索第一个'_'的位置并+1即拿到了文件系统的时间
@@ -944,9 +942,9 @@ public class ResourceMgr : Singleton<ResourceMgr>
             }
         }
 
-        foreach (string md5Tmp in timeoutFilenames)
+        foreach (string filename in timeoutFilenames)
         {
-            BaseHelper.ForceDeleteFile(md5Tmp);
+            BaseHelper.ForceDeleteFile(filename);
         }
 
         return timeoutFilenames.Count;

@@ -207,7 +207,7 @@ public class BaseSocketTask
         catch (Exception e)
         {
             // Exceptions from the Lua side are logged and swallowed.
-            Debug.LogError(string.Format("BaseSocketTask Call Lua Exception: {0}", e.Message.ToString()));
+            Debug.LogError(string.Format("BaseSocketTask Call Lua Exception: {0}", e.Message));
         }
         return false;
     }
@@ -438,7 +438,7 @@ public class BaseSocketTask
                 // next Update.
                 if (se == null || se.SocketErrorCode != SocketError.WouldBlock)
                 {
-                    Debug.LogError(string.Format("BaseSocketTask Send Exception: {0}", e.Message.ToString()));
+                    Debug.LogError(string.Format("BaseSocketTask Send Exception: {0}", e.Message));
                     return resultCallback(SL_LOCAL_NETWORK_SEND_FAIL);
                 }
             }
@@ -455,8 +455,8 @@ public class BaseSocketTask
                     // The first reply byte is the package count, 1 to 255. If nothing has arrived,
                     // Receive throws WouldBlock and this runs again next frame.
                     byte[] recvPackageCount = new byte[1];
-                    int recvBytes1 = socket.Receive(recvPackageCount, 1, SocketFlags.None);
-                    if (recvBytes1 > 0)
+                    int recvCountBytes = socket.Receive(recvPackageCount, 1, SocketFlags.None);
+                    if (recvCountBytes > 0)
                     {
                         totalPackageCount = recvPackageCount[0];
                     }
@@ -550,7 +550,7 @@ public class BaseSocketTask
                 SocketException se = e as SocketException;
                 if (se == null || se.SocketErrorCode != SocketError.WouldBlock)
                 {
-                    Debug.LogError(string.Format("BaseSocketTask Recv Exception: {0}", e.Message.ToString()));
+                    Debug.LogError(string.Format("BaseSocketTask Recv Exception: {0}", e.Message));
                     return resultCallback(SL_LOCAL_NETWORK_RECV_FAIL);
                 }
             }

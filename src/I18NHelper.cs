@@ -31,20 +31,20 @@ public static class I18NHelper
 			var root = XmlReadHandle.ReadString(xmlText);
 			if (root != null && root.Children != null)
 			{
-				foreach (System.Security.SecurityElement lv1 in root.Children)
+				foreach (System.Security.SecurityElement node in root.Children)
 				{
-					string name = XmlReadHandle.GetAttribute(lv1, "name");
+					string name = XmlReadHandle.GetAttribute(node, "name");
 					if (!string.IsNullOrEmpty(name))
 					{
-						languageNameCodeMap.Add(name, lv1.Tag);
-						string isdefault = XmlReadHandle.GetAttribute(lv1, "default");
+						languageNameCodeMap.Add(name, node.Tag);
+						string isdefault = XmlReadHandle.GetAttribute(node, "default");
 					    // Success and configLoaded are set only when some child has
 					    // default="true". Without one, the built-in config is also parsed and
 					    // loading is retried on every call.
 					    if (!string.IsNullOrEmpty(isdefault) && isdefault.Equals("true"))
 					    {
 					        // If several children are marked default, the last one wins.
-					        defaultCode = lv1.Tag;
+					        defaultCode = node.Tag;
 					        configLoaded = true;
 					        toReturn = true;
 					    }
@@ -70,8 +70,8 @@ public static class I18NHelper
 			string configPath = System.IO.Path.Combine(DirDefine.DOCUMENT_BINARY_DIR, configXMLPath);
 			if (System.IO.File.Exists(configPath))
 			{
-				string file = System.IO.File.ReadAllText(configPath);
-				if (_ParseI18NConfig(file))
+				string xmlText = System.IO.File.ReadAllText(configPath);
+				if (_ParseI18NConfig(xmlText))
 				{
 					return;
 				}

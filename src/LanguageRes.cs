@@ -90,10 +90,10 @@ public class LanguageRes
     private static string _getTextByMethodName()
     {
         _syncRes();
-        StackFrame cacheMethod = new StackFrame(1, false);
+        StackFrame callerFrame = new StackFrame(1, false);
         // Frame 1 is the caller. Dropping four characters turns "get_CONNECT_TO_SERVER_FAIL" into
         // "CONNECT_TO_SERVER_FAIL".
-        string key = cacheMethod.GetMethod().Name.Remove(0, 4);
+        string key = callerFrame.GetMethod().Name.Remove(0, 4);
         if (keyTextMap == null || !keyTextMap.ContainsKey(key))
             return string.Empty;
         return keyTextMap[key];

@@ -198,7 +198,6 @@ public static class I18NHelper
 	{
 		string codeStr = GetSupportedLanguageCodes();
 		// An empty config gives a one-element array holding an empty string.
-		string[] toReturn = codeStr.Split(',');
-		return toReturn;
+		return codeStr.Split(',');
 	}
 }

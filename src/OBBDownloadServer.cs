@@ -68,8 +68,7 @@ public class OBBDownloadServer:MonoBehaviourX
 
     static string getMainOBBPath()
     {
-        string fileName = string.Format("{0}/{1}", getOBBDir(), getMainOBBFileName());
-        return fileName;
+        return string.Format("{0}/{1}", getOBBDir(), getMainOBBFileName());
     }
 
     bool checkOBBExisted()

@@ -160,8 +160,7 @@ public class I18NVersionData
 		{
 			return GlobeVar.binaryVersion;
 		}
-		VersionData v = lvl[langCode.ToLower()];
-		return v;
+		return lvl[langCode.ToLower()];
 	}
 	
 	public void WriteInfoToXmlNode(ref XmlElement xmlNode)
@@ -252,8 +251,8 @@ public class I18NVersionData
 		foreach(string packName in DirDefine.I18N_EXTRA_PACK_NAME)
 		{
 			VersionData own = GetVersionDataByPackNameAndLanguage(packName, currentLang);
-			VersionData te = target.GetVersionDataByPackNameAndLanguage(packName, currentLang);
-			int cmp = own.CompareTo(te);
+			VersionData other = target.GetVersionDataByPackNameAndLanguage(packName, currentLang);
+			int cmp = own.CompareTo(other);
 			dic.Add(packName, (I18NVersionDataCompareResult)Enum.ToObject(typeof(I18NVersionDataCompareResult), cmp));
 		}
 		return dic;

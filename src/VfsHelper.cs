@@ -91,11 +91,11 @@ public static class VfsHelper
 				Debug.LogError(string.Format("Release File {0} Fail, src size={1}, dst={2}, diff", dst, ta.bytes.Length, fileSize));
 			}
 		}
-		catch(System.Exception sexcp)
+		catch(System.Exception e)
 		{
 			bSuccess = false;
 			BaseHelper.ForceDeleteFile(dst);
-			Debug.LogError(string.Format("Release File {0} Fail, Exception: {1}!", dst, sexcp.ToString()));
+			Debug.LogError(string.Format("Release File {0} Fail, Exception: {1}!", dst, e.ToString()));
 		}
 		Resources.UnloadAsset(ta);
 		ResourceMgr.CleanMemory(3);
@@ -179,11 +179,10 @@ public static class VfsHelper
 	{
 		GlobeVar.localVersion = BDFileDef.ReadLocalVersionData();
 		VersionData binInfo = BDFileDef.ReadBinVersionData();
-		bool patchLastFailed = PatchFileUpdate.IsLastReleaseFileFailed();
 		
 		
 		bool bLocChange = false;
-		bool bLastFail = patchLastFailed;
+		bool bLastFail = PatchFileUpdate.IsLastReleaseFileFailed();
 		bool bUpdate = !GlobeVar.binaryVersion.Equal(binInfo);
 		if(bLocChange || bLastFail || bUpdate)
 		{

@@ -67,10 +67,10 @@ public class AutoPatchUI : MonoBehaviourX
 	}
 	bool LoadUI()
 	{
-		GameObject prefab = ResourceMgr.Load("UILayout/Internal/AutoPatch/UIPanelAutoPatch") as GameObject;
+		GameObject prefab = ResourceMgr.Load(UIDefine.AUTO_PATCH_PREFAB) as GameObject;
 		if (prefab == null)
 		{
-			Debug.LogError(string.Format("AutoPatchUI Load Prefab: {0} Fail!", "UILayout/Internal/AutoPatch/UIPanelAutoPatch"));
+			Debug.LogError(string.Format("AutoPatchUI Load Prefab: {0} Fail!", UIDefine.AUTO_PATCH_PREFAB));
 			return false;
 		}
 
@@ -354,13 +354,13 @@ public class AutoPatchUI : MonoBehaviourX
 		if (guiFont != null)
 			return;
 
-		TextAsset ta = Resources.Load("BinaryData/Assetbundle/UIFont") as TextAsset;
+		TextAsset ta = Resources.Load(UIDefine.GUI_FONT_ASSETS) as TextAsset;
 		if (ta != null)
 		{
 			AssetBundle assetBundle = AssetBundle.CreateFromMemoryImmediate(ta.bytes);
 			if (assetBundle != null)
 			{
-				string fontName = "UIFont/Content".ToLower();
+				string fontName = UIDefine.DEFAULT_FONT_PATH.ToLower();
 				guiFont = assetBundle.Load(fontName) as Font;
 			}
 		}

@@ -66,7 +66,7 @@ public class BloodManager : MonoBehaviourX
             {
                 if(null == bloodTemplate)
                 {
-                    bloodTemplate = (GameObject)ResourceMgr.Load("UILayout/Internal/BloodUp/BloodUp");
+                    bloodTemplate = (GameObject)ResourceMgr.Load(UIDefine.BLOOD_PREFAB);
                     if(null == bloodTemplate)
                     {
                         // Pending tasks stay queued and are retried next frame.

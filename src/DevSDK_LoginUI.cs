@@ -59,7 +59,7 @@ public class DevSDK_LoginUI : MonoBehaviour
 	/// </summary>
 	bool LoadUI()
 	{
-		GameObject prefab = ResourceMgr.Load("UILayout/Internal/DevSDK/PanelDevSDKLogin") as GameObject;
+		GameObject prefab = ResourceMgr.Load(UIDefine.DEV_SDK_LOGIN_PREFAB) as GameObject;
 		GameObject uiRoot = GameObject.Find("_ROOT/_UI_ROOT");
 		layoutInstance = NGUITools.AddChild (uiRoot, prefab);
 		

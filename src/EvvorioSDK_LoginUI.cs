@@ -261,7 +261,7 @@ public class EvvorioSDK_LoginUI : MonoBehaviourX
 
 	private bool LoadUI()
 	{
-		GameObject prefab = ResourceMgr.Load("UILayout/V2/PanelAccountEntry") as GameObject;
+		GameObject prefab = ResourceMgr.Load(UIDefine.IOS_EVVORIO_SDK_LOGIN_PREFAB) as GameObject;
 		GameObject uiRoot = GameObject.Find("_ROOT/_UI_ROOT");
 		layoutInstance = NGUITools.AddChild(uiRoot, prefab);
 		GameObject buttonLogin = GameObjectHelper.FindChildByName(layoutInstance, "ButtonLogin");

@@ -26,7 +26,7 @@ public class EvvorioSDK_ModifyPwd : MonoBehaviour
 
 	private bool LoadUI()
 	{
-		GameObject prefab = ResourceMgr.Load("UILayout/V2/PanelModifyPwd") as GameObject;
+		GameObject prefab = ResourceMgr.Load(UIDefine.IOS_EVVORIO_SDK_MODIFY_PWD) as GameObject;
 		GameObject parent = GameObject.Find("_ROOT/_UI_ROOT");
 		layoutInstance = NGUITools.AddChild(parent, prefab);
 		GameObject buttonCancel = GameObjectHelper.FindChildByName(layoutInstance, "ButtonCancel");

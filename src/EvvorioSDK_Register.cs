@@ -42,7 +42,7 @@ public class EvvorioSDK_Register : MonoBehaviour
 
 	private bool LoadUI()
 	{
-		GameObject prefab = ResourceMgr.Load("UILayout/V2/PanelNewAccount") as GameObject;
+		GameObject prefab = ResourceMgr.Load(UIDefine.IOS_EVVORIO_SDK_REGISTER_PREFAB) as GameObject;
 		GameObject uiRoot = GameObject.Find("_ROOT/_UI_ROOT");
 		layoutInstance = NGUITools.AddChild(uiRoot, prefab);
 		GameObject buttonCancel = GameObjectHelper.FindChildByName(layoutInstance, "ButtonCancel");

@@ -113,7 +113,7 @@ public class LootObject : MonoBehaviour
             fxInstance.SetActive(true);
         }
 
-        GameObject popPropTemplate = ResourceMgr.Load("UILayout/Internal/Control/UI_LootUp") as GameObject;
+        GameObject popPropTemplate = ResourceMgr.Load(UIDefine.UI_POINTER_PREFAB) as GameObject;
 		if (null == popPropTemplate)
 		{
 			Debug.LogError("UI_LootUp NOT Found");
